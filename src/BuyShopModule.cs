@@ -1,0 +1,44 @@
+using UnityEngine;
+using SimpleJSON;
+
+public class BuyShopModule : BaseNetworkInterface
+{
+	public virtual void Excute(JSONNode node)
+	{
+		// Handles shop purchase replies and is the base for formation purchases.
+		AccountManager.SetShopAdsTime(node);
+		AccountManager.AddCostList(node["reward"],false);
+
+		// Totals are set from the server values, not added to, so a repeated reply does not double
+		// them.
+		AccountManager.SetandAnimationJewel(node["jewel_count"].AsInt, isEffective:true);
+		AccountManager.SetandAnimationGold(node["gold_count"].AsInt, isEffective:true);
+
+		// A box purchase opens the box popup; otherwise a cookie purchase adds the cookie and
+		// plays its animation.
+		if ( node["oven_info"] != null )
+		{
+			AccountManager.AddCostList( node["oven_info"], false );
+			AccountManager.SetOvenInfoByID( node );
+			OpenBoxPopupPanel.OpenCommand( node["oven_info"], node["oven_id"].AsInt, false );
+			ShopPanel.UpdateCookieListCommand();
+		}
+		else if ( node["reward"][0]["cost_type"].AsInt == (int)CostType.COOKIE )
+		{
+			ushort cId = node["id"].Asushort;
+			int amount = node["amount"].AsInt;
+			CostType type = (CostType)node["cost_type"].AsInt;
+			AccountManager.AddCost( type, cId, amount, false );
+
+			CookieBuyPopupPanel cookieBuy = UIManager.Instance.OpenPanel<CookieBuyPopupPanel>( UIKey.popup_buy_cookie );
+			if ( cookieBuy )
+			{
+				cookieBuy.BuyCookieAnimation(  );
+			}
+		}
+        SingletonObject<AchievementMgr>.Instance.SetInfo(node["mission_list"]);
+        SingletonObject<AchievementMgr>.Instance.UpdateAchievementComplete(node["mission_list"]);
+
+        ShopPanel.UpdateBuyItemListCommand();
+	}
+}

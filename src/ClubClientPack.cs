@@ -1,0 +1,67 @@
+public enum ClubChat
+{
+    Agreement,      // 가입
+    Withdrawal,     // 탈퇴
+    Chat,           // 채팅
+
+    /// <summary>
+    /// Counts the members above it, so new chat types go before Max.
+    /// </summary>
+    Max             //크기용
+};
+
+
+/// <summary>
+/// Common base so the different club messages can be passed around as one type.
+/// </summary>
+public class baseClubChat
+{
+}
+
+public class ClubChatData : baseClubChat
+{
+    public ClubChat type;
+    public string content;
+    public ushort cookie_id;
+    
+    public ClubChatData(ClubChat _type, string _content, ushort _cookie_id)
+    {
+        type = _type;
+        content = _content;
+        cookie_id = _cookie_id;
+    }
+}
+
+public class ClubSupportChat : baseClubChat
+{
+    public ulong historyIdx;
+    public ushort cookie_id;
+
+    public ClubSupportChat(ulong _historyIdx, ushort _cookieid)
+    {
+        historyIdx = _historyIdx;
+        cookie_id = _cookieid;
+    }
+}
+
+public class ClubMarkChangePacket : baseClubChat
+{
+    public byte mark;
+
+    public ClubMarkChangePacket(byte _mark)
+    {
+        mark = _mark;
+    }
+}
+
+public class ClubUpdatePacket : baseClubChat
+{
+    public int ClubPoint;
+    public int GoalPoint;
+
+    public ClubUpdatePacket(int clubpoint, int goalpoint)
+    {
+        ClubPoint = clubpoint;
+        GoalPoint = goalpoint;
+    }
+}

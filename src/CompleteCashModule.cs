@@ -1,0 +1,13 @@
+using UnityEngine;
+using SimpleJSON;
+
+public class CompleteCashModule : BaseNetworkInterface
+{
+	/// <summary>
+	/// The reply is received but changes nothing.
+	/// </summary>
+	public void Excute(JSONNode node)
+	{
+		
+	}
+}

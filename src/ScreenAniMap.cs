@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/*! 表示するアニメーションType */
+[System.Serializable]
+public class ScreenAniMap
+{
+	public ScreenAni ani_type;
+	public SkeletonAnimation ani_object;
+}
