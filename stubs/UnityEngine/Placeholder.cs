@@ -1,0 +1,2 @@
+// Stand-in for the game engine's UnityEngine library: see README.md.
+namespace UnityEngine { }
