@@ -1,5 +1,4 @@
 using GooglePlayGames;
-using GooglePlayGames.BasicApi;
 using SimpleJSON;
 using System;
 using System.Collections.Generic;

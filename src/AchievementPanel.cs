@@ -2,7 +2,6 @@ using SimpleJSON;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Zplay.Analytics;
 
 /// <summary>
 /// 업적 패널

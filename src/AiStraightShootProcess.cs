@@ -2,8 +2,6 @@ using System;
 
 using UnityEngine;
 
-using EnumDefine;
-using FlowControl_Desc;
 
 //--------------------------------------------------------------------------------------------------
 public class AiStraightShootProcess : BaseFsm

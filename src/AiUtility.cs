@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using EnumDefine;
-using FlowControl_Desc;
 
 public class CookieDetail
 {

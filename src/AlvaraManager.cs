@@ -345,7 +345,7 @@ public class AlvaraManager : SingletonObject<AlvaraManager>
 	/// <summary>
 	/// Falls back to visitor login and resets the bind button that matches the type that failed.
 	/// </summary>
-	public void BindFailed(string info)
+	public void BindFailed(string info = null)
 	{
 		var prevLogin = m_LoginType;
 		Debug.Log("prevLoginType : " + prevLogin);

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using NORRIREN;
 using SimpleJSON;
 using Spine;
 

@@ -90,7 +90,7 @@ public class BaseBuyPopupPanel<T> : PopupBase where T : shopinfo
             case CostType.CASH:
                 if (m_PurchaseItem is PaymenetShopinfo)
                 {
-                    SingletonObject<ZplayManager>.Instance.CallBuyItem(m_PurchaseItem as PaymenetShopinfo);
+                    SingletonObject<AlvaraManager>.Instance.CallBuyItem(m_PurchaseItem as PaymenetShopinfo);
                 }
                 else
                 {
@@ -108,7 +108,7 @@ public class BaseBuyPopupPanel<T> : PopupBase where T : shopinfo
                 {
                     AccountManager.gold_ads_pre_multiple = AccountManager.gold_ads_multiple;
                 }
-                SingletonObject<ZplayManager>.Instance.CallPlayVideoAd(m_PurchaseItem.id);
+                SingletonObject<AlvaraManager>.Instance.CallPlayVideoAd(m_PurchaseItem.id);
                 break;
             default:
                 Singleton<NetworkManager>.Instance.buyShop(m_PurchaseItem.id);

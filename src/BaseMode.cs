@@ -1056,7 +1056,7 @@ public abstract class BaseMode
 
         var p = bo as Player;
         var scomp = go.GetComponent<BaseObject>();
-        if(p.Send_Effect_Type != CookieType.None)
+        if(p.Send_Effect_Type != eSkillHit.none)
         {
             scomp.CollisonSkillHit(p, p.Send_Effect_Type, true);
         }

@@ -11,8 +11,8 @@ public class BuyShopModule : BaseNetworkInterface
 
 		// Totals are set from the server values, not added to, so a repeated reply does not double
 		// them.
-		AccountManager.SetandAnimationJewel(node["jewel_count"].AsInt, isEffective:true);
-		AccountManager.SetandAnimationGold(node["gold_count"].AsInt, isEffective:true);
+		AccountManager.SetandAnimationJewel(node["jewel_count"].AsInt, isMove:true);
+		AccountManager.SetandAnimationGold(node["gold_count"].AsInt, isMove:true);
 
 		// A box purchase opens the box popup; otherwise a cookie purchase adds the cookie and
 		// plays its animation.

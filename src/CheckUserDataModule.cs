@@ -54,7 +54,7 @@ public class CheckUserDataModule : BaseNetworkInterface
     {
         SetLocalDataByFacebookId();
         // Reload runs after the local data is saved so it picks up the switched account.
-        SystemManager.Instance.Reload(isReloadData: false);
+        SystemManager.Instance.Reload(isClear: false);
     }
 
     void ReLoginByVisitorId()

@@ -413,7 +413,7 @@ public class ClientMGR : Singleton<ClientMGR>
     /// </summary>
     public Queue<KeyValuePair<baseClubChat, Func<baseClubChat, bool>>> ClubMessage = new Queue<KeyValuePair<baseClubChat, Func<baseClubChat, bool>>>();
 
-    public void PushClubMessage(ClubChat _type, string _content, ushort _cookie_id)
+    public void PushClubMessage(ClubChat _type, string _content, ushort _cookie_id = 0)
     {
         Debug.Log(string.Format("{0} push", _type.ToString()));
         // The send method is stored with the data rather than run now. Sending is deferred to the

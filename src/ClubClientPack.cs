@@ -3,11 +3,25 @@ public enum ClubChat
     Agreement,      // 가입
     Withdrawal,     // 탈퇴
     Chat,           // 채팅
+    request,        // 쿠키요청
+    kick,           // 추방
+    authority,      // 권한 변경
+    breakup,        // 해체
 
     /// <summary>
     /// Counts the members above it, so new chat types go before Max.
     /// </summary>
-    Max             //크기용
+    Max,            //크기용
+    // Names the code uses for the same types (history items, PushClubMessage); my_* are the
+    // sender's own entries, shifted by 10000 (ClubPanel.TransformType).
+    sign = Agreement,
+    Join = Agreement,
+    leave = Withdrawal,
+    chat = Chat,
+    grade = authority,
+    destory = breakup,
+    my_chat = chat + 10000,
+    my_request = request + 10000,
 };
 
 

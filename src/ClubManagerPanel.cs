@@ -40,7 +40,7 @@ public class ClubManagerPanel : BasePanel
     [SerializeField]
     private UIInput m_ClubExplanationInput;
 
-     private enum SecretType
+     public enum SecretType
     {
         Public  = 0,
         Private = 1

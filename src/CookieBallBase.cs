@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using NORRIREN;
 using System.Collections.Generic;
 using SimpleJSON;
 using System;
@@ -132,7 +131,7 @@ public class CookieBallBase : BaseObject {
         return this.localScale;
     }
 
-    public void AddReplaySkillData(CollisionObjectType _type, SimpleQue<Replay_Skill_info> activeSkill) {
+    public void AddReplaySkillData(CollisionObjectType _type, SimpleQue<Replay_Skill_info> activeSkill = null) {
         if (m_SendWaitQueue == null)
             return;
 

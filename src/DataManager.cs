@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Ionic.Zlib;
 using SimpleJSON;
-using SMS;
 
 // 각종 데이타 초기화를 담당한다.
 class DataManager : Singleton<DataManager>

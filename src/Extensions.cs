@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Ionic.Zlib;
 using System.Reflection;
 
 public static class Extensions

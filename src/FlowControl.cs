@@ -1,5 +1,4 @@
 using UnityEngine;
-using EnumDefine;
 
 public abstract class BaseGameJob : object
 {

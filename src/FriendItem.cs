@@ -189,7 +189,7 @@ public class FriendItem : BaseScrollItem
                 m_PopupButtons.SetButtonAction(2, PressRequestGame);
                 // Match shows only when the social panel is in the normal state and the friend is
                 // online. Without the panel, it always shows.
-                m_PopupButtons.SetShowButton(2, socialPanel ? socialPanel.GetMatchState() == MatchState.NORMAL && m_Status : true);
+                m_PopupButtons.SetShowButton(2, socialPanel ? socialPanel.GetMatchState() == SocialPanel.State.None && m_Status : true);
                 break;
             case ItemType.RecommendFriend:
                 m_PopupButtons.SetButtonAction(1, PressRequest);
@@ -253,7 +253,7 @@ public class FriendItem : BaseScrollItem
         {
             Singleton<ClientMGR>.Instance.PopupNoticeNewWorldSocket();
         }            
-        else if (panel && panel.GetMatchState() == MatchState.NORMAL)
+        else if (panel && panel.GetMatchState() == SocialPanel.State.None)
         {
             // The panel records the pending match with the friend's details, then the request is
             // sent with the player's own details.

@@ -729,7 +729,7 @@ public class GameManager : PoolManager<GameManager>
     }
 
     //Goal Sign 애니메이션 Job을 넣는다.
-    public void PushShowGoalSignJob(object owner, ScreenAni ani, Vector3 pos, Vector3 scale, bool reverse)
+    public void PushShowGoalSignJob(object owner, ScreenAni ani, Vector3 pos, Vector3 scale, bool reverse = false)
     {
         ScreenAnimationJob job = new ScreenAnimationJob(owner, FlowState.PLAYER_CONTROL | FlowState.TUTORIAL_PLAYER_CONTROL, ani, pos, scale, reverse);
         job.Log("push");
@@ -825,7 +825,7 @@ public class GameManager : PoolManager<GameManager>
     public static bool m_CheckGameResultPacket;
     public static bool m_isGameStart;
 
-    public static void ResetLoadingPanel(bool flag)
+    public static void ResetLoadingPanel(bool flag = false)
     {
         m_EndTurnFlag = flag;
         m_EndTurnTime = 0.0f;
@@ -833,7 +833,7 @@ public class GameManager : PoolManager<GameManager>
     }
 
     //필요한 리소스 및 객체 생성 및 리스너 등록
-    public void SetMode(eGameMode game_mode, int grade)
+    public void SetMode(eGameMode game_mode, int grade = 0)
     {
         m_GameMode = game_mode;
         ResetLoadingPanel(false);

@@ -1,5 +1,4 @@
 using UnityEngine;
-using NORRIREN;
 
 /// <summary>
 /// Goal post that only forwards animation triggers to its Animator.

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using SimpleJSON;
 using System.Text;
-using Ionic.Zlib;
 using System;
 using HTTP;
 
@@ -1256,7 +1255,7 @@ public class NetworkManager : Singleton<NetworkManager>
         WWWForm form = new WWWForm();
 
         SetFormData(form, "club_idx", (int)club_idx);
-        SetFormData(form, "secret", secretType ? (int)ClubSecretType.Open : (int)ClubSecretType.Secret);
+        SetFormData(form, "secret", secretType ? (int)ClubManagerPanel.SecretType.Public : (int)ClubManagerPanel.SecretType.Private);
         SetFormData(form, "mark", mark);
         SetFormData(form, "join_condition", join_condition);
         SetFormData(form, "explanation", explanation);

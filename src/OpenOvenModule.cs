@@ -1,7 +1,5 @@
-using Spine.Unity;
 using SimpleJSON;
 using UnityEngine;
-using UnityEngine.UI;
 
 public class OpenOvenModule : BaseNetworkInterface
 {

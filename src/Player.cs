@@ -1,11 +1,9 @@
-using Ionic.Zlib;
 using SimpleJSON;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
-using Def;
 
 #region Wiki
 [RequireComponent(typeof(PlayerFSM))]
@@ -625,7 +623,7 @@ public class Player : CookieBallBase
     }
 
     // 전체 쿠키에게 스킬이 발동 가능한지 체크한다.
-    public SimpleQue<SendStartTurnSkillInfo> CheckSkill(SkillStartCondition startCondition, BaseObject bo)
+    public SimpleQue<SendStartTurnSkillInfo> CheckSkill(SkillStartCondition startCondition, BaseObject bo = null)
     {
         // Dead units are checked only if they revive themselves or the condition is death itself;
         // a unit currently acting as the ball is never checked.
@@ -1319,7 +1317,7 @@ public class Player : CookieBallBase
             new Action(() =>
             {
                 StartCoroutine(Utility.ReverseFlashSprite(m_WhiteSprite, 1f / StaticData.HpWhiteOffTime,
-                    whiteSprite_alpha: m_WhiteAlpha));
+                    max_alpha: m_WhiteAlpha));
             }), m_WhiteAlpha));
     }
 

@@ -28,6 +28,7 @@ public class PopupChat : PopupBase
     /// </summary>
     public static bool isIngameChat = false;
     public int m_openType;
+    public static class eOpenType { public const int UNDER = 0; }
 
     void OnDisable()
     {

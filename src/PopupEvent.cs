@@ -44,7 +44,7 @@ public class PopupEvent : PopupBase
     {
         DataManager instance = Singleton<DataManager>.Instance;
         // The list is a reference, so incrementing through it updates DataManager directly.
-        List<int> list = instance.m_NewCountList[1];
+        int[] list = instance.m_NewCountList[1];
         list[index] += value;
 
         // The stored count is always updated; the labels refresh only if the panel exists.

@@ -82,7 +82,7 @@ public class PopupGiftbox : PopupBase
     public static void IncrementNewCountCommand(int index, int value = 1)
     {
         DataManager instance = Singleton<DataManager>.Instance;
-        List<int> list = instance.m_NewCountList[0];
+        int[] list = instance.m_NewCountList[0];
         list[index] += value;
 
         PopupGiftbox panel = SingletonObject<UIManager>.Instance.GetPanel<PopupGiftbox>(UIKey.popup_giftbox);

@@ -437,7 +437,7 @@ public class ResultPanel : BasePanel
             SingletonObject<EffectManager>.Instance.Push( m_Effect );
         }
 
-        m_Effect = SingletonObject<EffectManager>.Instance.GetEffect( "fx_firecracker" );
+        m_Effect = SingletonObject<EffectManager>.Instance.GetEffect( "fx_firecracker", Vector3.zero );
 		WaitForSeconds wait = new WaitForSeconds( 1f );
 		if( m_Effect == null )
 		{

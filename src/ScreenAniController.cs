@@ -1,9 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Spine.Unity;
 using Spine;
-using Ionic.Zlib;
 
 /// <summary>
 /// Plays full-screen Spine event animations, each paired with an optional sub animation under the

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Messages;
 
 /// <summary>
 /// Special package banner that lays out up to m_item.Length reward icons from

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Messages;
 using System.Collections.Generic;
 
 /// <summary>
@@ -47,7 +46,7 @@ public class ShopGoodsItem : baseShopItem<shopinfo> {
 
 		SetLabelFont(
 			m_PaymentCountLabel,
-			SingletonObject<ResourceManager>.Instance.LoadFont(m_info.group_type == ShopGroup.Gold ? FontType.num_gold : FontType.num_jewel),
+			(UIFont)SingletonObject<ResourceManager>.Instance.LoadFont(m_info.group_type == ShopGroup.Gold ? FontType.num_gold : FontType.num_jewel),
 			-4);
 		m_PaymentCountLabel.localPositionY = m_BasePaymentPosY.Value;
 

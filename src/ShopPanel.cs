@@ -214,7 +214,7 @@ public class ShopPanel : BasePanel
         StartCoroutine(UpdateRefreshTIme());
 
         // 정산
-        SingletonObject<ZplayManager>.Instance.ConfirmShippingProducts();
+        Singleton<NetworkManager>.Instance.ConfirmShippingProduct(SingletonObject<AlvaraManager>.Instance.m_AlvaraUserId);
     }
     #endregion
 
@@ -453,7 +453,7 @@ public class ShopPanel : BasePanel
         // ad cost type.
         if(maxCount - currentCount > 0)
         {
-            SingletonObject<ZplayManager>.Instance.CallPlayVideoAd((int)ADType.Shops);
+            SingletonObject<AlvaraManager>.Instance.CallPlayVideoAd((int)ADType.Shops);
         }
         else
         {

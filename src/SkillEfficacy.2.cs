@@ -343,7 +343,7 @@ public class SkillFreeze : SkillEfficacy
 		if (args.Length == 0)
 			return;
 
-		Utility.DecodingJsonDataList<Player>(m_playerList, (string)args[0],
+		Utility.DecodingJsonDataList(m_playerList, (string)args[0],
 			p =>
 			{
 				p.m_isControlLock = true;
@@ -723,7 +723,7 @@ public class SkillFixPosition : SkillEfficacy
 			return;
 
 		// The restore callback removes position constraints instead of setting them.
-		Utility.DecodingJsonDataList<BaseObject>(m_ObjList, (string)args[0], p=>p.rigidbody2D.constraints = RigidbodyConstraints2D.None);
+		Utility.DecodingJsonDataList(m_ObjList, (string)args[0], p=>p.rigidbody2D.constraints = RigidbodyConstraints2D.None);
 	}
 }
 
@@ -901,7 +901,7 @@ public class SkillChangeState : SkillEfficacy
 		if (args.Length == 0)
 			return;
 
-		Utility.DecodingJsonDataList<Player>(m_ObjList, (string)args[0],
+		Utility.DecodingJsonDataList(m_ObjList, (string)args[0],
 			p=>
 			{
 				Type type = null;

@@ -9,7 +9,7 @@ public class SkinEffect : EffectBehaviour
     /// </summary>
     public override void ShowEffectObject(UnityEngine.Transform _parent, Action end_action, params object[] args)
     {
-        if(m_Type == EffType.SKIN)
+        if(m_Type == EffectType.SpineAnimation)
         {
             var skinData = m_EffectAnimation.state.Data.skeletonData.FindSkin(args[0].ToString());
             if (skinData != null)

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using KSX3303;
 #region Structs
 public struct SpineName
 {

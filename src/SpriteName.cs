@@ -1,5 +1,4 @@
 using UnityEngine;
-using KSX3303;
 #region Structs
 /// <summary>
 /// Static lookups that build sprite names from game data. Each returned string must match a sprite

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 //StringCommandManager 에서 커맨드 패턴을 관리한다
 public class Command
 {
+    public const int SHOP = 2; // LobbyPanel new-count index of the shop badge (0 cookie, 1 social)
     /// <summary>
     /// Base commands do nothing and report success; subclasses override the overload their key is
     /// executed with.

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Alvara.Assist;
 
 public class SystemManager : SingletonObject<SystemManager>
 {
@@ -904,7 +903,7 @@ public class SystemManager : SingletonObject<SystemManager>
         Singleton<NetworkManager>.Instance.PopupNoticeRetryPostFormData(strUrl, form, key);
     }
 
-    public void StartAiResultTimeOutEnumerator(float limite)
+    public void StartAiResultTimeOutEnumerator(float limite = 3f)
     {
         StartCoroutine(AiResultTimeOutEnumerator(limite));
     }

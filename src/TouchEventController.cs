@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using Ionic.Zlib;
 
 /// <summary>
 /// Maps up to five finger IDs to per-finger begin, move and end events. Finger 0 picks and drags a

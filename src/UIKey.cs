@@ -82,5 +82,7 @@ public enum UIKey {
 	popup_celebration,
 	popup_receive_cookie,
 	popup_coupon,
+	popup_watch_ad,
+	popup_reward_ad,
 	#endregion
 }

@@ -1,4 +1,3 @@
-using Ionic.Zlib;
 using SimpleJSON;
 using Spine;
 using System;
@@ -11,7 +10,7 @@ using UnityEngine;
 /// <summary>
 /// 스크립트 유틸모음
 /// </summary>
-public class Utility
+public static class Utility
 {
     /// <summary>
     /// Shows the badge at index only when value is positive and always writes the text; an index
@@ -219,7 +218,7 @@ public class Utility
     /// parent + local_scale(X)
     /// </summary>
     /// <param name="child"></param>
-    public static void MoveChildObject(Transform _parnet, Transform child, bool isRot = true, bool isScale = true)
+    public static void MoveChildObject(this Transform _parnet, Transform child, bool isRot = true, bool isScale = true)
     {
         // Zeroes the local offset after reparenting so the child sits on the parent's origin;
         // scale and rotation reset only when their flags are set.
@@ -367,7 +366,7 @@ public class Utility
     /// <typeparam name="T"></typeparam>
     /// <param name="text"></param>
     /// <returns></returns>
-    public static T ConvertEnum<T>(string text)
+    public static T ConvertEnum<T>(this string text)
     {
         // Case-sensitive; throws ArgumentException on an unknown name.
         return (T)Enum.Parse(typeof(T), text);

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CLUB_PACKET;
 
 namespace CLUB_PACKET_DATA {
 	/// <summary>

@@ -141,6 +141,8 @@ namespace Didaccino
         STATUS_USED_COUPON = -75,                          //쿠폰 코드를 사용 할 수 없습니다
 
         STATUS_USED_COUPON_ACCOUNT = -76,                          //쿠폰 코드를 사용 할 수 없습니다
+        STATUS_FAIL = -77,                                  // generic failure; shown as FAIL_SIGN
+        STATUS_MAINTEANCE = -78,                            // maintenance; shown as STATUS_CHECK_SERVER_NOTICE
         #region 로컬 에러
         /// <summary>
         /// Failures raised on the client sit in the -9000 block, well away from the server codes,
@@ -150,6 +152,8 @@ namespace Didaccino
         FACEBOOK_CALLAPI_ERROR = -9001,
         FACEBOOK_REQUEST_FRIEND_INIT_ERROR = -9002,
         FACEBOOK_REQUEST_FRIEND_ERROR = -9003,
+        FAIL_SIGN = -9004,                                  // client message keys (NetworkManager maps
+        STATUS_CHECK_SERVER_NOTICE = -9005,                 // STATUS_FAIL and STATUS_MAINTEANCE to them)
         #endregion
         #region 최종 오류
         /// <summary>

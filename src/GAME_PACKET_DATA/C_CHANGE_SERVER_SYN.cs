@@ -1,6 +1,5 @@
 using GAME_COMMONHEADPACKET;
 using GAME_PROTOCOL;
-using NetWork;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

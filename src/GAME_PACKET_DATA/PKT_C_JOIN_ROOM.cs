@@ -372,7 +372,7 @@ namespace GAME_PACKET_DATA
             ulong turnUserIndex = DecodeTulong(buff);
 
 
-            BaseMode.SetGoalCount((int)home_point, (int)away_point);
+            BaseMode.SetGoalCount((byte)home_point, (byte)away_point);
             InGameUI.UpdateScoreCommand();
             // Game time is converted from milliseconds to seconds, as in the start ack.
             BaseMode.m_GameTime = (float)game_time / 1000.0f;

@@ -21,7 +21,7 @@ namespace GAME_PACKET_DATA
             }
 
             // Nothing is shown unless a request or invite is pending.
-            if (panel.GetMatchState() == SocialPanel.State.Non)
+            if (panel.GetMatchState() == SocialPanel.State.None)
             {
                 return;
             }

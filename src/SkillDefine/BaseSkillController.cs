@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using dorteria.ccp.obj;
 
 namespace SkillDefine
 {
@@ -442,7 +441,7 @@ namespace SkillDefine
             return active_list; 
         }
 
-        protected void SearchTarget(skilltargetinfo info, BaseObject bo)
+        protected void SearchTarget(skilltargetinfo info, BaseObject bo = null)
         {
             if (info == null)
                 return;

@@ -1,0 +1,142 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using UnityEngine;
+
+namespace Host
+{
+    /// <summary>
+    /// Stands for the phone's screen and touch: each line is one command
+    /// (click PATH, touch down|move|up X Y [FINGER], text PATH VALUE, wait SECONDS, screen, quit).
+    /// A PATH is the object's full path or its end, e.g. "TitlePanel/GuestBtn".
+    /// </summary>
+    public class ConsoleDevice
+    {
+        /// <summary>Seconds of game time the host must run before the next command.</summary>
+        public float WaitSeconds;
+
+        readonly List<Touch> m_Touches = new List<Touch>();
+
+        /// <summary>A finger that began or moved stays down, still, until it is lifted; a lifted one is gone.</summary>
+        public void AfterFrame()
+        {
+            if (m_Touches.Count == 0)
+                return;
+            m_Touches.RemoveAll(t => t.phase == TouchPhase.Ended);
+            for (int i = 0; i < m_Touches.Count; i++)
+            {
+                Touch touch = m_Touches[i];
+                touch.phase = TouchPhase.Stationary;
+                m_Touches[i] = touch;
+            }
+            Input.SetTouches(m_Touches.ToArray());
+        }
+
+        public string Execute(string line)
+        {
+            string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+                return null;
+            switch (words[0])
+            {
+                case "click":
+                    {
+                        GameObject go = Find(Rest(line, 1));
+                        if (go == null)
+                            return "no active object " + Rest(line, 1);
+                        UIEventListener.Click(go);
+                        return "clicked " + PathOf(go.transform);
+                    }
+                case "text":
+                    {
+                        string[] args = Rest(line, 1).Split(new[] { ' ' }, 2);
+                        GameObject go = Find(args[0]);
+                        UIInput input = go != null ? go.GetComponentInChildren<UIInput>() : null;
+                        if (input == null)
+                            return "no input at " + args[0];
+                        input.value = args.Length > 1 ? args[1] : string.Empty;
+                        return "typed into " + PathOf(input.transform);
+                    }
+                case "touch":
+                    {
+                        string[] args = Rest(line, 1).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                        TouchPhase phase = args[0] == "down" ? TouchPhase.Began : args[0] == "up" ? TouchPhase.Ended : TouchPhase.Moved;
+                        Touch touch = new Touch();
+                        touch.phase = phase;
+                        touch.position = new Vector2(float.Parse(args[1], CultureInfo.InvariantCulture), float.Parse(args[2], CultureInfo.InvariantCulture));
+                        touch.fingerId = args.Length > 3 ? int.Parse(args[3]) : 0;
+                        m_Touches.RemoveAll(t => t.fingerId == touch.fingerId);
+                        m_Touches.Add(touch);
+                        Input.SetTouches(m_Touches.ToArray());
+                        Input.SetMouse(new Vector3(touch.position.x, touch.position.y, 0f), phase != TouchPhase.Ended);
+                        return null;
+                    }
+                case "wait":
+                    WaitSeconds = float.Parse(Rest(line, 1), CultureInfo.InvariantCulture);
+                    return null;
+                case "screen":
+                    return Screen();
+                case "quit":
+                    Application.Quit();
+                    return null;
+            }
+            return "unknown command " + words[0];
+        }
+
+        static string Rest(string line, int skip)
+        {
+            string[] words = line.Trim().Split(new[] { ' ' }, skip + 1, StringSplitOptions.RemoveEmptyEntries);
+            return words.Length > skip ? words[skip] : string.Empty;
+        }
+
+        /// <summary>The active object at that path: first the full path, then the shortest one that ends with it.</summary>
+        public static GameObject Find(string path)
+        {
+            GameObject go = GameObject.Find(path);
+            if (go != null)
+                return go;
+            GameObject best = null;
+            foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+            {
+                if (!t.gameObject.activeInHierarchy)
+                    continue;
+                string full = PathOf(t);
+                if ((full == path || full.EndsWith("/" + path)) && (best == null || full.Length < PathOf(best.transform).Length))
+                    best = t.gameObject;
+            }
+            return best;
+        }
+
+        public static string PathOf(Transform t)
+        {
+            return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+        }
+
+        /// <summary>The active panels, each with the text of its labels and the sprite of its sprites.</summary>
+        public static string Screen()
+        {
+            StringBuilder sb = new StringBuilder();
+            List<BasePanel> panels = new List<BasePanel>();
+            foreach (BasePanel panel in UnityEngine.Object.FindObjectsOfType<BasePanel>())
+                if (panel.gameObject.activeInHierarchy)
+                    panels.Add(panel);
+            foreach (BasePanel panel in panels)
+            {
+                sb.AppendLine("[" + panel.name + "]");
+                string root = PathOf(panel.transform);
+                foreach (UIWidget widget in panel.GetComponentsInChildren<UIWidget>())
+                {
+                    string rel = PathOf(widget.transform).Substring(root.Length).TrimStart('/');
+                    UILabel label = widget as UILabel;
+                    UISprite sprite = widget as UISprite;
+                    if (label != null && !string.IsNullOrEmpty(label.text))
+                        sb.AppendLine("  " + rel + ": \"" + label.text.Replace("\n", "\\n") + "\"");
+                    else if (sprite != null && !string.IsNullOrEmpty(sprite.spriteName))
+                        sb.AppendLine("  " + rel + ": <" + sprite.spriteName + ">");
+                }
+            }
+            return sb.ToString().TrimEnd();
+        }
+    }
+}

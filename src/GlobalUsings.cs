@@ -1,0 +1,3 @@
+// The files that use ErrorType and OvenType import no namespace.
+global using Didaccino;
+global using Didaccino.CS.Protocol;

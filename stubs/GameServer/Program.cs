@@ -1,0 +1,55 @@
+// Stand-in for the game's servers (web API, world, club): the console entry point.
+using System;
+using System.Threading;
+
+namespace GameServer
+{
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			int port = 8080;
+			string minVersion = null;
+			for (int i = 0; i < args.Length; i++)
+			{
+				if (args[i] == "--port" && i + 1 < args.Length && int.TryParse(args[i + 1], out int p))
+				{
+					port = p;
+					i++;
+				}
+				else if (args[i] == "--min-version" && i + 1 < args.Length)
+				{
+					minVersion = args[++i];
+				}
+			}
+
+			Server server = Server.Start(port);
+			if (minVersion != null) server.Accounts.MinVersion = minVersion;
+			Console.WriteLine("web API   http://127.0.0.1:{0}/", server.WebPort);
+			Console.WriteLine("world     127.0.0.1:{0}", server.WorldPort);
+			Console.WriteLine("club      127.0.0.1:{0}", server.ClubPort);
+			Console.WriteLine("Ctrl+C (or the end of an input that was open) stops the server.");
+
+			var done = new ManualResetEventSlim(false);
+			Console.CancelKeyPress += (s, e) => { e.Cancel = true; done.Set(); };
+			var stdin = new Thread(() =>
+			{
+				// Input that is empty from the start (e.g. /dev/null under `&`) is ignored: then only Ctrl+C
+				// or a signal stops the server. Input that closes later stops it.
+				try
+				{
+					if (Console.In.ReadLine() == null) return;
+					while (Console.In.ReadLine() != null) { }
+				}
+				catch (Exception) { return; }
+				done.Set();
+			});
+			stdin.IsBackground = true;
+			stdin.Start();
+
+			done.Wait();
+			server.Stop();
+			return 0;
+		}
+	}
+}

@@ -1,0 +1,268 @@
+// Stand-in for the game's web API: rankings, achievements (missions) and friends.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	public partial class WebApi
+	{
+		void RegisterSocial()
+		{
+			Auth("Ranking/getTopRanks", TopRanks);
+			Auth("Ranking/getFriendRanks", FriendRanks);
+			Auth("Ranking/getPrevRankList", r => new JsonObject { ["prevRank"] = new JsonArray(), ["my_prevRank"] = new JsonObject() });
+			Auth("Ranking/getSeasonRankReward", r => new JsonObject { ["reward"] = new JsonObject() });
+			Auth("Ranking/updateFriendRank", r => new JsonObject());
+
+			Auth("Mission", r => new JsonObject { ["mission_list"] = MissionsJson(r.Account) });
+			Auth("Mission/check", r => new JsonObject { ["mission_list"] = MissionsJson(r.Account) });
+			Auth("Mission/set", MissionSet);
+			Auth("Mission/request_reward", MissionReward);
+
+			Auth("Friend/get", FriendGet);
+			Auth("Friend", FriendRandom);
+			Auth("Friend/search_nick", r => Positional(new[] { m_Store.FindByNick(r.Str("nick_name").Trim()) ?? throw new ApiError(Err.NOT_FIND_FRIEND) }, r.Account));
+			Auth("Friend/search_code", r => Positional(new[] { m_Store.FindByCode(r.Str("identify_code").Trim()) ?? throw new ApiError(Err.NOT_FIND_FRIEND) }, r.Account));
+			Auth("Friend/get_request_list", r => Positional(r.Account.friend_requests_sent.Select(m_Store.Get).Where(x => x != null), r.Account));
+			Auth("Friend/get_receive_list", r => new JsonObject
+			{
+				["friend"] = FriendArray(r.Account.friend_requests_received.Select(m_Store.Get).Where(x => x != null), r.Account),
+				["count"] = r.Account.friend_requests_received.Count,
+			});
+			Auth("Friend/request", FriendRequest);
+			Auth("Friend/accept", r => { FriendAccept(r.Account, r.ULong("friend_idx")); return new JsonObject { ["mission_list"] = MissionsJson(r.Account) }; });
+			Auth("Friend/accept_all", r =>
+			{
+				foreach (var idx in r.Account.friend_requests_received.ToList()) FriendAccept(r.Account, idx);
+				return new JsonObject { ["mission_list"] = MissionsJson(r.Account) };
+			});
+			Auth("Friend/delete", r => { FriendDelete(r.Account, r.ULong("friend_idx")); return new JsonObject(); });
+			Auth("Friend/delete_all", FriendDeleteAll);
+			Auth("Friend/update_facebook_id", r => { r.Account.facebook_idx = r.Str("facebook_idx"); return new JsonObject(); });
+			Auth("Friend/add_facebook_friend", r => new JsonObject());
+		}
+
+		// ---- rankings ----
+
+		List<Account> Ranked()
+		{
+			return m_Store.All.Where(x => x.nick_name.Length > 0).OrderByDescending(x => x.l_point).ThenBy(x => x.user_idx).ToList();
+		}
+
+		JsonObject RankJson(Account x, int rank)
+		{
+			return new JsonObject
+			{
+				["rank"] = rank,
+				["user_idx"] = x.user_idx,
+				["nick_name"] = x.nick_name,
+				["level"] = x.level,
+				["l_point"] = x.l_point,
+				["identify_code"] = x.identify_code,
+				["cookie_id"] = x.cookie_id,
+				["profile_cookie_id"] = x.cookie_id,
+				["medal_id"] = x.season_medal,
+				["updown"] = 0,
+				["pre_rank"] = rank,
+				["pre_point"] = x.l_point,
+				["win_count"] = x.win_count,
+				["lose_count"] = x.lose_count,
+				["game_count"] = x.total_count,
+			};
+		}
+
+		JsonObject TopRanks(Req r)
+		{
+			var all = Ranked();
+			var rank = new JsonObject();   // keyed "1", "2", ... by rank
+			for (int i = 0; i < all.Count && i < 100; i++) rank[(i + 1).ToString()] = RankJson(all[i], i + 1);
+			int mine = all.IndexOf(r.Account) + 1;
+			var prev = new JsonObject();
+			if (all.Count > 0) { prev["nick_name"] = all[0].nick_name; prev["l_point"] = all[0].l_point; }
+			return new JsonObject
+			{
+				["rank"] = rank,
+				["my_rank"] = RankJson(r.Account, mine),
+				["my_updown"] = 0,
+				["prev_rank"] = prev,
+				["server_time"] = Date(DateTime.UtcNow),
+			};
+		}
+
+		/// <summary>Positional members "0", "1", ... (the handler skips the last member: retcode).</summary>
+		JsonObject FriendRanks(Req r)
+		{
+			var a = r.Account;
+			var list = a.friends.Select(m_Store.Get).Where(x => x != null).Append(a).OrderByDescending(x => x.l_point).Take(50).ToList();
+			var o = new JsonObject();
+			for (int i = 0; i < list.Count; i++) o[i.ToString()] = RankJson(list[i], i + 1);
+			o["retcode"] = 1;
+			return o;
+		}
+
+		// ---- missions ----
+
+		JsonObject MissionSet(Req r)
+		{
+			var a = r.Account;
+			int id = r.Int("mission_id");
+			if (!a.missions.TryGetValue(id, out var m) || !m_Tables.Missions.TryGetValue(id, out var info)) throw new ApiError(Err.INVALID_MISSION_ID);
+			m.mission_result = Math.Max(m.mission_result, r.Int("mission_result"));
+			if (m.status == 0 && m.mission_result >= StaticTables.I(info, "goal_count")) m.status = 1;
+			return new JsonObject { ["mission_list"] = MissionsJson(a) };
+		}
+
+		/// <summary>Counts progress on the missions of a category (used by the server's own actions).</summary>
+		void MissionProgress(Account a, int category, int amount)
+		{
+			foreach (var m in a.missions.Values)
+			{
+				if (!m_Tables.Missions.TryGetValue(m.mission_id, out var info) || StaticTables.I(info, "category") != category || m.status != 0) continue;
+				m.mission_result += amount;
+				if (m.mission_result >= StaticTables.I(info, "goal_count")) m.status = 1;
+			}
+		}
+
+		JsonObject MissionReward(Req r)
+		{
+			var a = r.Account;
+			int id = r.Int("mission_id");
+			if (!a.missions.TryGetValue(id, out var m) || m.status != 1 || !m_Tables.Missions.TryGetValue(id, out var info))
+				throw new ApiError(Err.INVALID_MISSION_ID);
+			m.status = 2;
+			a.jewel += StaticTables.I(info, "jewel_reward");
+			int next = StaticTables.I(info, "next_step");
+			if (next != 0 && !a.missions.ContainsKey(next)) a.missions[next] = new AccountMission { mission_id = next };
+			var (levelReward, newFormations) = GiveExp(a, StaticTables.I(info, "level_reward"));
+			var o = new JsonObject
+			{
+				["mission_id"] = id,
+				["user_level"] = a.level,
+				["user_exp"] = a.exp,
+				["is_level_up"] = levelReward != null,
+			};
+			if (levelReward != null) o["level_reward"] = GoodsJson(levelReward);
+			o["new_formation"] = Ints(newFormations);
+			o["remain_jewel"] = a.jewel;
+			o["mission_list"] = MissionsJson(a);
+			return o;
+		}
+
+		// ---- friends ----
+
+		JsonObject FriendJson(Account x, Account viewer)
+		{
+			var club = x.club_idx != 0 ? m_Store.GetClub(x.club_idx) : null;
+			int type = viewer.friends.Contains(x.user_idx) ? 1 : viewer.friend_requests_sent.Contains(x.user_idx) ? 2 : viewer.friend_requests_received.Contains(x.user_idx) ? 3 : 0;
+			return new JsonObject
+			{
+				["user_idx"] = x.user_idx,
+				["shard_id"] = 1,
+				["level"] = x.level,
+				["l_point"] = x.l_point,
+				["nick_name"] = x.nick_name,
+				["identify_code"] = x.identify_code,
+				["status"] = x.online ? 1 : 0,
+				["cookie_id"] = x.cookie_id,
+				["season_medal"] = x.season_medal,
+				["friend_type"] = type,
+				["facebook_idx"] = x.facebook_idx,
+				["club_name"] = club == null ? "" : club.name,
+				["mark"] = club == null ? 0 : club.mark,
+			};
+		}
+
+		JsonArray FriendArray(IEnumerable<Account> list, Account viewer)
+		{
+			var arr = new JsonArray();
+			foreach (var x in list) arr.Add(FriendJson(x, viewer));
+			return arr;
+		}
+
+		/// <summary>Positional members "0", "1", ... then retcode last (the handlers skip the last member).</summary>
+		JsonObject Positional(IEnumerable<Account> list, Account viewer)
+		{
+			var o = new JsonObject();
+			int i = 0;
+			foreach (var x in list) o[(i++).ToString()] = FriendJson(x, viewer);
+			o["retcode"] = 1;
+			return o;
+		}
+
+		JsonObject FriendGet(Req r)
+		{
+			var a = r.Account;
+			return new JsonObject
+			{
+				["friend"] = FriendArray(a.friends.Select(m_Store.Get).Where(x => x != null), a),
+				["count"] = a.friend_requests_received.Count,
+			};
+		}
+
+		JsonObject FriendRandom(Req r)
+		{
+			var a = r.Account;
+			var pool = m_Store.All.Where(x => x != a && x.nick_name.Length > 0 && !a.friends.Contains(x.user_idx)
+				&& !a.friend_requests_sent.Contains(x.user_idx) && !a.friend_requests_received.Contains(x.user_idx)).ToList();
+			var pick = new List<Account>();
+			while (pool.Count > 0 && pick.Count < 5)
+			{
+				int i = m_Store.RandomInt(0, pool.Count - 1);
+				pick.Add(pool[i]);
+				pool.RemoveAt(i);
+			}
+			return Positional(pick, a);
+		}
+
+		JsonObject FriendRequest(Req r)
+		{
+			var a = r.Account;
+			var other = m_Store.Get(r.ULong("friend_idx")) ?? m_Store.FindByCode(r.Str("identify_code"));
+			if (other == null || other == a || other.nick_name.Length == 0) throw new ApiError(Err.NOT_FIND_FRIEND);
+			if (a.friends.Contains(other.user_idx)) throw new ApiError(Err.ALREADY_FRIEND);
+			if (a.friend_requests_sent.Contains(other.user_idx)) throw new ApiError(Err.ALREADY_REQUEST_FRIEND);
+			if (a.friend_requests_received.Contains(other.user_idx)) throw new ApiError(Err.ALREADY_RECEIVE_FRIEND);
+			a.friend_requests_sent.Add(other.user_idx);
+			other.friend_requests_received.Add(a.user_idx);
+			return new JsonObject { ["friend_idx"] = other.user_idx, ["nick_name"] = other.nick_name };
+		}
+
+		void FriendAccept(Account a, ulong idx)
+		{
+			var other = m_Store.Get(idx);
+			if (other == null || !a.friend_requests_received.Contains(idx)) throw new ApiError(Err.NOT_FIND_FRIEND);
+			a.friend_requests_received.Remove(idx);
+			other.friend_requests_sent.Remove(a.user_idx);
+			a.friends.Add(idx);
+			other.friends.Add(a.user_idx);
+			MissionProgress(a, 3, 1);
+			MissionProgress(other, 3, 1);
+		}
+
+		/// <summary>Deletes a friend, rejects a received request or cancels a sent one (both accounts).</summary>
+		void FriendDelete(Account a, ulong idx)
+		{
+			var other = m_Store.Get(idx);
+			a.friends.Remove(idx);
+			a.friend_requests_sent.Remove(idx);
+			a.friend_requests_received.Remove(idx);
+			if (other != null)
+			{
+				other.friends.Remove(a.user_idx);
+				other.friend_requests_sent.Remove(a.user_idx);
+				other.friend_requests_received.Remove(a.user_idx);
+			}
+		}
+
+		/// <summary>type: FriendDeleteType RECEIVE (1) rejects every received request, REQUEST (2) cancels every sent one.</summary>
+		JsonObject FriendDeleteAll(Req r)
+		{
+			var a = r.Account;
+			var list = r.Int("type") == 2 ? a.friend_requests_sent : a.friend_requests_received;
+			foreach (var idx in list.ToList()) FriendDelete(a, idx);
+			return new JsonObject();
+		}
+	}
+}

@@ -1,0 +1,178 @@
+// Stand-in for the game engine (UnityEngine): device services (handheld, system info, keyboard, social), attributes and UnityAction.
+using System;
+
+namespace UnityEngine
+{
+	public enum AndroidActivityIndicatorStyle
+	{
+		DontShow = -1,
+		Large = 0,
+		InversedLarge = 1,
+		Small = 2,
+		InversedSmall = 3,
+	}
+
+	public static class Handheld
+	{
+		public static void SetActivityIndicatorStyle(AndroidActivityIndicatorStyle style)
+		{
+		}
+
+		public static void StartActivityIndicator()
+		{
+		}
+
+		public static void Vibrate()
+		{
+		}
+	}
+
+	public static class SleepTimeout
+	{
+		public const int NeverSleep = -1;
+		public const int SystemSetting = -2;
+	}
+
+	public static class SystemInfo
+	{
+		public static string deviceModel { get { return Environment.MachineName; } }
+
+		public static string graphicsDeviceName { get { return "Null Device"; } }
+
+		public static int graphicsMemorySize { get { return 0; } }
+
+		public static string processorType { get { return Environment.ProcessorCount + " x " + System.Runtime.InteropServices.RuntimeInformation.ProcessArchitecture; } }
+
+		public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); } }
+	}
+
+	public enum TouchScreenKeyboardType
+	{
+		Default = 0,
+	}
+
+	/// <summary>Holds the text; no keyboard shows, so visible stays false until something sets it.</summary>
+	public class TouchScreenKeyboard
+	{
+		public static bool visible { get; set; }
+
+		public string text { get; set; }
+
+		public bool done { get; set; }
+
+		public bool active { get; set; }
+
+		TouchScreenKeyboard(string text)
+		{
+			this.text = text;
+		}
+
+		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType)
+		{
+			return new TouchScreenKeyboard(text) { active = true };
+		}
+	}
+
+	/// <summary>No platform is signed in: scores and achievements fail, lists come back empty.</summary>
+	public static class Social
+	{
+		class LocalUser : SocialPlatforms.ILocalUser
+		{
+			public string id { get { return "0"; } }
+
+			public bool authenticated { get { return false; } }
+		}
+
+		static readonly SocialPlatforms.ILocalUser s_LocalUser = new LocalUser();
+
+		public static SocialPlatforms.ILocalUser localUser { get { return s_LocalUser; } }
+
+		public static void ReportScore(long score, string board, Action<bool> callback)
+		{
+			if (callback != null)
+			{
+				callback(false);
+			}
+		}
+
+		public static void LoadAchievements(Action<SocialPlatforms.IAchievement[]> callback)
+		{
+			if (callback != null)
+			{
+				callback(new SocialPlatforms.IAchievement[0]);
+			}
+		}
+
+		public static void ShowAchievementsUI()
+		{
+		}
+	}
+
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class SerializeField : Attribute
+	{
+	}
+
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class HideInInspector : Attribute
+	{
+	}
+
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+	public sealed class RequireComponent : Attribute
+	{
+		public Type m_Type0;
+
+		public RequireComponent(Type requiredComponent)
+		{
+			m_Type0 = requiredComponent;
+		}
+	}
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class ExecuteInEditMode : Attribute
+	{
+	}
+
+	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+	public sealed class ContextMenu : Attribute
+	{
+		public readonly string menuItem;
+
+		public ContextMenu(string itemName)
+		{
+			menuItem = itemName;
+		}
+	}
+}
+
+namespace UnityEngine.Events
+{
+	public delegate void UnityAction();
+
+	public delegate void UnityAction<T0>(T0 arg0);
+}
+
+namespace UnityEngine.SocialPlatforms
+{
+	public interface IUserProfile
+	{
+		string id { get; }
+	}
+
+	public interface ILocalUser : IUserProfile
+	{
+		bool authenticated { get; }
+	}
+
+	public interface IAchievement
+	{
+		string id { get; set; }
+
+		double percentCompleted { get; set; }
+
+		bool completed { get; }
+
+		DateTime lastReportedDate { get; }
+	}
+}
