@@ -15,6 +15,8 @@ namespace GameServer
 		public StaticTables Tables { get; private set; }
 
 		WebApi m_Web;
+		public WorldServer World { get; private set; }
+		public ClubServer Club { get; private set; }
 
 		/// <summary>
 		/// Starts the web API on webPort (0 = a free port). worldPort/clubPort 0 = webPort+1 / webPort+2,
@@ -36,6 +38,10 @@ namespace GameServer
 
 			// World and club TCP servers (issue "Server stand-in: world and club servers") start here,
 			// on WorldPort and ClubPort, sharing server.Accounts. The Login reply already names both ports.
+			server.World = new WorldServer(server);
+			server.World.Start(server.WorldPort);
+			server.Club = new ClubServer(server);
+			server.Club.Start(server.ClubPort);
 
 			return server;
 		}
@@ -43,6 +49,8 @@ namespace GameServer
 		public void Stop()
 		{
 			// World and club TCP servers stop here.
+			World?.Stop();
+			Club?.Stop();
 			if (m_Web != null)
 			{
 				m_Web.Stop();

@@ -146,6 +146,10 @@ namespace GameServer
 
 			if (req.Path.StartsWith("gameevent_") || req.Path == "eventanalysis")
 				return null;
+			// The client's first request (Login/checkVersion) goes to its built-in base URL, whose path has a
+			// product folder before the API path: leading folders are dropped until a known path remains.
+			while (!m_Open.ContainsKey(req.Path) && !m_Auth.ContainsKey(req.Path) && req.Path.IndexOf('/') > 0)
+				req.Path = req.Path.Substring(req.Path.IndexOf('/') + 1);
 
 			JsonObject reply;
 			try

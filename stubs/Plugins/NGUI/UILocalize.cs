@@ -3,6 +3,23 @@ public class UILocalize : BaseMonoBehaviour
 {
     public string key;
 
+    bool mStarted;
+
+    // As NGUI: the text is put on at Start and again each time the object is enabled.
+    void OnEnable()
+    {
+        if (mStarted)
+        {
+            OnLocalize();
+        }
+    }
+
+    void Start()
+    {
+        mStarted = true;
+        OnLocalize();
+    }
+
     public void OnLocalize()
     {
         if (string.IsNullOrEmpty(key))
