@@ -1,2 +1,0 @@
-// Stand-in for the game engine's UnityEngine library: see README.md.
-namespace UnityEngine { }
