@@ -8,30 +8,13 @@ namespace Host
 {
     /// <summary>
     /// Stands for the phone's screen and touch: each line is one command
-    /// (click PATH, touch down|move|up X Y [FINGER], text PATH VALUE, wait SECONDS, screen, quit).
+    /// (click PATH (PATH#N: the N-th row of that name), touch down|move|up X Y [FINGER], text PATH VALUE (PATH keyboard: the open phone keyboard), key NAME (a key such as Escape, the phone's back key), wait SECONDS, screen, quit).
     /// A PATH is the object's full path or its end, e.g. "TitlePanel/GuestBtn".
     /// </summary>
     public class ConsoleDevice
     {
         /// <summary>Seconds of game time the host must run before the next command.</summary>
         public float WaitSeconds;
-
-        readonly List<Touch> m_Touches = new List<Touch>();
-
-        /// <summary>A finger that began or moved stays down, still, until it is lifted; a lifted one is gone.</summary>
-        public void AfterFrame()
-        {
-            if (m_Touches.Count == 0)
-                return;
-            m_Touches.RemoveAll(t => t.phase == TouchPhase.Ended);
-            for (int i = 0; i < m_Touches.Count; i++)
-            {
-                Touch touch = m_Touches[i];
-                touch.phase = TouchPhase.Stationary;
-                m_Touches[i] = touch;
-            }
-            Input.SetTouches(m_Touches.ToArray());
-        }
 
         public string Execute(string line)
         {
@@ -51,6 +34,9 @@ namespace Host
                 case "text":
                     {
                         string[] args = Rest(line, 1).Split(new[] { ' ' }, 2);
+                        // "text keyboard VALUE": the phone's own keyboard (TouchScreenKeyboard.Open), typed and closed with Done.
+                        if (args[0] == "keyboard")
+                            return TouchScreenKeyboard.Type(args.Length > 1 ? args[1] : string.Empty) ? "typed into the keyboard" : "no open keyboard";
                         GameObject go = Find(args[0]);
                         UIInput input = go != null ? go.GetComponentInChildren<UIInput>() : null;
                         if (input == null)
@@ -66,12 +52,17 @@ namespace Host
                         touch.phase = phase;
                         touch.position = new Vector2(float.Parse(args[1], CultureInfo.InvariantCulture), float.Parse(args[2], CultureInfo.InvariantCulture));
                         touch.fingerId = args.Length > 3 ? int.Parse(args[3]) : 0;
-                        m_Touches.RemoveAll(t => t.fingerId == touch.fingerId);
-                        m_Touches.Add(touch);
-                        Input.SetTouches(m_Touches.ToArray());
+                        // The other fingers stay down as the engine holds them (it turns Began/Moved into Stationary and drops Ended ones).
+                        List<Touch> touches = new List<Touch>(Input.touches);
+                        touches.RemoveAll(t => t.fingerId == touch.fingerId);
+                        touches.Add(touch);
+                        Input.SetTouches(touches.ToArray());
                         Input.SetMouse(new Vector3(touch.position.x, touch.position.y, 0f), phase != TouchPhase.Ended);
                         return null;
                     }
+                case "key":
+                    Input.SetKeyDown((KeyCode)Enum.Parse(typeof(KeyCode), Rest(line, 1), true));
+                    return null;
                 case "wait":
                     WaitSeconds = float.Parse(Rest(line, 1), CultureInfo.InvariantCulture);
                     return null;
@@ -93,8 +84,23 @@ namespace Host
         /// <summary>The active object at that path: first the full path, then the shortest one that ends with it.</summary>
         public static GameObject Find(string path)
         {
+            // "PATH#N": the N-th (from 1, top to bottom) active object at that path, for rows of a list that share a name.
+            int hash = path.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(path.Substring(hash + 1), out int nth))
+            {
+                string rowPath = path.Substring(0, hash);
+                List<Transform> rows = new List<Transform>();
+                foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+                {
+                    string full = PathOf(t);
+                    if (t.gameObject.activeInHierarchy && (full == rowPath || full.EndsWith("/" + rowPath)))
+                        rows.Add(t);
+                }
+                rows.Sort((a, b) => a.parent == b.parent ? b.localPosition.y.CompareTo(a.localPosition.y) != 0 ? b.localPosition.y.CompareTo(a.localPosition.y) : a.GetSiblingIndex().CompareTo(b.GetSiblingIndex()) : string.CompareOrdinal(PathOf(a), PathOf(b)));
+                return nth >= 1 && nth <= rows.Count ? rows[nth - 1].gameObject : null;
+            }
             GameObject go = GameObject.Find(path);
-            if (go != null)
+            if (go != null && go.activeInHierarchy)
                 return go;
             GameObject best = null;
             foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
@@ -125,6 +131,12 @@ namespace Host
             {
                 sb.AppendLine("[" + panel.name + "]");
                 string root = PathOf(panel.transform);
+                foreach (UIInput input in panel.GetComponentsInChildren<UIInput>())
+                    sb.AppendLine("  " + PathOf(input.transform).Substring(root.Length).TrimStart('/') + ": [" + (input.value.Length > 0 ? input.value : input.defaultText) + "]");
+                foreach (UIProgressBar bar in panel.GetComponentsInChildren<UIProgressBar>())
+                    sb.AppendLine("  " + PathOf(bar.transform).Substring(root.Length).TrimStart('/') + ": =" + bar.value.ToString("0.##", CultureInfo.InvariantCulture));
+                foreach (UIToggle toggle in panel.GetComponentsInChildren<UIToggle>())
+                    sb.AppendLine("  " + PathOf(toggle.transform).Substring(root.Length).TrimStart('/') + ": " + (toggle.value ? "(on)" : "(off)"));
                 foreach (UIWidget widget in panel.GetComponentsInChildren<UIWidget>())
                 {
                     string rel = PathOf(widget.transform).Substring(root.Length).TrimStart('/');

@@ -41,7 +41,6 @@ namespace Host
                     device.WaitSeconds = 0f;
                 }
                 EngineLoop.Frame();
-                device.AfterFrame();
                 next += EngineLoop.FixedStep * 1000.0;
                 int sleep = (int)(next - clock.Elapsed.TotalMilliseconds);
                 if (sleep > 0)

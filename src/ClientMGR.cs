@@ -209,9 +209,9 @@ public class CreateClubModule : BaseNetworkInterface
  
     public void Excute (SimpleJSON.JSONNode node)
     {
-        ClubPanel.SetClubInfoCommand(node);
-
         AccountManager.SetClubInfo(node["club"]);
+
+        ClubPanel.SetClubInfoCommand(node);
         // A static flag decides the currency. The server's "price" goes to the gold setter or the
         // jewel setter, and only that currency's lobby counter is refreshed.
         if( StaticData.club_create_isgold )

@@ -1,10 +1,10 @@
 public enum ClubChat
 {
-    Agreement,      // 가입
+    Agreement = 1,  // 가입
     Withdrawal,     // 탈퇴
-    Chat,           // 채팅
+    Chat = 4,       // 채팅
     request,        // 쿠키요청
-    kick,           // 추방
+    kick = 9,       // 추방
     authority,      // 권한 변경
     breakup,        // 해체
 
@@ -13,7 +13,8 @@ public enum ClubChat
     /// </summary>
     Max,            //크기용
     // Names the code uses for the same types (history items, PushClubMessage); my_* are the
-    // sender's own entries, shifted by 10000 (ClubPanel.TransformType).
+    // sender's own entries, shifted by 10000 (ClubPanel.TransformType). The numbers follow the
+    // types ClubJoin reads (1 join, 2 leave, 9 kick) and the 3 ClubHistoryView never lists.
     sign = Agreement,
     Join = Agreement,
     leave = Withdrawal,

@@ -12,6 +12,6 @@ public class EventPanel : BaseMonoBehaviour {
         m_Content.text = eventPanel.Content;
         m_Term.text = eventPanel.Term;
         // Colour tags are NGUI markup; [-] closes each coloured span.
-        m_RemainTime.text = string.Format("[FFFF7B]{0}[-] [FFFF7B]{1}[-]", Singleton<DataManager>.Instance.GetLanguage("last_time"), Utility.castDayRestLanguage(eventPanel.m_RemainSec));
+        m_RemainTime.text = string.Format("[FFFF7B]{0}[-] [FFFF7B]{1}[-]", Singleton<DataManager>.Instance.GetLanguage("last_time"), Utility.castDayRestLanguage(eventPanel.m_RemainSec, false));
     }
 }

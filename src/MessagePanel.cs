@@ -358,8 +358,8 @@ public class MessagePanel : BasePanel
 		// they are.
 		ClearReceiveFriendItemList();
 
-		LobbyPanel.SetNewCountCommand(1);
-		SocialPanel.SetNewCountCommand(1);
+		LobbyPanel.SetNewCountCommand(1, 0);
+		SocialPanel.SetNewCountCommand(1, 0);
 	}
 
 	public void FinishRejectAll()
@@ -368,8 +368,8 @@ public class MessagePanel : BasePanel
 
 		ClearReceiveFriendItemList();
 
-		LobbyPanel.SetNewCountCommand(1);
-		SocialPanel.SetNewCountCommand(1);
+		LobbyPanel.SetNewCountCommand(1, 0);
+		SocialPanel.SetNewCountCommand(1, 0);
 	}
 
 	public void FinishRequestCancelAll()

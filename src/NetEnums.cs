@@ -170,7 +170,7 @@ public enum QuestState {
 }
 
 public enum ADType {
-	Shops = 1,
+	Shops = 12,
 }
 
 /// <summary>

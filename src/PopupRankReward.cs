@@ -116,7 +116,7 @@ public class PopupRankReward : PopupBase
     /*남은 시간 카운팅으로 갱신*/
     private void UpdateTermLabel()
     {
-        m_Term.text = Utility.castOnlyDayRestLanguage((long)m_RemainSeasonTime);
+        m_Term.text = Utility.castOnlyDayRestLanguage((long)m_RemainSeasonTime, false);
     }
 
     protected override void PressCloseBtn(GameObject go)

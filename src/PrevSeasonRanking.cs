@@ -50,7 +50,7 @@ public class PrevSeasonRanking : MonoBehaviour
 
     public void UpdateRemainLabel()
     {
-        m_SeasonTerm.text = Utility.castOnlyDayRestLanguage((long)m_RemainSeasonTime);
+        m_SeasonTerm.text = Utility.castOnlyDayRestLanguage((long)m_RemainSeasonTime, false);
     }
 
     public float GetSizeHeight()

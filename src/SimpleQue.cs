@@ -26,9 +26,13 @@ public class SimpleQue<T> : IEnumerable<T>
         m_List.Add(item);
     }
 
+    /// <summary>
+    /// A null range adds nothing (CookieBallBase.AddReplaySkillData passes none by default).
+    /// </summary>
     public void AddRange(IEnumerable<T> items)
     {
-        m_List.AddRange(items);
+        if (items != null)
+            m_List.AddRange(items);
     }
 
     public void Push(T item)

@@ -13,6 +13,14 @@ namespace GameServer
 		public int use_count;
 	}
 
+	/// <summary>A cookie a club member sent for this account's request, shown once at the next start (user_support_cookie).</summary>
+	public class SupportCookie
+	{
+		public ulong id, history_idx;
+		public int cookie_id, count;
+		public string sender_nick_name = "";
+	}
+
 	public class AccountDeck
 	{
 		public int deck_num;          // 1-based
@@ -141,6 +149,9 @@ namespace GameServer
 		public ulong club_invite_idx;     // pending invite
 		public ulong club_inviter_idx;
 		public int supply_count;
+		public List<SupportCookie> support_cookies = new List<SupportCookie>();
+		public ulong club_oven_club;       // the club whose oven stages this account has opened
+		public int club_oven_stage;
 
 		public AccountDeck CurrentDeck
 		{

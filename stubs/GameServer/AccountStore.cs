@@ -12,6 +12,7 @@ namespace GameServer
 		public string user_nick_name;
 		public int content_type;
 		public string content = "";
+		public int cookie_id, support_max, support_count;   // a cookie request's cookie and progress
 		public DateTime date = DateTime.UtcNow;
 	}
 
@@ -70,9 +71,10 @@ namespace GameServer
 			lock (Sync) return ByIdx.TryGetValue(user_idx, out var a) ? a : null;
 		}
 
+		/// <summary>The account of the SDK's user id, whichever way that user logged in (a guest later bound to Facebook keeps it).</summary>
 		public Account FindByPubId(string pub_id, int login_type)
 		{
-			lock (Sync) return ByIdx.Values.FirstOrDefault(a => a.pub_id == pub_id && a.login_type == login_type);
+			lock (Sync) return ByIdx.Values.FirstOrDefault(a => a.pub_id == pub_id);
 		}
 
 		public Account FindByToken(string access_token)

@@ -124,7 +124,8 @@ namespace GameServer
 			var list = new List<ClubSession>();
 			lock (Store.Sync)
 				foreach (var x in m_Online.Values)
-					if (x == sender || (x.Account.club_idx == club_idx && club_idx != 0)) list.Add(x);
+					// a member just kicked (or whose club was broken up) still hears of it
+					if (x == sender || (club_idx != 0 && (x.Account.club_idx == club_idx || (x.Account.club_idx == 0 && x.ClubIdx == club_idx)))) list.Add(x);
 			if (sender != null && !list.Contains(sender)) list.Add(sender);
 			return list;
 		}
@@ -194,8 +195,9 @@ namespace GameServer
 					}
 					Requests[hidx] = new CookieRequest { HistoryIdx = hidx, ClubIdx = club_idx, UserIdx = a.user_idx, CookieId = (ushort)cookie_id, Max = max };
 				}
-				if (club != null && (type == (ushort)ClubChat.chat || type == (ushort)ClubChat.request))
-					club.history.Add(new ClubHistory { history_idx = hidx, user_idx = a.user_idx, user_nick_name = nick, content_type = type, content = content ?? "" });
+				if (club != null && type != (ushort)ClubChat.authority && type != (ushort)ClubChat.breakup)
+					club.history.Add(new ClubHistory { history_idx = hidx, user_idx = a.user_idx, user_nick_name = nick, content_type = type, content = content ?? "",
+						cookie_id = cookie_id, support_max = max });
 			}
 
 			var p = Pkt.New(TCP_PACKET.S_CLUB_CHAT_ACK);
@@ -244,6 +246,10 @@ namespace GameServer
 				sup.gold += gold;
 				sup.supply_count++;
 				req.Count++;
+				if (Store.Clubs.TryGetValue(club_idx, out var club))
+					foreach (var h in club.history)
+						if (h.history_idx == hidx) h.support_count = req.Count;
+				recv.support_cookies.Add(new SupportCookie { id = Store.NextHistoryIdx(), cookie_id = req.CookieId, count = 1, history_idx = hidx, sender_nick_name = sup.nick_name ?? "" });
 				recvNick = recv.nick_name ?? "";
 				supNick = sup.nick_name ?? "";
 			}

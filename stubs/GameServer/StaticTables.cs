@@ -21,7 +21,7 @@ namespace GameServer
 
 	public class ShopItem
 	{
-		public int id, group, l_grade, sell_type, sell_price;
+		public int id, group, l_grade, sell_type, sell_price, display_order;
 		public List<int> types = new List<int>(), ids = new List<int>(), amounts = new List<int>();
 		public string product_name;
 	}
@@ -67,7 +67,7 @@ namespace GameServer
 				var s = new ShopItem
 				{
 					id = I(n, "shop_item_id"), group = I(n, "shop_group_type"), l_grade = I(n, "shop_item_l_grade"),
-					sell_type = I(n, "shop_item_sell_type"), sell_price = I(n, "shop_item_sell_price"),
+					sell_type = I(n, "shop_item_sell_type"), sell_price = I(n, "shop_item_sell_price"), display_order = I(n, "shop_item_display_order"),
 					types = Csv(S(n, "shop_item_type")), ids = Csv(S(n, "shop_item_type_id")), amounts = Csv(S(n, "shop_item_amonut")),
 					product_name = S(n, "product_name"),
 				};
@@ -108,13 +108,15 @@ namespace GameServer
 			return Leagues.Count > 0 ? Leagues[Leagues.Count - 1].grade : 1;
 		}
 
-		/// <summary>Player level for a total exp: the highest p_level whose p_level_exp is reached.</summary>
-		public int LevelForExp(int exp)
+		/// <summary>Adds exp as the client counts it: exp within the level; p_level_exp of a level is what it needs to reach the next.</summary>
+		public void AddExp(Account a, int amount)
 		{
-			int level = 1;
-			foreach (var kv in PlayerLevelExp)
-				if (kv.Value <= exp) level = kv.Key;
-			return level;
+			a.exp += amount;
+			while (PlayerLevelExp.TryGetValue(a.level, out int need) && need > 0 && a.exp >= need)
+			{
+				a.exp -= need;
+				a.level++;
+			}
 		}
 
 		public int Rarity(int cookie_id)

@@ -20,10 +20,15 @@ namespace GameServer
 			Auth("Club/createClub", CreateClub);
 			Auth("club/breakUpClub", BreakUpClub);
 			Auth("Club/getClubInfo", r => new JsonObject { ["club"] = ClubInfoJson(ClubOf(r)) });
-			Auth("Club/getClubLobby", r => new JsonObject { ["club"] = LobbyJson(MyClub(r)) });
+			Auth("Club/getClubLobby", r => new JsonObject { ["club"] = LobbyJson(MyClub(r), r.Account) });
 			Auth("Club/setAuthority", SetAuthority);
 			Auth("Club/setClubStateNone", r => { if (r.Account.club_idx == 0) r.Account.club_status = ClubNone; return new JsonObject(); });
-			Auth("Club/SetSupportCookieDisable", r => new JsonObject());
+			Auth("Club/SetSupportCookieDisable", r =>
+			{
+				var ids = new HashSet<string>(r.Str("support_id").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries));
+				r.Account.support_cookies.RemoveAll(x => ids.Contains(x.id.ToString()));
+				return new JsonObject();
+			});
 			Auth("Club/joinClub", r => JoinClub(r.Account, ClubOf(r), false));
 			Auth("club/acceptInvite", r =>
 			{
@@ -54,9 +59,9 @@ namespace GameServer
 				return o;
 			});
 			Auth("club/rejectInvite", r => { r.Account.club_invite_idx = 0; r.Account.club_inviter_idx = 0; return new JsonObject(); });
-			Auth("club/getOven", r => { MyClub(r); return new JsonObject(); });
+			Auth("club/getOven", ClubOven);
 			Auth("club/getHistory", r => new JsonObject { ["history"] = HistoryJson(MyClub(r)) });
-			Auth("club/getClubOvenEventData", r => new JsonObject { ["club_oven_event_data"] = OvenEventJson(r.Account.club_idx != 0 ? m_Store.GetClub(r.Account.club_idx) : null) });
+			Auth("club/getClubOvenEventData", r => new JsonObject { ["club_oven_event_data"] = OvenEventJson(r.Account.club_idx != 0 ? m_Store.GetClub(r.Account.club_idx) : null, r.Account) });
 			Auth("club/setDelegationClubOwner", Delegate);
 		}
 
@@ -144,30 +149,66 @@ namespace GameServer
 				arr.Add(new JsonObject
 				{
 					["history_idx"] = h.history_idx, ["user_idx"] = h.user_idx, ["user_nick_name"] = h.user_nick_name, ["user_shard_id"] = 1,
-					["user_grade_id"] = 0, ["content_type"] = h.content_type, ["content"] = h.content, ["cookie_id"] = 0,
-					["cookie_support_max"] = 0, ["cookie_support"] = 0,
+					["user_grade_id"] = c.members.TryGetValue(h.user_idx, out int grade) ? grade : 0, ["content_type"] = h.content_type, ["content"] = h.content,
+					["cookie_id"] = h.cookie_id, ["cookie_support_max"] = h.support_max, ["cookie_support"] = h.support_count,
 				});
 			return arr;
 		}
 
-		static JsonObject OvenEventJson(Club c)
+		/// <summary>The club oven's goal stages (club goals in the event): config club_oven_goal_point_1..3.</summary>
+		int[] OvenGoals()
+		{
+			return new[] { ConfigInt("club_oven_goal_point_1", 5), ConfigInt("club_oven_goal_point_2", 10), ConfigInt("club_oven_goal_point_3", 20) };
+		}
+
+		/// <summary>Stages the club's goals reach, less those the account has opened: each reached stage opens the oven once.</summary>
+		int OvenStagesOpen(Club c, Account a)
+		{
+			if (c == null) return 0;
+			int reached = 0, total = 0;
+			foreach (int g in OvenGoals())
+			{
+				total += g;
+				if (c.goal_count < total) break;
+				reached++;
+			}
+			return reached - (a.club_oven_club == c.club_idx ? a.club_oven_stage : 0);
+		}
+
+		/// <summary>club/getOven: an open stage of the club oven gives its goods (oven_type 8).</summary>
+		JsonObject ClubOven(Req r)
+		{
+			var a = r.Account;
+			var c = MyClub(r);
+			if (OvenStagesOpen(c, a) <= 0) return new JsonObject();
+			if (a.club_oven_club != c.club_idx) { a.club_oven_club = c.club_idx; a.club_oven_stage = 0; }
+			a.club_oven_stage++;
+			var row = m_Tables.OvenFor(OvenKind.Club, a.l_grade);
+			var goods = RollOven(row, row == null ? a.l_grade : row.grade);
+			Give(a, goods);
+			return new JsonObject { ["oven_info"] = GoodsJson(goods), ["oven_id"] = row == null ? 0 : row.id };
+		}
+
+		JsonObject OvenEventJson(Club c, Account a)
 		{
 			DateTime now = DateTime.UtcNow;
+			int[] goals = OvenGoals();
 			return new JsonObject
 			{
 				["goal_count"] = c == null ? 0 : c.goal_count,
-				["isOpenOven"] = false,
+				["isOpenOven"] = OvenStagesOpen(c, a) > 0,
+				["goal_point_1"] = goals[0], ["goal_point_2"] = goals[1], ["goal_point_3"] = goals[2],
 				["begin_date"] = Date(now.Date),
 				["end_date"] = Date(now.Date.AddDays(7)),
 				["reward_end_date"] = Date(now.Date.AddDays(8)),
-				["max_goal_point"] = 100,
+				["max_goal_point"] = goals.Length,
 				["server_time"] = Date(now),
 				["oven_event_state"] = 1,
 			};
 		}
 
 		/// <summary>What ClubPanel reads: club_panel, history, club_oven_event.</summary>
-		JsonObject LobbyJson(Club c)
+		JsonObject LobbyJson(Club c, Account a)
 		{
 			return new JsonObject
 			{
@@ -177,7 +218,7 @@ namespace GameServer
 					["remain_request_time"] = 0, ["mark"] = c.mark, ["club_name"] = c.name,
 				},
 				["history"] = HistoryJson(c),
-				["club_oven_event"] = OvenEventJson(c),
+				["club_oven_event"] = OvenEventJson(c, a),
 			};
 		}
 
@@ -203,8 +244,8 @@ namespace GameServer
 			a.club_authority = Master;
 			a.club_status = ClubNormal;
 			a.club_invite_idx = 0;
-			m_Store.AddHistory(club, a, 1, a.nick_name);
-			var o = LobbyJson(club);
+			m_Store.AddHistory(club, a, (int)ClubChat.sign, a.nick_name);
+			var o = LobbyJson(club, a);
 			o["club"] = ClubRecordJson(a);
 			o["price"] = gold ? a.gold : a.jewel;
 			return o;
@@ -244,8 +285,7 @@ namespace GameServer
 			a.club_status = ClubNormal;
 			a.club_invite_idx = 0;
 			a.club_inviter_idx = 0;
-			m_Store.AddHistory(c, a, 2, a.nick_name);
-			return new JsonObject { ["club"] = ClubRecordJson(a), ["club_panel"] = LobbyJson(c) };
+			return new JsonObject { ["club"] = ClubRecordJson(a), ["club_panel"] = LobbyJson(c, a) };
 		}
 
 		JsonObject LeaveClub(Req r)
@@ -254,7 +294,6 @@ namespace GameServer
 			var c = MyClub(r);
 			bool wasMaster = c.members.TryGetValue(a.user_idx, out int auth) && auth == Master;
 			RemoveMember(c, a, ClubNone);
-			m_Store.AddHistory(c, a, 3, a.nick_name);
 			if (c.members.Count == 0) m_Store.Clubs.Remove(c.club_idx);
 			else if (wasMaster)
 			{
@@ -278,7 +317,6 @@ namespace GameServer
 			string nick = other == null ? "" : other.nick_name;
 			if (other != null) RemoveMember(c, other, ClubKick);
 			else c.members.Remove(other_idx);
-			m_Store.AddHistory(c, other, 4, nick);
 			return new JsonObject { ["nickName"] = nick, ["user_idx"] = other_idx, ["other_idx"] = other_idx };
 		}
 
@@ -322,6 +360,15 @@ namespace GameServer
 			other.club_invite_idx = c.club_idx;
 			other.club_inviter_idx = a.user_idx;
 			return new JsonObject { ["nickname"] = other.nick_name, ["other_idx"] = other.user_idx };
+		}
+
+		/// <summary>user_support_cookie: the cookies club members sent for this account's requests, not yet shown.</summary>
+		static JsonArray SupportCookiesJson(Account a)
+		{
+			var arr = new JsonArray();
+			foreach (var x in a.support_cookies)
+				arr.Add(new JsonObject { ["id"] = x.id, ["cookie_id"] = x.cookie_id, ["count"] = x.count, ["history_idx"] = x.history_idx, ["sender_nick_name"] = x.sender_nick_name });
+			return arr;
 		}
 
 		/// <summary>A pending club invitation (InviteClubInfo), or null.</summary>

@@ -14,7 +14,7 @@ namespace GameServer
 			Open("Login", Login);
 			Open("Login/setNickName", SetNickName);
 			Auth("Login/CheckUserData", CheckUserData);
-			Auth("Login/getBundleInfo", r => new JsonObject { ["bundleinfo"] = new JsonArray() });
+			Auth("Login/getBundleInfo", r => new JsonObject { ["bundleinfo"] = new JsonArray(new JsonObject { ["id"] = 1, ["name"] = EventBundle, ["version"] = 1 }) });
 			Auth("Login/getStaticData", r => (JsonObject)m_Tables.Root.DeepClone());
 			Auth("Login/success_tutorial", SuccessTutorial);
 			Auth("login/get_relogin_data", r => new JsonObject
@@ -166,7 +166,7 @@ namespace GameServer
 				["attend_recv_date"] = Date(a.last_attend ?? DateTime.UtcNow.Date.AddDays(-1)),
 				["user_cookie"] = CookiesJson(a),
 				["user_deck"] = DecksJson(a),
-				["user_support_cookie"] = new JsonArray(),
+				["user_support_cookie"] = SupportCookiesJson(a),
 				["user_formation"] = new JsonArray(a.formations.Select(f => (JsonNode)new JsonObject { ["formation_id"] = f }).ToArray()),
 				["user_oven"] = OvensJson(a),
 				["club_status"] = a.club_status,

@@ -42,18 +42,16 @@ namespace GameServer
 			return shop != null && shop[key] != null ? StaticTables.I(shop, key) : def;
 		}
 
-		/// <summary>Draws up to four cookie offers of the account's league grade or below.</summary>
+		/// <summary>Draws one cookie offer per slot of the cookie row (display order), of the account's league grade or below.</summary>
 		void RollShopCookies(Account a)
 		{
-			var pool = m_Tables.Shop.Values.Where(s => s.group == 1 && s.l_grade <= Math.Max(1, (int)a.l_grade)).Select(s => s.id).ToList();
 			a.shop_cookie_list.Clear();
 			a.shop_cookie_buy_count.Clear();
-			while (pool.Count > 0 && a.shop_cookie_list.Count < 4)
+			foreach (var slot in m_Tables.Shop.Values.Where(s => s.group == 1 && s.l_grade <= Math.Max(1, (int)a.l_grade)).GroupBy(s => s.display_order).OrderBy(g => g.Key))
 			{
-				int i = m_Store.RandomInt(0, pool.Count - 1);
-				a.shop_cookie_list.Add(pool[i]);
+				var pool = slot.Select(s => s.id).ToList();
+				a.shop_cookie_list.Add(pool[m_Store.RandomInt(0, pool.Count - 1)]);
 				a.shop_cookie_buy_count.Add(0);
-				pool.RemoveAt(i);
 			}
 			a.shop_refresh_at = DateTime.UtcNow.AddHours(8);
 		}
@@ -147,9 +145,9 @@ namespace GameServer
 				reward.Add(new Goods(item.types[i], id, amount));
 				if (item.types[i] == Cost.OVEN)
 				{
-					// an oven is opened at once
-					ovenId = id;
-					m_Tables.Ovens.TryGetValue(id, out var row);
+					// an oven is opened at once; the shop names the oven type, the row is the one of the item's grade
+					var row = m_Tables.OvenFor(id, Math.Max(1, item.l_grade));
+					ovenId = row == null ? 0 : row.id;
 					ovenGoods = RollOven(row, row == null ? a.l_grade : row.grade);
 					Give(a, ovenGoods);
 				}

@@ -64,7 +64,7 @@ namespace GameServer
 				["cookie_id"] = x.cookie_id,
 				["profile_cookie_id"] = x.cookie_id,
 				["medal_id"] = x.season_medal,
-				["updown"] = 0,
+				["updown"] = 2,   // RankUID.NONE: the stand-in keeps no earlier ranking
 				["pre_rank"] = rank,
 				["pre_point"] = x.l_point,
 				["win_count"] = x.win_count,
@@ -79,13 +79,12 @@ namespace GameServer
 			var rank = new JsonObject();   // keyed "1", "2", ... by rank
 			for (int i = 0; i < all.Count && i < 100; i++) rank[(i + 1).ToString()] = RankJson(all[i], i + 1);
 			int mine = all.IndexOf(r.Account) + 1;
-			var prev = new JsonObject();
-			if (all.Count > 0) { prev["nick_name"] = all[0].nick_name; prev["l_point"] = all[0].l_point; }
+			var prev = new JsonArray();   // last season's top rankers {nick_name, l_point}: the stand-in keeps no finished season
 			return new JsonObject
 			{
 				["rank"] = rank,
 				["my_rank"] = RankJson(r.Account, mine),
-				["my_updown"] = 0,
+				["my_updown"] = 2,
 				["prev_rank"] = prev,
 				["server_time"] = Date(DateTime.UtcNow),
 			};
@@ -100,6 +99,49 @@ namespace GameServer
 			for (int i = 0; i < list.Count; i++) o[i.ToString()] = RankJson(list[i], i + 1);
 			o["retcode"] = 1;
 			return o;
+		}
+
+		// ---- the text bundle of events (the client reads its season table from it) ----
+
+		const string EventBundle = "asset_td_event";
+
+		/// <summary>A bundle file in the engine stand-in's form: a JSON object of asset paths to their text. Unknown bundles are empty.</summary>
+		string BundleFile(string name)
+		{
+			var bundle = new JsonObject();
+			if (name == EventBundle)
+				bundle["assets/textdata/event.txt"] = new JsonObject { ["season"] = SeasonJson() }.ToJsonString();
+			return bundle.ToJsonString();
+		}
+
+		/// <summary>The weekly season: it ends next Monday 00:00 UTC; rewards by rank range "min_max" (reward_type 1 gold, 2 jewels, 7 ovens of goods_id's type, 14 medal).</summary>
+		static JsonObject SeasonJson()
+		{
+			DateTime today = DateTime.UtcNow.Date;
+			int days = ((int)DayOfWeek.Monday - (int)today.DayOfWeek + 7) % 7;
+			DateTime end = today.AddDays(days == 0 ? 7 : days);
+			JsonArray Reward(int gold, int jewel, int ovens, int medal)
+			{
+				var list = new JsonArray
+				{
+					new JsonObject { ["reward_type"] = 1, ["goods_id"] = 0, ["value"] = gold },
+					new JsonObject { ["reward_type"] = 2, ["goods_id"] = 0, ["value"] = jewel },
+					new JsonObject { ["reward_type"] = 7, ["goods_id"] = 4, ["value"] = ovens },
+				};
+				if (medal != 0) list.Add(new JsonObject { ["reward_type"] = 14, ["goods_id"] = medal, ["value"] = 1 });
+				return list;
+			}
+			return new JsonObject
+			{
+				["date"] = new JsonObject { ["start_date"] = Date(end.AddDays(-7)), ["end_date"] = Date(end) },
+				["reward"] = new JsonObject
+				{
+					["1_1"] = Reward(5000, 500, 3, 1),
+					["2_3"] = Reward(3000, 300, 2, 2),
+					["4_10"] = Reward(2000, 200, 1, 3),
+					["11_100"] = Reward(1000, 100, 1, 0),
+				},
+			};
 		}
 
 		// ---- missions ----
@@ -155,7 +197,8 @@ namespace GameServer
 		JsonObject FriendJson(Account x, Account viewer)
 		{
 			var club = x.club_idx != 0 ? m_Store.GetClub(x.club_idx) : null;
-			int type = viewer.friends.Contains(x.user_idx) ? 1 : viewer.friend_requests_sent.Contains(x.user_idx) ? 2 : viewer.friend_requests_received.Contains(x.user_idx) ? 3 : 0;
+			// friend_type 1 is a friend the client offers no Delete for (FriendItem); every friend made here is an ordinary one
+			int type = 0;
 			return new JsonObject
 			{
 				["user_idx"] = x.user_idx,

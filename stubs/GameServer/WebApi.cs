@@ -146,6 +146,8 @@ namespace GameServer
 
 			if (req.Path.StartsWith("gameevent_") || req.Path == "eventanalysis")
 				return null;
+			if (req.Path.StartsWith("assetbundles/"))
+				return BundleFile(req.Path.Substring(req.Path.LastIndexOf('/') + 1));
 			// The client's first request (Login/checkVersion) goes to its built-in base URL, whose path has a
 			// product folder before the API path: leading folders are dropped until a known path remains.
 			while (!m_Open.ContainsKey(req.Path) && !m_Auth.ContainsKey(req.Path) && req.Path.IndexOf('/') > 0)
@@ -259,23 +261,23 @@ namespace GameServer
 			return arr;
 		}
 
-		/// <summary>Adds exp and raises the level per player_levelupinfo; returns the level reward goods (null when no level-up) and new formations.</summary>
+		/// <summary>Adds exp and raises the level per player_levelupinfo; returns the level reward goods (null when no level-up) and,
+		/// on a level-up, every formation the level unlocks (the level-up popup shows the last 2-4 of them).</summary>
 		(List<Goods> reward, List<int> formations) GiveExp(Account a, int amount)
 		{
 			int old = a.level;
-			a.exp += amount;
-			a.level = Math.Max(a.level, m_Tables.LevelForExp(a.exp));
+			m_Tables.AddExp(a, amount);
 			if (a.level == old) return (null, new List<int>());
 			var reward = new List<Goods> { new Goods(Cost.JEWEL, 0, 10 * (a.level - old)) };
 			foreach (var g in reward) a.AddGoods(g, m_Tables);
-			var newFormations = new List<int>();
+			var levelFormations = new List<int>();
 			foreach (var f in m_Tables.Formations)
-				if (f.shop_id == 0 && f.user_level <= a.level && !a.formations.Contains(f.id))
+				if (f.shop_id == 0 && f.user_level <= a.level)
 				{
-					a.formations.Add(f.id);
-					newFormations.Add(f.id);
+					if (!a.formations.Contains(f.id)) a.formations.Add(f.id);
+					levelFormations.Add(f.id);
 				}
-			return (reward, newFormations);
+			return (reward, levelFormations);
 		}
 
 		/// <summary>Rolls the goods of an oven: gold in its range and its cookies by rarity (at least its rare/hero/legend counts).</summary>

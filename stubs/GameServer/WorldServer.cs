@@ -365,8 +365,7 @@ namespace GameServer
 				delta = result == 1 ? WinPoint : result == 2 ? -Math.Min(LosePoint, a.l_point) : 0;
 				gold = result == 1 ? WinGold : result == 0 ? DrawGold : 0;
 				a.AddLeaguePoint(delta, Tables);
-				a.exp += result == 1 ? WinExp : result == 2 ? LoseExp : DrawExp;
-				a.level = Math.Max(a.level, Tables.LevelForExp(a.exp));
+				Tables.AddExp(a, result == 1 ? WinExp : result == 2 ? LoseExp : DrawExp);
 				a.gold += gold;
 				a.total_count++;
 				a.total_goal_count += goals;

@@ -115,22 +115,46 @@ namespace UnityEngine
 		public byte[] bytes { get { return m_Bytes; } }
 	}
 
-	/// <summary>An empty bundle: there are no packed assets here.</summary>
+	/// <summary>A bundle of text assets: a bundle file here is the plainest form, a JSON object of asset paths to their text
+	/// (other bytes give an empty bundle).</summary>
 	public class AssetBundle : Object
 	{
+		readonly Dictionary<string, string> m_Texts = new Dictionary<string, string>();
+
 		internal AssetBundle(string name)
 		{
 			this.name = name;
 		}
 
+		internal AssetBundle(string name, byte[] bytes) : this(name)
+		{
+			try
+			{
+				using (System.Text.Json.JsonDocument doc = System.Text.Json.JsonDocument.Parse(bytes))
+					if (doc.RootElement.ValueKind == System.Text.Json.JsonValueKind.Object)
+						foreach (System.Text.Json.JsonProperty p in doc.RootElement.EnumerateObject())
+							if (p.Value.ValueKind == System.Text.Json.JsonValueKind.String)
+								m_Texts[p.Name.ToLowerInvariant()] = p.Value.GetString();
+			}
+			catch (System.Text.Json.JsonException)
+			{
+				// not a bundle of this form: empty
+			}
+		}
+
+		/// <summary>The asset of that path or file name (without extension), as a TextAsset; null when absent.</summary>
 		public Object LoadAsset(string name)
 		{
+			foreach (KeyValuePair<string, string> pair in m_Texts)
+				if (string.Equals(pair.Key, name, System.StringComparison.OrdinalIgnoreCase)
+					|| string.Equals(Path.GetFileNameWithoutExtension(pair.Key), name, System.StringComparison.OrdinalIgnoreCase))
+					return new TextAsset(Path.GetFileNameWithoutExtension(pair.Key), pair.Value);
 			return null;
 		}
 
 		public string[] GetAllAssetNames()
 		{
-			return new string[0];
+			return new List<string>(m_Texts.Keys).ToArray();
 		}
 
 		/// <summary>A missing file gives a request whose assetBundle is null, as the engine's does.</summary>

@@ -156,9 +156,9 @@ namespace UnityEngine
 
 		// ---- messages ----
 
-		internal static MethodInfo FindMessage(Type type, string name, int paramCount)
+		internal static MethodInfo FindMessage(Type type, string name, int paramCount, Type argType = null)
 		{
-			string key = type.AssemblyQualifiedName + "|" + name + "|" + paramCount;
+			string key = type.AssemblyQualifiedName + "|" + name + "|" + paramCount + "|" + argType;
 			MethodInfo found;
 			lock (s_Messages)
 				if (s_Messages.TryGetValue(key, out found))
@@ -167,7 +167,8 @@ namespace UnityEngine
 			{
 				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (m.Name == name && !m.IsGenericMethodDefinition && m.GetParameters().Length == paramCount)
+					if (m.Name == name && !m.IsGenericMethodDefinition && m.GetParameters().Length == paramCount
+						&& (argType == null || m.GetParameters()[0].ParameterType.IsAssignableFrom(argType)))
 					{
 						found = m;
 						break;

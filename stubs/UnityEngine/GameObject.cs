@@ -240,7 +240,7 @@ namespace UnityEngine
 				{
 					if (!(c is MonoBehaviour) || c.m_Destroyed)
 						continue;
-					MethodInfo one = EngineLoop.FindMessage(c.GetType(), methodName, 1);
+					MethodInfo one = EngineLoop.FindMessage(c.GetType(), methodName, 1, value == null ? null : value.GetType());
 					MethodInfo none = EngineLoop.FindMessage(c.GetType(), methodName, 0);
 					if (value != null && one != null)
 						EngineLoop.Call(c, one, new object[] { value });

@@ -310,7 +310,25 @@ namespace UnityEngine
 					return ctor.Invoke(args);
 				}
 			}
+			if (v.ValueKind == JsonValueKind.Object && t.IsClass && HasObjectField(t))
+			{
+				// a plain class holding object references (e.g. an inspector-wired callback): member by member, paths resolved
+				object o = Activator.CreateInstance(t, true);
+				foreach (JsonProperty p in v.EnumerateObject())
+					if (!SetMember(o, p.Name, p.Value, root))
+						Debug.LogError("Prefab '" + root.name + "': no member " + t.Name + "." + p.Name);
+				return o;
+			}
 			return JsonSerializer.Deserialize(v.GetRawText(), t, s_JsonOptions);
+		}
+
+		static bool HasObjectField(Type t)
+		{
+			for (; t != null; t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (typeof(Object).IsAssignableFrom(f.FieldType))
+						return true;
+			return false;
 		}
 
 		static object ResolvePath(GameObject root, string path, Type t)

@@ -69,7 +69,25 @@ namespace UnityEngine
 
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType)
 		{
-			return new TouchScreenKeyboard(text) { active = true };
+			s_Open = new TouchScreenKeyboard(text) { active = true };
+			visible = true;
+			return s_Open;
+		}
+
+		static TouchScreenKeyboard s_Open;
+
+		/// <summary>Stand-in only (the host's console device and tests): types into the open keyboard and presses Done.</summary>
+		public static bool Type(string text)
+		{
+			TouchScreenKeyboard k = s_Open;
+			if (k == null)
+				return false;
+			s_Open = null;
+			k.text = text;
+			k.active = false;
+			k.done = true;
+			visible = false;
+			return true;
 		}
 	}
 

@@ -102,7 +102,7 @@ namespace UnityEngine
 				}
 				if (m_AssetBundle == null)
 				{
-					m_AssetBundle = new AssetBundle(url);
+					m_AssetBundle = new AssetBundle(url, m_Bytes);
 				}
 				return m_AssetBundle;
 			}

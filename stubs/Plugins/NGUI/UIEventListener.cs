@@ -64,7 +64,8 @@ public class UIEventListener : BaseMonoBehaviour
 
     /// <summary>
     /// Stand-in only (the host and the tests call it): delivers a click to go as the touch screen
-    /// would: a UIToggle flips, a UIButton runs its onClick list, then the listener's onClick runs.
+    /// would: a UIToggle flips, a slider (a switch here) moves to its other end, a UIButton runs its
+    /// onClick list, then the listener's onClick runs.
     /// Returns false when go is missing or inactive (nothing is delivered).
     /// </summary>
     public static bool Click(GameObject go)
@@ -77,6 +78,11 @@ public class UIEventListener : BaseMonoBehaviour
         if (toggle != null)
         {
             toggle.OnClick();
+        }
+        UIProgressBar slider = go.GetComponent<UIProgressBar>();
+        if (slider != null && slider.enabled)
+        {
+            slider.value = slider.value < 0.5f ? 1f : 0f;
         }
         UIButton button = go.GetComponent<UIButton>();
         if (button != null)

@@ -49,12 +49,15 @@ public static class PublisherSdk
 				return Screen.height;
 
 			// account
+			// A login (or a bind) first tells the game which kind of account it is, then answers.
 			case "visitorLogin":
 				s_CurrentUser = Kept("guest", NewUserId);
+				Answer(Callback, "SetLoginType", "visitor");
 				Answer(Callback, "LoginSuccess", UserJson(s_CurrentUser));
 				return null;
 			case "loginByFacebook":
 				s_CurrentUser = Kept("facebook_user", NewUserId);
+				Answer(Callback, "SetLoginType", "facebook");
 				Answer(Callback, "LoginSuccess", UserJson(s_CurrentUser));
 				return null;
 			case "bindFacebookAccount":
@@ -62,6 +65,7 @@ public static class PublisherSdk
 				string current = s_CurrentUser ?? Kept("guest", NewUserId);
 				string owner = Kept("facebook_user", () => current);
 				// A Facebook account already bound to another account answers that account's id.
+				Answer(Callback, "SetLoginType", "facebook");
 				Answer(Callback, "BindingSuccess", UserJson(owner));
 				return null;
 			}
