@@ -8,7 +8,7 @@ namespace Host
 {
     /// <summary>
     /// Stands for the phone's screen and touch: each line is one command
-    /// (click PATH (PATH#N: the N-th row of that name), touch down|move|up X Y [FINGER], text PATH VALUE (PATH keyboard: the open phone keyboard), key NAME (a key such as Escape, the phone's back key), wait SECONDS, screen, quit).
+    /// (click PATH (PATH#N: the N-th row of that name), touch down|move|up X Y [FINGER], text PATH VALUE (PATH keyboard: the open phone keyboard), key NAME (a key such as Escape, the phone's back key), wait SECONDS, background SECONDS (the app sent to the background and back), screen, quit).
     /// A PATH is the object's full path or its end, e.g. "TitlePanel/GuestBtn".
     /// </summary>
     public class ConsoleDevice
@@ -65,6 +65,12 @@ namespace Host
                     return null;
                 case "wait":
                     WaitSeconds = float.Parse(Rest(line, 1), CultureInfo.InvariantCulture);
+                    return null;
+                case "background":
+                    // The app goes to the background for SECONDS (no frame runs meanwhile) and comes back.
+                    EngineLoop.Pause(true);
+                    System.Threading.Thread.Sleep((int)(float.Parse(Rest(line, 1), CultureInfo.InvariantCulture) * 1000f));
+                    EngineLoop.Pause(false);
                     return null;
                 case "screen":
                     return Screen();

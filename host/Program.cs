@@ -34,7 +34,16 @@ namespace Host
             {
                 if (Time.realtimeSinceStartup >= waitUntil && lines.TryDequeue(out string command))
                 {
-                    string answer = device.Execute(command);
+                    string answer = null;
+                    try
+                    {
+                        answer = device.Execute(command);
+                    }
+                    catch (Exception e)
+                    {
+                        // A handler that throws on a touch is logged and the game goes on, as on the phone.
+                        UnityEngine.Debug.LogException(e);
+                    }
                     if (answer != null)
                         Console.WriteLine(answer);
                     waitUntil = Time.realtimeSinceStartup + device.WaitSeconds;

@@ -176,7 +176,7 @@ public class AchievementMgr : SingletonObject<AchievementMgr>
         AccountManager.SetUserLevel(node);
         int total_jewel = node["remain_jewel"].AsInt;
         int added_jewel = total_jewel - AccountManager.jewel - AccountManager.reward_jewel;
-        AccountManager.SetJewel(total_jewel);
+        AccountManager.SetJewel(total_jewel - AccountManager.reward_jewel);
         AccountManager.AddCostList(node["level_reward"], true);
         UIManager ui_mgr = UIManager.Instance;
         ui_mgr.MoveGoodsAnimation((byte)CostType.GOLD, AccountManager.reward_gold, m_CurItemPos.position, true);

@@ -89,7 +89,7 @@ public class AdBuyPopupPanel : BaseBuyPopupPanel<shopinfo>
         // after something else lowers it to zero.
         while (0 < remainTime)
         {
-            m_TimeCountLabel.text = Utility.castTimeRest(remainTime);
+            m_TimeCountLabel.text = Utility.castTimeRest(remainTime, false);
             if (isGold == true)
             {
                 remainTime = AccountManager.gold_ads_time;

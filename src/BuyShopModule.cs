@@ -7,7 +7,7 @@ public class BuyShopModule : BaseNetworkInterface
 	{
 		// Handles shop purchase replies and is the base for formation purchases.
 		AccountManager.SetShopAdsTime(node);
-		AccountManager.AddCostList(node["reward"],false);
+		AccountManager.AddCostList(node["reward"],true);
 
 		// Totals are set from the server values, not added to, so a repeated reply does not double
 		// them.
@@ -18,7 +18,7 @@ public class BuyShopModule : BaseNetworkInterface
 		// plays its animation.
 		if ( node["oven_info"] != null )
 		{
-			AccountManager.AddCostList( node["oven_info"], false );
+			AccountManager.AddCostList( node["oven_info"], true );
 			AccountManager.SetOvenInfoByID( node );
 			OpenBoxPopupPanel.OpenCommand( node["oven_info"], node["oven_id"].AsInt, false );
 			ShopPanel.UpdateCookieListCommand();
@@ -28,7 +28,6 @@ public class BuyShopModule : BaseNetworkInterface
 			ushort cId = node["id"].Asushort;
 			int amount = node["amount"].AsInt;
 			CostType type = (CostType)node["cost_type"].AsInt;
-			AccountManager.AddCost( type, cId, amount, false );
 
 			CookieBuyPopupPanel cookieBuy = UIManager.Instance.OpenPanel<CookieBuyPopupPanel>( UIKey.popup_buy_cookie );
 			if ( cookieBuy )

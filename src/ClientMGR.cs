@@ -608,6 +608,7 @@ public class GetClubOvenEventDataModule : BaseNetworkInterface
 
         public void Excute(SimpleJSON.JSONNode node)
         {
+            AccountManager.isTutorial = true;
             AccountManager.AddCostList(node["reward"]);
             AccountManager.SetFullDeck(node["formation"]);
             

@@ -32,7 +32,7 @@ public class FriendsPanel : BasePanel
     /// </summary>
     static List<friendInfo> m_FriendInfoList = new List<friendInfo>();
     IOrderedEnumerable<friendInfo> m_curEnumerable;
-    static List<System.Action> m_SortActionList = new List<System.Action>();
+    List<System.Action> m_SortActionList = new List<System.Action>();
     const int m_MaxSortNum = 3;
     int m_CurSortNum;
     int m_FriendCount;

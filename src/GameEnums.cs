@@ -92,8 +92,11 @@ public enum CollisionObjectType {
 	pine_tree = 1 << 15,
 	GoalPost1 = BlueGoalPost,
 	GoalPost2 = RedGoalPost,
-	My_team_Cookie = BlueCookie,
-	Other_team_Cookie = RedCookie,
+	// The turn's side (m_MyTurn: My_team, else Other_team) may shoot its cookies and every cookie it
+	// touches takes collision damage (LocalMode/AiMode/MultiMode isAttackTeam, isDamagedPlayer); both
+	// names cover both colours, and differ in the ball-body bits (SkillAddEventAttack switches on them).
+	My_team_Cookie = BlueCookie | RedCookie,
+	Other_team_Cookie = BlueCookie | RedCookie | BlueCookieBallBody | RedCookieBallBody,
 	cookie = BlueCookie | RedCookie,
 	Player = BlueCookie | RedCookie,
 	// What a cookie reacts to (walls and posts too: Player.CollisonEvent replays them).
@@ -118,12 +121,13 @@ public enum eSkillHit {
 }
 
 /// <summary>
-/// blue and red index the per-team lists (0 and 1).
+/// blue and red index the per-team lists (0 and 1). Self is the own side, which is always blue
+/// (BaseMode.CreateCookies; Player compares its colour with Self for the owner's user_idx).
 /// </summary>
 public enum Team_Color {
 	blue = 0,
 	red = 1,
-	Self = 2,
+	Self = blue,
 }
 
 public enum PlayerConditon {
@@ -339,7 +343,8 @@ public enum CheckExecuteType {
 	FlowState,
 	Animation,
 	Remove,
-	RemoveJob,
+	// The job's check answers Remove and the queue drops on RemoveJob: one value under two names.
+	RemoveJob = Remove,
 }
 
 /// <summary>

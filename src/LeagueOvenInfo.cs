@@ -141,7 +141,7 @@ public class LeagueOvenInfo : BaseMonoBehaviour {
 
         for(int i = 0; i < m_OpenTimeLabel.Length; ++i)
         {
-            m_OpenTimeLabel[i].text = Utility.castTimeRestLanguage((long)m_TotalOpenSec);
+            m_OpenTimeLabel[i].text = Utility.castTimeRestLanguage((long)m_TotalOpenSec, false);
         }
 
         // ChangeState hides the button of m_SlotState, which was just set to the same state, so
@@ -172,9 +172,9 @@ public class LeagueOvenInfo : BaseMonoBehaviour {
         else
         {
             if (m_RemainTime < 60) // 60초 이하로는 남은 시간 표기를 HH:MM:SS 로 한다 공간.
-                m_RemainTimeLabel.text = Utility.castTimeRestSec(m_RemainTime);
+                m_RemainTimeLabel.text = Utility.castTimeRestSec(m_RemainTime, false);
             else
-                m_RemainTimeLabel.text = Utility.castTimeRestLanguage(m_RemainTime);
+                m_RemainTimeLabel.text = Utility.castTimeRestLanguage(m_RemainTime, false);
 
             // The gem price falls in proportion to the time left, rounded up. Example: 30 gems,
             // 3600 s total, 1000 s left gives ceil(8.33) = 9.

@@ -406,6 +406,7 @@ public class PopupGiftbox : PopupBase
         m_OpeningOven = open;
         // The remaining time is also kept on AccountManager so it can be read outside this popup.
         AccountManager.m_OpeningOvenTime = m_OpeningOven.m_RemainTime;
+        AccountManager.m_OpeningOvenIndex = m_OpeningOven.m_SlotIndex;
     }
 
     public void UpdateSlotPrice()

@@ -280,7 +280,7 @@ public class StadiumPanel : BasePanel
         }
         if (AccountManager.m_ExistConnectEvent)
         {
-            m_ConnectRemainTimeLabel.text = Utility.castTimeRestMinute(AccountManager.m_ConnectEventRemainTime);
+            m_ConnectRemainTimeLabel.text = Utility.castTimeRestMinute(AccountManager.m_ConnectEventRemainTime, false);
         }
     }
 
@@ -300,7 +300,7 @@ public class StadiumPanel : BasePanel
         else
         {
             SetActiveBtn(m_freeOvenBtn, m_freeOvenDeActiveObject, false);
-            m_freeOvenTimeLabel.text = string.Format("[BC680E]{0}", Utility.castTimeRest(AccountManager.m_FreeOven.remain_time));
+            m_freeOvenTimeLabel.text = string.Format("[BC680E]{0}", Utility.castTimeRest(AccountManager.m_FreeOven.remain_time, false));
         }
     }
 
@@ -325,7 +325,7 @@ public class StadiumPanel : BasePanel
             // instead of the count.
             m_LeagueOvenSlider.value = 0;
             SetActiveBtn(m_LeagueOvenBtn, m_LeagueOvenDeActiveObject, false);
-            m_LeagueOvenCountLabel.text = string.Format("[BC680E]{0}", Utility.castTimeRest(AccountManager.m_LeagueOven.remain_time));
+            m_LeagueOvenCountLabel.text = string.Format("[BC680E]{0}", Utility.castTimeRest(AccountManager.m_LeagueOven.remain_time, false));
         }
     }
 

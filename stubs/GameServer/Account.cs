@@ -106,6 +106,7 @@ namespace GameServer
 		public byte l_grade = 1;
 		public ushort cookie_id = 1;      // profile cookie
 		public uint season_medal;
+		public int notify_rank;           // the last season's rank whose medal is told at the next login (0 = none)
 		public int win_count, lose_count, total_count, total_goal_count, destruction_count;
 		public bool tutorial_done;
 		public int current_deck = 1;      // 1-based

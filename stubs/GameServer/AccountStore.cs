@@ -45,6 +45,9 @@ namespace GameServer
 		public const int StartGold = 5000, StartJewel = 300;
 		/// <summary>Whether new accounts start with the tutorial done (isTutorial 1). Tests may set it false.</summary>
 		public static bool StartTutorialDone = true;
+		/// <summary>Whether the daily-attendance event runs (its table in the event bundle: the daily popup at a day's first
+		/// start). Off unless the server is started with --attend or a test sets it.</summary>
+		public bool AttendanceEvent;
 
 		public StaticTables Tables { get; private set; }
 		public readonly Dictionary<ulong, Account> ByIdx = new Dictionary<ulong, Account>();

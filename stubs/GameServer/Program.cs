@@ -10,6 +10,7 @@ namespace GameServer
 		{
 			int port = 8080;
 			string minVersion = null;
+			bool attend = false;
 			for (int i = 0; i < args.Length; i++)
 			{
 				if (args[i] == "--port" && i + 1 < args.Length && int.TryParse(args[i + 1], out int p))
@@ -21,14 +22,19 @@ namespace GameServer
 				{
 					minVersion = args[++i];
 				}
+				else if (args[i] == "--attend")
+				{
+					attend = true;
+				}
 			}
 
 			Server server = Server.Start(port);
 			if (minVersion != null) server.Accounts.MinVersion = minVersion;
+			server.Accounts.AttendanceEvent = attend;
 			Console.WriteLine("web API   http://127.0.0.1:{0}/", server.WebPort);
 			Console.WriteLine("world     127.0.0.1:{0}", server.WorldPort);
 			Console.WriteLine("club      127.0.0.1:{0}", server.ClubPort);
-			Console.WriteLine("Ctrl+C (or the end of an input that was open) stops the server.");
+			Console.WriteLine("Ctrl+C (or the end of an input that was open) stops the server; the input line `end-season` ends the ranking season.");
 
 			var done = new ManualResetEventSlim(false);
 			Console.CancelKeyPress += (s, e) => { e.Cancel = true; done.Set(); };
@@ -38,8 +44,14 @@ namespace GameServer
 				// or a signal stops the server. Input that closes later stops it.
 				try
 				{
-					if (Console.In.ReadLine() == null) return;
-					while (Console.In.ReadLine() != null) { }
+					string line = Console.In.ReadLine();
+					if (line == null) return;
+					for (; line != null; line = Console.In.ReadLine())
+						if (line.Trim() == "end-season")
+						{
+							server.EndSeason();
+							Console.WriteLine("season ended");
+						}
 				}
 				catch (Exception) { return; }
 				done.Set();

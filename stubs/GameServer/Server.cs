@@ -46,6 +46,12 @@ namespace GameServer
 			return server;
 		}
 
+		/// <summary>Ends the ranking season (rewards by mail, medals): the console's `end-season`.</summary>
+		public void EndSeason()
+		{
+			m_Web.EndSeason();
+		}
+
 		public void Stop()
 		{
 			// World and club TCP servers stop here.

@@ -14,7 +14,10 @@ namespace GameServer
 			Open("Login", Login);
 			Open("Login/setNickName", SetNickName);
 			Auth("Login/CheckUserData", CheckUserData);
-			Auth("Login/getBundleInfo", r => new JsonObject { ["bundleinfo"] = new JsonArray(new JsonObject { ["id"] = 1, ["name"] = EventBundle, ["version"] = 1 }) });
+			Auth("Login/getBundleInfo", r => new JsonObject { ["bundleinfo"] = new JsonArray(new JsonObject { ["id"] = 1, ["name"] = EventBundle, ["version"] = 1 },
+				new JsonObject { ["id"] = 2, ["name"] = BgmBundle, ["version"] = 1 },
+				new JsonObject { ["id"] = 3, ["name"] = SpineBundle, ["version"] = 1 },
+				new JsonObject { ["id"] = 4, ["name"] = FxBundle, ["version"] = 1 }) });
 			Auth("Login/getStaticData", r => (JsonObject)m_Tables.Root.DeepClone());
 			Auth("Login/success_tutorial", SuccessTutorial);
 			Auth("login/get_relogin_data", r => new JsonObject
@@ -173,6 +176,11 @@ namespace GameServer
 			};
 			var club = ClubRecordJson(a);
 			if (club != null) o["club"] = club;
+			if (a.notify_rank != 0)
+			{
+				o["notify_season_medal"] = new JsonObject { ["rank"] = a.notify_rank, ["medal_id"] = a.season_medal };
+				a.notify_rank = 0;
+			}
 			return o;
 		}
 

@@ -76,7 +76,8 @@ namespace GameServer
 				list.Add(new JsonObject
 				{
 					["mail_idx"] = m.mail_idx,
-					["reward_oven_id"] = m.reward_oven_id,
+					// the client shows the oven of its type (recv_type 1 keeps an oven id)
+					["reward_oven_id"] = m.recv_type != 0 && m_Tables.Ovens.TryGetValue(m.reward_oven_id, out var row) ? row.type : m.reward_oven_id,
 					["remain_time"] = SecondsUntil(m.create_date.AddDays(MailDays)),
 					["title_key"] = m.title_key,
 					["create_date"] = Date(m.create_date),
@@ -302,6 +303,42 @@ namespace GameServer
 			Pay(a, Cost.JEWEL, OpenPrice(a.slots.Count));
 			a.slots.Add(new InventorySlot());
 			return new JsonObject { ["used_jewel"] = a.jewel, ["slot_index"] = a.slots.Count - 1 };
+		}
+
+		// ---- the season's end ----
+
+		/// <summary>Ends the season: the players, in the ranking's order, get their rank range's rewards (SeasonJson) by mail,
+		/// and a medal with its notice at their next login.</summary>
+		public void EndSeason()
+		{
+			lock (m_Store.Sync)
+			{
+				var ranked = Ranked();
+				var ranges = SeasonJson()["reward"].AsObject();
+				for (int i = 0; i < ranked.Count; i++)
+				{
+					var a = ranked[i];
+					int rank = i + 1;
+					var range = ranges.FirstOrDefault(kv => StaticTables.Csv(kv.Key, '_') is var mm && mm[0] <= rank && rank <= mm[1]);
+					if (range.Value == null) continue;
+					var goods = new List<Goods>();
+					foreach (JsonNode g in range.Value.AsArray())
+					{
+						int type = (int)g["reward_type"], id = (int)g["goods_id"], value = (int)g["value"];
+						if (type == 1 || type == 2) goods.Add(new Goods(type == 1 ? Cost.GOLD : Cost.JEWEL, 0, value));
+						else if (type == 7)
+							for (int n = 0; n < value; n++)
+								a.mails.Add(new Mail { mail_idx = m_Store.NextMailIdx(), recv_type = 0, reward_oven_id = id, title_key = "mail_season_reward" });
+						else if (type == 14)
+						{
+							a.season_medal = (uint)id;
+							a.notify_rank = rank;
+						}
+					}
+					if (goods.Count > 0)
+						a.mails.Add(new Mail { mail_idx = m_Store.NextMailIdx(), recv_type = 0, reward_oven_id = OvenKind.Event, title_key = "mail_season_reward", goods = goods });
+				}
+			}
 		}
 
 		JsonObject UseCoupon(Req r)

@@ -132,7 +132,10 @@ namespace GameServer
 			}
 			else
 			{
-				Pay(a, item.sell_type, item.sell_price);
+				// a cookie of the personal row costs more with each purchase: price x (1 + bought x multiple), rounded up
+				int row = a.shop_cookie_list.IndexOf(item.id);
+				double multiple = (double)((m_Tables.Root["shop_config"] as JsonArray)?[0]?["Data"]?["shop_config_cookie_multiple"] ?? 0.0);
+				Pay(a, item.sell_type, row < 0 ? item.sell_price : (int)Math.Ceiling(item.sell_price * (1 + a.shop_cookie_buy_count[row] * multiple)));
 			}
 
 			var reward = new List<Goods>();
@@ -298,6 +301,28 @@ namespace GameServer
 			return new JsonObject { ["deck_num"] = deck_num, ["formation_num"] = formation };
 		}
 
+		/// <summary>The event bundle's attendance table (the daily popup), when the store runs the attendance event: this
+		/// week's 7 days as DailyAttend gives them.</summary>
+		JsonObject WithAttend(JsonObject eventText)
+		{
+			if (!m_Store.AttendanceEvent) return eventText;
+			var rows = new JsonArray();
+			DateTime start = DateTime.UtcNow.Date;
+			for (int order = 1; order <= 7; order++)
+				rows.Add(new JsonObject
+				{
+					["attend_type"] = 1,
+					["order"] = order,
+					["reward_type"] = order == 7 ? 7 : order % 2 == 1 ? 1 : 2,
+					["oven_id"] = order == 7 ? OvenKind.Normal : 0,
+					["value"] = order == 7 ? 1 : order % 2 == 1 ? 100 * order : 10,
+					["start_date"] = Date(start),
+					["end_date"] = Date(start.AddDays(7)),
+				});
+			eventText["attend"] = rows;
+			return eventText;
+		}
+
 		/// <summary>One attendance a day: days 1-6 of a 7-day round give gold or jewels, day 7 an oven.</summary>
 		JsonObject DailyAttend(Req r)
 		{
@@ -313,7 +338,7 @@ namespace GameServer
 				var goods = RollOven(row, a.l_grade);
 				Give(a, goods);
 				o["reward_type"] = 7;
-				o["oven_id"] = row == null ? 0 : row.id;
+				o["oven_id"] = row == null ? 0 : row.type;   // the client takes it as the oven's type
 				o["value"] = 1;
 				o["oven_info"] = GoodsJson(goods);
 			}

@@ -101,17 +101,69 @@ namespace GameServer
 			return o;
 		}
 
-		// ---- the text bundle of events (the client reads its season table from it) ----
+		// ---- asset bundles: events (the client reads its season table from it) and the music it loads from bundles ----
 
-		const string EventBundle = "asset_td_event";
+		const string EventBundle = "asset_td_event", BgmBundle = "asset_sd_b_bgm";
 
-		/// <summary>A bundle file in the engine stand-in's form: a JSON object of asset paths to their text. Unknown bundles are empty.</summary>
+		/// <summary>A bundle file in the engine stand-in's form: a JSON object of asset paths to their text (a sound is an empty
+		/// placeholder). Unknown bundles are empty.</summary>
 		string BundleFile(string name)
 		{
 			var bundle = new JsonObject();
 			if (name == EventBundle)
-				bundle["assets/textdata/event.txt"] = new JsonObject { ["season"] = SeasonJson() }.ToJsonString();
+				bundle["assets/textdata/event.txt"] = WithAttend(new JsonObject { ["season"] = SeasonJson() }).ToJsonString();
+			if (name == BgmBundle)
+				bundle["assets/sound/bgm_oven.clip"] = "";
+			if (name == BgmBundle)
+				foreach (string bgm in new[] { "bgm_game_win", "bgm_game_lose", "bgm_game_draw", "bgm_extra_time", "bgm_ingame_st00", "bgm_ingame_st01",
+					"bgm_ingame_st02", "bgm_ingame_st03", "bgm_ingame_st04", "bgm_ingame_st05" })
+					bundle["assets/sound/" + bgm + ".clip"] = "";
+			if (name == SpineBundle)
+				foreach (string spine in MatchSpines())
+					bundle["assets/spine/" + spine + ".prefab"] = SpinePrefab;
+			if (name == FxBundle)
+				foreach (string fx in new[] { "cha_fx_shoot", "cha_fx_shoot_cancel", "cha_crash_spine_small", "cha_crash_spine_normal", "cha_crash_spine_large", "fx_firecracker" })
+					bundle["assets/fx/" + fx + ".prefab"] = EffectPrefab("EffectBehaviour", "start", false);
+			if (name == FxBundle)
+			{
+				bundle["assets/fx/sp_idle_blue.prefab"] = EffectPrefab("EffectBehaviour", "idle", true);
+				bundle["assets/fx/sp_idle_red.prefab"] = EffectPrefab("EffectBehaviour", "idle", true);
+				foreach (string fx in new[] { "fx_sp_up_text", "fx_hp_down_text", "fx_hp_up_text" })
+					bundle["assets/fx/" + fx + ".prefab"] = EffectPrefab("HpEffect", "start", false);
+			}
 			return bundle.ToJsonString();
+		}
+
+		// ---- the match's Spine skeletons and effects, as prefab descriptions: each Spine animation lasts the default
+		// length (1 s), an effect's "start" 0.5 s ----
+
+		const string SpineBundle = "asset_sp_match", FxBundle = "asset_fx_match";
+		const string SpinePrefab = "{ \"components\": [\"SkeletonAnimation\", \"SkeletonDataAsset\"], \"values\": { \"SkeletonAnimation.skeletonDataAsset\": \".\" } }";
+
+		/// <summary>A pooled effect (EffectManager): its Spine object plays `animation` once (then the effect hides) or loops.</summary>
+		static string EffectPrefab(string component, string animation, bool loop)
+		{
+			return new JsonObject
+			{
+				["components"] = new JsonArray(component, "SkeletonAnimation", "SkeletonDataAsset"),
+				["values"] = new JsonObject
+				{
+					[component + ".m_EffectAnimation"] = ".",
+					[component + ".m_Animation_Name"] = animation,
+					[component + ".m_isLoop"] = loop,
+					["SkeletonAnimation.skeletonDataAsset"] = ".",
+					["SkeletonDataAsset.animations"] = new JsonArray(new JsonObject { ["name"] = "start", ["length"] = 0.5 }, new JsonObject { ["name"] = "idle", ["length"] = 1.0 }),
+				},
+			}.ToJsonString();
+		}
+
+		/// <summary>The cookies' skeletons (char_Name), the goal screen, and the tutorial's success screen and cookie.</summary>
+		System.Collections.Generic.IEnumerable<string> MatchSpines()
+		{
+			var names = new System.Collections.Generic.SortedSet<string> { "screen_goal", "success", "cha_shootori" };
+			foreach (JsonNode c in m_Tables.Root["cookieinfo"].AsArray())
+				names.Add((string)c["char_Name"]);
+			return names;
 		}
 
 		/// <summary>The weekly season: it ends next Monday 00:00 UTC; rewards by rank range "min_max" (reward_type 1 gold, 2 jewels, 7 ovens of goods_id's type, 14 medal).</summary>

@@ -115,8 +115,9 @@ namespace UnityEngine
 		public byte[] bytes { get { return m_Bytes; } }
 	}
 
-	/// <summary>A bundle of text assets: a bundle file here is the plainest form, a JSON object of asset paths to their text
-	/// (other bytes give an empty bundle).</summary>
+	/// <summary>A bundle: a bundle file here is the plainest form, a JSON object of asset paths to their text (other bytes give
+	/// an empty bundle); a path with a sound extension is an AudioClip placeholder, a .prefab path a GameObject built from the
+	/// prefab description it holds, any other a TextAsset.</summary>
 	public class AssetBundle : Object
 	{
 		readonly Dictionary<string, string> m_Texts = new Dictionary<string, string>();
@@ -142,13 +143,20 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>The asset of that path or file name (without extension), as a TextAsset; null when absent.</summary>
+		/// <summary>The asset of that path or file name (without extension); null when absent.</summary>
 		public Object LoadAsset(string name)
 		{
 			foreach (KeyValuePair<string, string> pair in m_Texts)
 				if (string.Equals(pair.Key, name, System.StringComparison.OrdinalIgnoreCase)
 					|| string.Equals(Path.GetFileNameWithoutExtension(pair.Key), name, System.StringComparison.OrdinalIgnoreCase))
-					return new TextAsset(Path.GetFileNameWithoutExtension(pair.Key), pair.Value);
+				{
+					string asset = Path.GetFileNameWithoutExtension(pair.Key);
+					if (System.Array.IndexOf(new[] { ".wav", ".ogg", ".mp3", ".clip" }, Path.GetExtension(pair.Key)) >= 0)
+						return new AudioClip(asset);
+					if (Path.GetExtension(pair.Key) == ".prefab")
+						return Prefabs.LoadTemplateText(pair.Value, asset);
+					return new TextAsset(asset, pair.Value);
+				}
 			return null;
 		}
 

@@ -76,6 +76,9 @@ namespace UnityEngine
 		// Colliders closer than this count as touching (two default contact offsets).
 		const float ContactMargin = 0.02f;
 		const int MaxSubSteps = 32;
+		// The engine's defaults: a body below this speed (units/s) for timeToSleep seconds sleeps.
+		public static float linearSleepTolerance = 0.01f;
+		public static float timeToSleep = 0.5f;
 
 		internal struct Shape
 		{
@@ -175,6 +178,9 @@ namespace UnityEngine
 					Vector2 v = rb.velocity;
 					if (rb.mass > 0f) v += force / rb.mass * dt;
 					v *= 1f / (1f + rb.drag * dt);
+					// A body slower than the sleep tolerance for timeToSleep goes to sleep: its velocity becomes zero.
+					rb.slowTime = v.magnitude < linearSleepTolerance ? rb.slowTime + dt : 0f;
+					if (rb.slowTime >= timeToSleep) v = Vector2.zero;
 					rb.velocity = Vector2.Scale(v, AxisMask(rb));
 					float w = rb.angularVelocity * (1f / (1f + rb.angularDrag * dt));
 					if ((rb.constraints & RigidbodyConstraints2D.FreezeRotation) != 0) w = 0f;

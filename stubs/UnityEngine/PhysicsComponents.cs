@@ -32,6 +32,7 @@ namespace UnityEngine
 	public class Rigidbody2D : Component
 	{
 		Vector2 m_Force;
+		internal float slowTime;   // seconds spent below Physics2D.linearSleepTolerance
 
 		public Rigidbody2D()
 		{

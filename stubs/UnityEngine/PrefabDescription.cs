@@ -69,8 +69,13 @@ namespace UnityEngine
 
 		internal static GameObject LoadTemplate(string file, string name)
 		{
+			return LoadTemplateText(File.ReadAllText(file), name);
+		}
+
+		internal static GameObject LoadTemplateText(string json, string name)
+		{
 			PrefabDescription d;
-			using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file), s_DocOptions))
+			using (JsonDocument doc = JsonDocument.Parse(json, s_DocOptions))
 				d = PrefabDescription.Parse(doc.RootElement, name);
 			GameObject root = Build(d, true);
 			root.m_Prefab = d;

@@ -41,9 +41,15 @@ public sealed class GameHarness : IDisposable
         Singleton<ClientMGR>.Clear();
         Singleton<NetworkManager>.Clear();
         Singleton<DataManager>.Clear();
+        DataManager.m_IndexingBundleDic.Clear(); // a new process indexes the bundles it loads again
+        PopupDaily.m_isFirst = true;              // the statics SystemManager.Reload resets, as a new process has them
+        AccountManager.m_LeagueOvenCount = null;
+        AccountManager.m_IsWarningInventory = false;
         Singleton<ReplayController>.Clear();
         Singleton<StringCommandManager>.Clear();
         GameManager.m_GameMode = eGameMode.LOGIN; // a new process is in no match (the lobby opens only in this mode)
+        if (GameManager.m_ModeObject != null)
+            GameManager.m_ModeObject.DestroyPoolObjects(); // nor the objects of a match left unfinished
         EngineLoop.Reset();
         Scene0.Register();
         Scene0.Build();

@@ -64,8 +64,8 @@ public class UIEventListener : BaseMonoBehaviour
 
     /// <summary>
     /// Stand-in only (the host and the tests call it): delivers a click to go as the touch screen
-    /// would: a UIToggle flips, a slider (a switch here) moves to its other end, a UIButton runs its
-    /// onClick list, then the listener's onClick runs.
+    /// would: the tap's press and release (Press), then a UIToggle flips, a slider (a switch here)
+    /// moves to its other end, a UIButton runs its onClick list, then the listener's onClick runs.
     /// Returns false when go is missing or inactive (nothing is delivered).
     /// </summary>
     public static bool Click(GameObject go)
@@ -73,6 +73,12 @@ public class UIEventListener : BaseMonoBehaviour
         if (go == null || !go.activeInHierarchy)
         {
             return false;
+        }
+        Press(go, true);
+        Press(go, false);
+        if (!go.activeInHierarchy)
+        {
+            return true;
         }
         UIToggle toggle = go.GetComponent<UIToggle>();
         if (toggle != null)

@@ -13,6 +13,9 @@ public class UIToggle : BaseMonoBehaviour
 
     [SerializeField] bool mIsActive;
 
+    /// <summary>Called when the value changes (UIToggle.current is the toggle).</summary>
+    public List<EventDelegate> onChange = new List<EventDelegate>();
+
     public bool value
     {
         get { return mIsActive; }
@@ -51,6 +54,7 @@ public class UIToggle : BaseMonoBehaviour
             }
         }
         current = this;
+        EventDelegate.Execute(onChange);
     }
 
     /// <summary>A click flips the value; a toggle in a group that is already on stays on.</summary>
