@@ -57,7 +57,6 @@ namespace Host
                         touches.RemoveAll(t => t.fingerId == touch.fingerId);
                         touches.Add(touch);
                         Input.SetTouches(touches.ToArray());
-                        Input.SetMouse(new Vector3(touch.position.x, touch.position.y, 0f), phase != TouchPhase.Ended);
                         return null;
                     }
                 case "key":

@@ -25,10 +25,6 @@ public class BuyShopModule : BaseNetworkInterface
 		}
 		else if ( node["reward"][0]["cost_type"].AsInt == (int)CostType.COOKIE )
 		{
-			ushort cId = node["id"].Asushort;
-			int amount = node["amount"].AsInt;
-			CostType type = (CostType)node["cost_type"].AsInt;
-
 			CookieBuyPopupPanel cookieBuy = UIManager.Instance.OpenPanel<CookieBuyPopupPanel>( UIKey.popup_buy_cookie );
 			if ( cookieBuy )
 			{

@@ -27,8 +27,8 @@ public class FriendsPanel : BasePanel
     
     [HideInInspector] public PopupButtons m_PopupButtons;
     /// <summary>
-    /// The list and the sort actions are static, so every instance shares them; the Count check in
-    /// Awake keeps the actions from being added twice.
+    /// The list is static, so every instance shares it; the sort actions are bound to this panel,
+    /// and the Count check in Awake keeps them from being added twice.
     /// </summary>
     static List<friendInfo> m_FriendInfoList = new List<friendInfo>();
     IOrderedEnumerable<friendInfo> m_curEnumerable;

@@ -113,7 +113,6 @@ namespace GameServer
 		public int daily_gold_count;
 
 		// dates
-		public DateTime created = DateTime.UtcNow;
 		public DateTime last_login = DateTime.UtcNow;
 		public DateTime? prev_last_login;
 		public int login_count;

@@ -13,7 +13,6 @@ namespace GameServer
 		public int content_type;
 		public string content = "";
 		public int cookie_id, support_max, support_count;   // a cookie request's cookie and progress
-		public DateTime date = DateTime.UtcNow;
 	}
 
 	public class Club
@@ -29,7 +28,6 @@ namespace GameServer
 		public int goal_count;
 		public string identify_code = "";
 		public ushort shard_id = 1;
-		public DateTime created = DateTime.UtcNow;
 		/// <summary>Member user_idx -> authority (3 = master).</summary>
 		public Dictionary<ulong, int> members = new Dictionary<ulong, int>();
 		public List<ClubHistory> history = new List<ClubHistory>();

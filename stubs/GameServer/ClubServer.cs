@@ -57,12 +57,6 @@ namespace GameServer
 			m_Listener.Stop();
 		}
 
-		/// <summary>A cookie request's progress, for the web API's history (null when it is not open).</summary>
-		public CookieRequest Request(ulong history_idx)
-		{
-			lock (Lock) return Requests.TryGetValue(history_idx, out var r) ? r : null;
-		}
-
 		void OnClosed(Conn c)
 		{
 			lock (Lock)

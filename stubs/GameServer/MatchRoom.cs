@@ -1,6 +1,5 @@
 // Stand-in for the game's world server: a two-player match room (join, load, ready, start, turns, relay, resync, result).
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using GAME_COMMONHEADPACKET;
 using GAME_PROTOCOL;

@@ -26,6 +26,10 @@ namespace GameServer
 				{
 					attend = true;
 				}
+				else if (args[i] == "--tutorial")
+				{
+					AccountStore.StartTutorialDone = false;
+				}
 			}
 
 			Server server = Server.Start(port);

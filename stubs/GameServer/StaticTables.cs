@@ -1,5 +1,4 @@
 // Stand-in for the game's web API: the static tables (staticdata.json) the server reads for its rules.
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -16,7 +15,7 @@ namespace GameServer
 	/// <summary>OvenType numbers (src/Didaccino/CS/Protocol/OvenType.cs).</summary>
 	public static class OvenKind
 	{
-		public const int Free = 1, League = 2, Normal = 4, Rare = 5, SuperRare = 6, Event = 7, Club = 8, Gold = 9, Coupon = 125;
+		public const int Free = 1, League = 2, Normal = 4, Event = 7, Club = 8;
 	}
 
 	public class ShopItem

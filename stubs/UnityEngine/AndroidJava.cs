@@ -57,11 +57,6 @@ namespace UnityEngine
 			Dispatch(methodName, args);
 		}
 
-		public T CallStatic<T>(string methodName, params object[] args)
-		{
-			return As<T>(Dispatch(methodName, args));
-		}
-
 		public T Get<T>(string fieldName)
 		{
 			return As<T>(Dispatch(fieldName, new object[0]));

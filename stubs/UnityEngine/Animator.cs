@@ -24,18 +24,14 @@ namespace UnityEngine
 	{
 		readonly string m_Name;
 		readonly float m_Length;
-		readonly float m_NormalizedTime;
 
-		internal AnimatorStateInfo(string name, float length, float normalizedTime)
+		internal AnimatorStateInfo(string name, float length)
 		{
 			m_Name = name;
 			m_Length = length;
-			m_NormalizedTime = normalizedTime;
 		}
 
 		public float length { get { return m_Length; } }
-
-		public float normalizedTime { get { return m_NormalizedTime; } }
 
 		public bool IsName(string name)
 		{
@@ -66,7 +62,6 @@ namespace UnityEngine
 
 		string m_State;
 		int m_Generation;
-		float m_StateStart;
 
 		/// <summary>Advances the pending animation events by dt seconds of game time; the frame loop calls it once per frame.</summary>
 		internal static void Tick(float dt)
@@ -188,7 +183,6 @@ namespace UnityEngine
 			CancelPending();
 			m_State = stateName;
 			float elapsed = normalizedTime * StateLength(stateName);
-			m_StateStart = Time.time - elapsed;
 			Schedule(elapsed, true);
 		}
 
@@ -215,7 +209,6 @@ namespace UnityEngine
 			}
 			CancelPending();
 			float elapsed = normalizedTime * StateLength(m_State);
-			m_StateStart = Time.time - elapsed;
 			Schedule(elapsed, false);
 		}
 
@@ -227,10 +220,10 @@ namespace UnityEngine
 		{
 			if (m_State == null)
 			{
-				return new AnimatorStateInfo(null, 1f, 0f);
+				return new AnimatorStateInfo(null, 1f);
 			}
 			float length = StateLength(m_State);
-			return new AnimatorStateInfo(m_State, length, (Time.time - m_StateStart) * speed / length);
+			return new AnimatorStateInfo(m_State, length);
 		}
 	}
 

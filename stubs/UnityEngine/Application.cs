@@ -14,8 +14,6 @@ namespace UnityEngine
 
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 
-		public static bool isPlaying { get { return true; } }
-
 		public static string version
 		{
 			get

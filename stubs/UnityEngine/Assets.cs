@@ -35,8 +35,6 @@ namespace UnityEngine
 	{
 		Material[] m_Materials = new Material[] { new Material(Shader.Find("Sprites/Default")) };
 
-		public bool enabled { get; set; } = true;
-
 		public Material[] sharedMaterials
 		{
 			get { return m_Materials; }
@@ -111,8 +109,6 @@ namespace UnityEngine
 		}
 
 		public string text { get { return Encoding.UTF8.GetString(m_Bytes); } }
-
-		public byte[] bytes { get { return m_Bytes; } }
 	}
 
 	/// <summary>A bundle: a bundle file here is the plainest form, a JSON object of asset paths to their text (other bytes give

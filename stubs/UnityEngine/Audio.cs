@@ -4,7 +4,6 @@ namespace UnityEngine
 	public enum AudioDataLoadState
 	{
 		Unloaded = 0,
-		Loading = 1,
 		Loaded = 2,
 		Failed = 3,
 	}

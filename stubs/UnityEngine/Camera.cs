@@ -6,10 +6,8 @@ namespace UnityEngine
 	public enum CameraClearFlags
 	{
 		Skybox = 1,
-		Color = 2,
 		SolidColor = 2,
 		Depth = 3,
-		Nothing = 4,
 	}
 
 	public static class Screen
@@ -59,7 +57,6 @@ namespace UnityEngine
 		public float orthographicSize { get; set; }
 		public Rect rect { get; set; }
 		public CameraClearFlags clearFlags { get; set; }
-		public float depth { get; set; }
 		public int cullingMask { get; set; }
 		public float nearClipPlane { get; set; }
 
@@ -88,12 +85,6 @@ namespace UnityEngine
 				p.height != 0f ? (position.y - p.y) / p.height : 0f, position.z);
 		}
 
-		public Vector3 ViewportToScreenPoint(Vector3 position)
-		{
-			Rect p = pixelRect;
-			return new Vector3(p.x + position.x * p.width, p.y + position.y * p.height, position.z);
-		}
-
 		// z of the viewport point is the distance in front of the camera.
 		public Vector3 ViewportToWorldPoint(Vector3 position)
 		{
@@ -113,7 +104,6 @@ namespace UnityEngine
 		}
 
 		public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
-		public Vector3 WorldToScreenPoint(Vector3 position) { return ViewportToScreenPoint(WorldToViewportPoint(position)); }
 
 		public Ray ScreenPointToRay(Vector3 position)
 		{

@@ -51,10 +51,6 @@ namespace UnityEngine
 	{
 	}
 
-	public sealed class WaitForFixedUpdate : YieldInstruction
-	{
-	}
-
 	public abstract class CustomYieldInstruction : IEnumerator, IYieldWait
 	{
 		public abstract bool keepWaiting { get; }
@@ -106,10 +102,6 @@ namespace UnityEngine
 		public virtual bool isDone { get { return m_IsDone; } }
 
 		public virtual float progress { get { return m_Progress; } }
-
-		public bool allowSceneActivation { get; set; } = true;
-
-		public int priority { get; set; }
 
 		bool IYieldWait.KeepWaiting { get { return !isDone; } }
 	}

@@ -12,19 +12,11 @@ namespace UnityEngine
 
 		public static void Log(object message) { Write(LogType.Log, Text(message), string.Empty); }
 
-		public static void Log(object message, Object context) { Log(message); }
-
 		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, Format(format, args), string.Empty); }
 
 		public static void LogWarning(object message) { Write(LogType.Warning, Text(message), string.Empty); }
 
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
-
-		public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, Format(format, args), string.Empty); }
-
 		public static void LogError(object message) { Write(LogType.Error, Text(message), string.Empty); }
-
-		public static void LogError(object message, Object context) { LogError(message); }
 
 		public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, Format(format, args), string.Empty); }
 
@@ -42,8 +34,6 @@ namespace UnityEngine
 			}
 			Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, trace.ToString());
 		}
-
-		public static void LogException(Exception exception, Object context) { LogException(exception); }
 
 		static string Text(object message)
 		{

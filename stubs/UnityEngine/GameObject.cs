@@ -23,13 +23,6 @@ namespace UnityEngine
 
 		public GameObject(string name) : this(name, false, false) { }
 
-		public GameObject(string name, params Type[] components) : this(name, false, false)
-		{
-			if (components != null)
-				foreach (Type t in components)
-					AddComponent(t);
-		}
-
 		internal GameObject(string name, bool asset, bool suspended)
 		{
 			base.SetName(name);
@@ -57,8 +50,6 @@ namespace UnityEngine
 			get { return m_Layer; }
 			set { m_Layer = value; }
 		}
-
-		public bool CompareTag(string tag) { return m_Tag == tag; }
 
 		public bool activeSelf { get { return m_ActiveSelf; } }
 
@@ -136,24 +127,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public T[] GetComponents<T>()
-		{
-			List<T> list = new List<T>();
-			foreach (Component c in m_Components)
-				if (c is T t)
-					list.Add(t);
-			return list.ToArray();
-		}
-
-		public Component[] GetComponents(Type type)
-		{
-			List<Component> list = new List<Component>();
-			foreach (Component c in m_Components)
-				if (type.IsInstanceOfType(c))
-					list.Add(c);
-			return list.ToArray();
-		}
-
 		public T GetComponentInChildren<T>()
 		{
 			return GetComponentInChildren<T>(false);
@@ -214,11 +187,6 @@ namespace UnityEngine
 					return (T)(object)c;
 			}
 			return default(T);
-		}
-
-		public void SendMessage(string methodName)
-		{
-			SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
 		}
 
 		public void SendMessage(string methodName, object value)

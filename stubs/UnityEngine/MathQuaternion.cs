@@ -31,51 +31,6 @@ namespace UnityEngine
 
 		public static Quaternion Euler(Vector3 euler) { return Euler(euler.x, euler.y, euler.z); }
 
-		public Vector3 eulerAngles
-		{
-			get
-			{
-				Quaternion q = Normalize(this);
-				float m12 = 2f * (q.y * q.z - q.w * q.x);
-				float sx = Mathf.Clamp(-m12, -1f, 1f);
-				float ex = (float)Math.Asin(sx);
-				float ey, ez;
-				if (Math.Abs(sx) < 0.99999f)
-				{
-					float m02 = 2f * (q.x * q.z + q.w * q.y);
-					float m22 = 1f - 2f * (q.x * q.x + q.y * q.y);
-					float m10 = 2f * (q.x * q.y + q.w * q.z);
-					float m11 = 1f - 2f * (q.x * q.x + q.z * q.z);
-					ey = (float)Math.Atan2(m02, m22);
-					ez = (float)Math.Atan2(m10, m11);
-				}
-				else
-				{
-					float m20 = 2f * (q.x * q.z - q.w * q.y);
-					float m00 = 1f - 2f * (q.y * q.y + q.z * q.z);
-					ey = (float)Math.Atan2(-m20, m00);
-					ez = 0f;
-				}
-				return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
-			}
-			set { this = Euler(value); }
-		}
-
-		static float Wrap(float a)
-		{
-			a %= 360f;
-			if (a < 0f) a += 360f;
-			if (a >= 360f) a -= 360f;
-			return a;
-		}
-
-		public static Quaternion Normalize(Quaternion q)
-		{
-			float m = (float)Math.Sqrt(Dot(q, q));
-			if (m < Mathf.Epsilon) return identity;
-			return new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
-		}
-
 		public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
 
 		public static Quaternion Inverse(Quaternion q)

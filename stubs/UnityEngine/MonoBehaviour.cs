@@ -1,4 +1,4 @@
-// Stand-in for the game engine (UnityEngine): MonoBehaviour (coroutines, Invoke, InvokeRepeating, CancelInvoke).
+// Stand-in for the game engine (UnityEngine): MonoBehaviour (coroutines, Invoke, InvokeRepeating).
 using System;
 using System.Collections;
 using System.Reflection;
@@ -7,11 +7,6 @@ namespace UnityEngine
 {
 	public class MonoBehaviour : Behaviour
 	{
-		public static void print(object message)
-		{
-			Debug.Log(message);
-		}
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			return Coroutines.Start(this, routine, null);
@@ -62,12 +57,6 @@ namespace UnityEngine
 					c.Finish();
 		}
 
-		public void StopCoroutine(Coroutine routine)
-		{
-			if (routine != null && ReferenceEquals(routine.m_Owner, this))
-				routine.Finish();
-		}
-
 		public void StopAllCoroutines()
 		{
 			foreach (Coroutine c in EngineLoop.s_Coroutines)
@@ -89,28 +78,6 @@ namespace UnityEngine
 				Due = Time.time + Math.Max(0f, time),
 				Repeat = repeatRate
 			});
-		}
-
-		public void CancelInvoke()
-		{
-			foreach (EngineLoop.InvokeEntry e in EngineLoop.s_Invokes)
-				if (ReferenceEquals(e.Owner, this))
-					e.Cancelled = true;
-		}
-
-		public void CancelInvoke(string methodName)
-		{
-			foreach (EngineLoop.InvokeEntry e in EngineLoop.s_Invokes)
-				if (ReferenceEquals(e.Owner, this) && e.Method == methodName)
-					e.Cancelled = true;
-		}
-
-		public bool IsInvoking()
-		{
-			foreach (EngineLoop.InvokeEntry e in EngineLoop.s_Invokes)
-				if (ReferenceEquals(e.Owner, this) && !e.Cancelled)
-					return true;
-			return false;
 		}
 
 		public bool IsInvoking(string methodName)

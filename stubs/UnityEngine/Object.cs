@@ -23,8 +23,6 @@ namespace UnityEngine
 
 		internal virtual void SetName(string value) { m_Name = value; }
 
-		public int GetInstanceID() { return m_InstanceId; }
-
 		public override string ToString()
 		{
 			return (name ?? string.Empty) + " (" + GetType().FullName + ")";
@@ -84,46 +82,14 @@ namespace UnityEngine
 			EngineLoop.QueueDestroy(obj, t);
 		}
 
-		public static void DestroyImmediate(Object obj)
-		{
-			if (IsNull(obj))
-				return;
-			EngineLoop.DestroyNow(obj);
-		}
-
 		public static Object Instantiate(Object original)
 		{
 			return Prefabs.Instantiate(original, null, false, false, default(Vector3), default(Quaternion));
 		}
 
-		public static Object Instantiate(Object original, Transform parent)
-		{
-			return Prefabs.Instantiate(original, parent, false, false, default(Vector3), default(Quaternion));
-		}
-
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-		{
-			return Prefabs.Instantiate(original, parent, instantiateInWorldSpace, false, default(Vector3), default(Quaternion));
-		}
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			return Prefabs.Instantiate(original, null, true, true, position, rotation);
-		}
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-		{
-			return Prefabs.Instantiate(original, parent, true, true, position, rotation);
-		}
-
 		public static T Instantiate<T>(T original) where T : Object
 		{
 			return (T)Instantiate((Object)original);
-		}
-
-		public static T Instantiate<T>(T original, Transform parent) where T : Object
-		{
-			return (T)Instantiate((Object)original, parent);
 		}
 
 		public static T FindObjectOfType<T>() where T : Object
@@ -144,11 +110,6 @@ namespace UnityEngine
 			foreach (Object o in EngineLoop.LiveObjects(type))
 				return o;
 			return null;
-		}
-
-		public static Object[] FindObjectsOfType(Type type)
-		{
-			return new List<Object>(EngineLoop.LiveObjects(type)).ToArray();
 		}
 	}
 }

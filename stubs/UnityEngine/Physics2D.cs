@@ -7,31 +7,19 @@ namespace UnityEngine
 {
 	public struct ContactPoint2D
 	{
-		internal Vector2 m_Point;
 		internal Vector2 m_Normal;
-		internal Collider2D m_Collider;
-		internal Collider2D m_OtherCollider;
 
-		public Vector2 point { get { return m_Point; } }
 		// Points from the other collider towards this one.
 		public Vector2 normal { get { return m_Normal; } }
-		public Collider2D collider { get { return m_Collider; } }
-		public Collider2D otherCollider { get { return m_OtherCollider; } }
 	}
 
 	public class Collision2D
 	{
 		internal Collider2D m_Collider;
-		internal Collider2D m_OtherCollider;
 		internal Rigidbody2D m_Rigidbody;
-		internal Rigidbody2D m_OtherRigidbody;
 		internal ContactPoint2D[] m_Contacts = new ContactPoint2D[0];
 
 		// The other side of the contact, as the receiver sees it.
-		public Collider2D collider { get { return m_Collider; } }
-		public Collider2D otherCollider { get { return m_OtherCollider; } }
-		public Rigidbody2D rigidbody { get { return m_Rigidbody; } }
-		public Rigidbody2D otherRigidbody { get { return m_OtherRigidbody; } }
 		public ContactPoint2D[] contacts { get { return m_Contacts; } }
 		public Transform transform { get { return m_Rigidbody != null ? m_Rigidbody.transform : m_Collider.transform; } }
 		public GameObject gameObject { get { return m_Rigidbody != null ? m_Rigidbody.gameObject : m_Collider.gameObject; } }
@@ -43,14 +31,10 @@ namespace UnityEngine
 		internal Vector2 m_Point;
 		internal Vector2 m_Normal;
 		internal float m_Distance;
-		internal float m_Fraction;
 
 		public Collider2D collider { get { return m_Collider; } }
 		public Vector2 point { get { return m_Point; } }
 		public Vector2 normal { get { return m_Normal; } }
-		public float distance { get { return m_Distance; } }
-		public float fraction { get { return m_Fraction; } }
-		public Rigidbody2D rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
 
 		public Transform transform
 		{
@@ -67,9 +51,7 @@ namespace UnityEngine
 
 	public static class Physics2D
 	{
-		public const int IgnoreRaycastLayer = 4;
 		public const int DefaultRaycastLayers = -5;
-		public const int AllLayers = -1;
 
 		// Relative speeds below this bounce without restitution, as in the engine.
 		const float VelocityThreshold = 1f;
@@ -97,7 +79,6 @@ namespace UnityEngine
 		{
 			public Vector2 normal;  // from a to b
 			public float penetration;
-			public Vector2 point;
 		}
 
 		sealed class Pair
@@ -293,7 +274,6 @@ namespace UnityEngine
 				float dist = d.magnitude;
 				c.normal = dist > 1E-06f ? d / dist : Vector2.up;
 				c.penetration = a.radius + b.radius - dist;
-				c.point = a.center + c.normal * (a.radius - c.penetration * 0.5f);
 				return c.penetration >= -ContactMargin;
 			}
 			if (a.isCircle && !b.isCircle)
@@ -311,9 +291,6 @@ namespace UnityEngine
 			float px = a.half.x + b.half.x - Math.Abs(delta.x);
 			float py = a.half.y + b.half.y - Math.Abs(delta.y);
 			if (px < -ContactMargin || py < -ContactMargin) return false;
-			float lox = Math.Max(a.center.x - a.half.x, b.center.x - b.half.x), hix = Math.Min(a.center.x + a.half.x, b.center.x + b.half.x);
-			float loy = Math.Max(a.center.y - a.half.y, b.center.y - b.half.y), hiy = Math.Min(a.center.y + a.half.y, b.center.y + b.half.y);
-			c.point = new Vector2((lox + hix) * 0.5f, (loy + hiy) * 0.5f);
 			if (px < py)
 			{
 				c.normal = new Vector2(delta.x >= 0f ? 1f : -1f, 0f);
@@ -342,16 +319,15 @@ namespace UnityEngine
 				c.penetration = circle.radius - dist;
 				if (c.penetration < -ContactMargin) return false;
 				c.normal = dist > 1E-06f ? d / dist : (box.center - p).normalized;
-				c.point = q;
 				return true;
 			}
 			// Centre inside the box: leave through the nearest face.
 			float l = p.x - lo.x, r = hi.x - p.x, bt = p.y - lo.y, t = hi.y - p.y;
 			float m = Math.Min(Math.Min(l, r), Math.Min(bt, t));
-			if (m == l) { c.normal = new Vector2(1f, 0f); c.point = new Vector2(lo.x, p.y); }
-			else if (m == r) { c.normal = new Vector2(-1f, 0f); c.point = new Vector2(hi.x, p.y); }
-			else if (m == bt) { c.normal = new Vector2(0f, 1f); c.point = new Vector2(p.x, lo.y); }
-			else { c.normal = new Vector2(0f, -1f); c.point = new Vector2(p.x, hi.y); }
+			if (m == l) c.normal = new Vector2(1f, 0f);
+			else if (m == r) c.normal = new Vector2(-1f, 0f);
+			else if (m == bt) c.normal = new Vector2(0f, 1f);
+			else c.normal = new Vector2(0f, -1f);
 			c.penetration = circle.radius + m;
 			return true;
 		}
@@ -384,16 +360,16 @@ namespace UnityEngine
 			{
 				string method = "OnCollision" + phase + "2D";
 				bool exit = phase == "Exit";
-				SendTo(p.a, p.ra, method, MakeCollision(p.a, p.ra, p.b, p.rb, -p.contact.normal, p.contact.point, exit));
-				SendTo(p.b, p.rb, method, MakeCollision(p.b, p.rb, p.a, p.ra, p.contact.normal, p.contact.point, exit));
+				SendTo(p.a, p.ra, method, MakeCollision(p.b, p.rb, -p.contact.normal, exit));
+				SendTo(p.b, p.rb, method, MakeCollision(p.a, p.ra, p.contact.normal, exit));
 			}
 		}
 
-		static Collision2D MakeCollision(Collider2D self, Rigidbody2D selfBody, Collider2D other, Rigidbody2D otherBody, Vector2 normal, Vector2 point, bool exit)
+		static Collision2D MakeCollision(Collider2D other, Rigidbody2D otherBody, Vector2 normal, bool exit)
 		{
-			var c = new Collision2D { m_Collider = other, m_OtherCollider = self, m_Rigidbody = otherBody, m_OtherRigidbody = selfBody };
+			var c = new Collision2D { m_Collider = other, m_Rigidbody = otherBody };
 			if (!exit)
-				c.m_Contacts = new[] { new ContactPoint2D { m_Point = point, m_Normal = normal, m_Collider = other, m_OtherCollider = self } };
+				c.m_Contacts = new[] { new ContactPoint2D { m_Normal = normal } };
 			return c;
 		}
 
@@ -438,11 +414,6 @@ namespace UnityEngine
 			return hits.Count > 0 ? hits[0] : new RaycastHit2D();
 		}
 
-		public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction)
-		{
-			return CircleCast(origin, radius, direction, Mathf.Infinity, DefaultRaycastLayers);
-		}
-
 		public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance)
 		{
 			return CircleCast(origin, radius, direction, distance, DefaultRaycastLayers);
@@ -457,11 +428,6 @@ namespace UnityEngine
 		public static RaycastHit2D[] CircleCastAll(Vector2 origin, float radius, Vector2 direction)
 		{
 			return CircleCastAll(origin, radius, direction, Mathf.Infinity, DefaultRaycastLayers);
-		}
-
-		public static RaycastHit2D[] CircleCastAll(Vector2 origin, float radius, Vector2 direction, float distance)
-		{
-			return CircleCastAll(origin, radius, direction, distance, DefaultRaycastLayers);
 		}
 
 		public static RaycastHit2D[] CircleCastAll(Vector2 origin, float radius, Vector2 direction, float distance, int layerMask)
@@ -491,7 +457,6 @@ namespace UnityEngine
 					m_Point = point,
 					m_Normal = normal,
 					m_Distance = t,
-					m_Fraction = float.IsInfinity(distance) || distance <= 0f ? 0f : t / distance,
 				});
 			}
 			hits.Sort((p, q) => p.m_Distance.CompareTo(q.m_Distance));

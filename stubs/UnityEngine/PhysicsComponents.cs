@@ -101,16 +101,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Bounds bounds
-		{
-			get
-			{
-				Physics2D.Shape s = GetShape();
-				Vector2 half = s.isCircle ? new Vector2(s.radius, s.radius) : s.half;
-				return new Bounds(new Vector3(s.center.x, s.center.y, transform.position.z), new Vector3(half.x * 2f, half.y * 2f, 0f));
-			}
-		}
-
 		internal Vector2 WorldScale()
 		{
 			Vector3 s = transform.localScale;
@@ -180,7 +170,6 @@ namespace UnityEngine
 	{
 		public BoxCollider() { size = Vector3.one; }
 
-		public Vector3 center { get; set; }
 		public Vector3 size { get; set; }
 	}
 
@@ -197,13 +186,6 @@ namespace UnityEngine
 			s_Names[4] = "Water";
 			s_Names[5] = "UI";
 		}
-
-		int m_Mask;
-
-		public int value { get { return m_Mask; } set { m_Mask = value; } }
-
-		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
-		public static implicit operator LayerMask(int intVal) { LayerMask m = new LayerMask(); m.m_Mask = intVal; return m; }
 
 		// The engine's built-in layers keep their numbers; any other name gets the next free user layer
 		// (8 and up) the first time it is asked for, and keeps it for the process.

@@ -136,18 +136,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static void DeleteAll()
-		{
-			lock (s_Lock)
-			{
-				Load();
-				s_Ints.Clear();
-				s_Floats.Clear();
-				s_Strings.Clear();
-				Write();
-			}
-		}
-
 		public static void Save()
 		{
 			lock (s_Lock)

@@ -37,14 +37,6 @@ namespace UnityEngine
 			return LoadAll(path, typeof(Object));
 		}
 
-		public static T[] LoadAll<T>(string path) where T : Object
-		{
-			List<T> list = new List<T>();
-			foreach (Object o in LoadAll(path, typeof(T)))
-				list.Add((T)o);
-			return list.ToArray();
-		}
-
 		public static Object[] LoadAll(string path, Type systemTypeInstance)
 		{
 			path = Normalize(path);

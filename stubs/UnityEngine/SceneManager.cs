@@ -8,13 +8,7 @@ namespace UnityEngine.SceneManagement
 	{
 		internal int m_BuildIndex;
 
-		public int buildIndex { get { return m_BuildIndex; } }
-
 		public string name { get { return "Scene" + m_BuildIndex; } }
-
-		public bool isLoaded { get { return true; } }
-
-		public bool IsValid() { return m_BuildIndex >= 0; }
 	}
 
 	public static class SceneManager
@@ -33,19 +27,6 @@ namespace UnityEngine.SceneManagement
 		public static void LoadScene(int sceneBuildIndex)
 		{
 			s_Pending = sceneBuildIndex;
-		}
-
-		/// <summary>By name: "Scene&lt;index&gt;" (the name Scene gives) or the index itself.</summary>
-		public static void LoadScene(string sceneName)
-		{
-			string n = sceneName ?? string.Empty;
-			if (n.StartsWith("Scene", StringComparison.Ordinal))
-				n = n.Substring(5);
-			int index;
-			if (int.TryParse(n, out index))
-				LoadScene(index);
-			else
-				Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings.");
 		}
 
 		public static Scene GetActiveScene()

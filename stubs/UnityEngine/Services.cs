@@ -5,11 +5,7 @@ namespace UnityEngine
 {
 	public enum AndroidActivityIndicatorStyle
 	{
-		DontShow = -1,
-		Large = 0,
-		InversedLarge = 1,
 		Small = 2,
-		InversedSmall = 3,
 	}
 
 	public static class Handheld
@@ -30,7 +26,6 @@ namespace UnityEngine
 	public static class SleepTimeout
 	{
 		public const int NeverSleep = -1;
-		public const int SystemSetting = -2;
 	}
 
 	public static class SystemInfo

@@ -18,13 +18,5 @@ namespace UnityEngine
 			get { return EngineLoop.s_TimeScale; }
 			set { EngineLoop.s_TimeScale = value < 0f ? 0f : value; }
 		}
-
-		public static float fixedDeltaTime
-		{
-			get { return EngineLoop.FixedStep; }
-			set { EngineLoop.FixedStep = value; }
-		}
-
-		public static int frameCount { get { return EngineLoop.s_FrameCount; } }
 	}
 }

@@ -21,11 +21,6 @@ namespace UnityEngine
 			set { SetParent(value, true); }
 		}
 
-		public void SetParent(Transform p)
-		{
-			SetParent(p, true);
-		}
-
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
 			SetParentInternal(p, worldPositionStays);
@@ -54,17 +49,6 @@ namespace UnityEngine
 				position = pos;
 				rotation = rot;
 				m_LocalScale = p == null ? scale : Div(scale, p.lossyScale);
-			}
-		}
-
-		public Transform root
-		{
-			get
-			{
-				Transform t = this;
-				while (t.m_Parent != null)
-					t = t.m_Parent;
-				return t;
 			}
 		}
 
@@ -105,26 +89,7 @@ namespace UnityEngine
 
 		public Transform FindChild(string n) { return Find(n); }
 
-		public void DetachChildren()
-		{
-			foreach (Transform c in m_Children.ToArray())
-				c.SetParent(null, true);
-		}
-
 		public int GetSiblingIndex() { return m_Parent != null ? m_Parent.m_Children.IndexOf(this) : 0; }
-
-		public void SetSiblingIndex(int index)
-		{
-			if (m_Parent == null)
-				return;
-			List<Transform> list = m_Parent.m_Children;
-			list.Remove(this);
-			list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
-		}
-
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
 		public IEnumerator GetEnumerator()
 		{
@@ -177,12 +142,6 @@ namespace UnityEngine
 		{
 			get { return m_Parent == null ? m_LocalScale : Mul(m_Parent.lossyScale, m_LocalScale); }
 		}
-
-		public Vector3 right { get { return TransformMath.Rotate(rotation, new Vector3(1f, 0f, 0f)); } }
-
-		public Vector3 up { get { return TransformMath.Rotate(rotation, new Vector3(0f, 1f, 0f)); } }
-
-		public Vector3 forward { get { return TransformMath.Rotate(rotation, new Vector3(0f, 0f, 1f)); } }
 
 		public Vector3 TransformPoint(Vector3 p)
 		{

@@ -72,10 +72,6 @@ namespace UnityEngine
 
 		public string error { get { return m_Error; } }
 
-		public byte[] bytes { get { return m_IsDone ? m_Bytes : new byte[0]; } }
-
-		public string text { get { return m_IsDone ? Encoding.UTF8.GetString(m_Bytes) : string.Empty; } }
-
 		public Texture2D texture
 		{
 			get
@@ -131,16 +127,6 @@ namespace UnityEngine
 		public void AddField(string fieldName, int i)
 		{
 			AddField(fieldName, i.ToString());
-		}
-
-		public Dictionary<string, string> headers
-		{
-			get
-			{
-				Dictionary<string, string> h = new Dictionary<string, string>();
-				h["Content-Type"] = "application/x-www-form-urlencoded";
-				return h;
-			}
 		}
 
 		public byte[] data

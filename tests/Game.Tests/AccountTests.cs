@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Linq;
 using GameServer;
 using UnityEngine;
@@ -13,38 +12,6 @@ public class AccountTests
 {
     internal const string Gold = "LobbyPanel/TopInfo/Gold/Count";
     internal const string Jewel = "LobbyPanel/TopInfo/Jewel/Count";
-
-    internal static string Shown(int amount)
-    {
-        return amount.ToString("#,##0", CultureInfo.InvariantCulture);
-    }
-
-    internal static void WaitTitle(GameHarness game)
-    {
-        Assert.True(game.RunUntil(() => GameHarness.Find("TitlePanel/Buttons/GuestBtn") != null), game.Tail());
-        game.Run(1f); // the title ignores presses during its first second
-    }
-
-    /// <summary>Guest login of a new account with that nickname, up to the lobby with its event popup closed.</summary>
-    internal static Account GuestToLobby(GameHarness game, string nick)
-    {
-        WaitTitle(game);
-        game.Click("TitlePanel/Buttons/GuestBtn");
-        game.Click("popup_notice_yn/OkBtn");
-        return NicknameToLobby(game, nick);
-    }
-
-    internal static Account NicknameToLobby(GameHarness game, string nick)
-    {
-        game.Type("popup_nickname/Input", nick);
-        game.Click("popup_nickname/OkBtn");
-        game.Click("popup_Event/CloseBtn");
-        game.Run(0.5f);
-        Account account = game.Server.Accounts.FindByNick(nick);
-        Assert.NotNull(account);
-        Assert.Equal(account.user_idx, AccountManager.user_idx);
-        return account;
-    }
 
     internal static void OpenSettings(GameHarness game)
     {
@@ -64,9 +31,9 @@ public class AccountTests
     {
         using (GameHarness game = new GameHarness())
         {
-            WaitTitle(game);
+            game.WaitTitle();
             game.Click("TitlePanel/Buttons/FacebookBtn");
-            Account account = NicknameToLobby(game, "Fiona");
+            Account account = game.NicknameToLobby("Fiona");
             Assert.Equal(LoginType.facebook, AlvaraManager.Instance.m_LoginType);
             Assert.Equal(account.pub_id, AlvaraManager.Instance.m_AlvaraUserId);
             Assert.Equal((int)LoginType.facebook, PlayerPrefs.GetInt("LoginType"));
@@ -88,7 +55,7 @@ public class AccountTests
     {
         using (GameHarness game = new GameHarness())
         {
-            WaitTitle(game);
+            game.WaitTitle();
             game.Click("TitlePanel/Buttons/WeChatBtn");
             game.Run(1f);
             Assert.Contains(game.Log, l => l.Contains("Not supported platform IsWeChatInstalled"));
@@ -106,7 +73,7 @@ public class AccountTests
         {
             Account other = game.Server.Accounts.Create("someone-else", 0);
             other.nick_name = "Taken";
-            WaitTitle(game);
+            game.WaitTitle();
             game.Click("TitlePanel/Buttons/GuestBtn");
             game.Click("popup_notice_yn/OkBtn");
 
@@ -120,7 +87,7 @@ public class AccountTests
                 Assert.NotNull(GameHarness.Find("popup_nickname/Input"));
             }
 
-            Account account = NicknameToLobby(game, "Freddy");
+            Account account = game.NicknameToLobby("Freddy");
             Assert.Equal("Freddy", GameHarness.Text("StadiumPanel/NickName"));
             Assert.Equal("Taken", other.nick_name);
             Assert.NotEqual(other.user_idx, account.user_idx);
@@ -134,7 +101,7 @@ public class AccountTests
         using (GameHarness game = new GameHarness())
         {
             game.Server.Accounts.MinVersion = "99.0.0";
-            WaitTitle(game);
+            game.WaitTitle();
             game.Click("TitlePanel/Buttons/GuestBtn");
             game.Click("popup_notice_yn/OkBtn");
             Assert.True(game.RunUntil(() => GameHarness.Find("popup_notice/Text") != null), game.Tail());
@@ -154,7 +121,7 @@ public class AccountTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account account = GuestToLobby(game, "Gina");
+            Account account = game.ToLobby("Gina");
             OpenSettings(game);
             Assert.False(FacebookTicked());
 
@@ -180,9 +147,9 @@ public class AccountTests
     {
         using (GameHarness game = new GameHarness())
         {
-            WaitTitle(game);
+            game.WaitTitle();
             game.Click("TitlePanel/Buttons/FacebookBtn");
-            Account facebook = NicknameToLobby(game, "Fiona");
+            Account facebook = game.NicknameToLobby("Fiona");
             OpenSettings(game);
             Assert.True(FacebookTicked());
 
@@ -192,10 +159,7 @@ public class AccountTests
             Assert.False(PlayerPrefs.HasKey("LoginType"));
             Assert.Null(GameHarness.Find("LobbyPanel"));
 
-            game.Run(1f);
-            game.Click("TitlePanel/Buttons/GuestBtn");
-            game.Click("popup_notice_yn/OkBtn");
-            Account guest = NicknameToLobby(game, "Gus");
+            Account guest = game.ToLobby("Gus");
             OpenSettings(game);
             game.Click("popup_setting/FacebookBtn");
             Assert.True(game.RunUntil(() => GameHarness.Find("popup_notice_yn/Text") != null), game.Tail());
@@ -216,7 +180,7 @@ public class AccountTests
     {
         using (GameHarness game = new GameHarness())
         {
-            GuestToLobby(game, "Quinn");
+            game.ToLobby("Quinn");
             Input.SetKeyDown(KeyCode.Escape);
             Assert.True(game.RunUntil(() => GameHarness.Find("popup_quit/OkBtn") != null, 5f), game.Tail());
             game.Click("popup_quit/CancelBtn");
@@ -241,7 +205,7 @@ public class AccountTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account account = GuestToLobby(game, "Rhea");
+            Account account = game.ToLobby("Rhea");
             game.Server.World.Stop();
             Assert.True(game.RunUntil(() => !Singleton<ClientMGR>.Instance.IsWorldConnected, 10f), game.Tail());
 
@@ -254,8 +218,8 @@ public class AccountTests
             game.Server.World.Start(game.Server.WorldPort);
 
             game.Click("StadiumPanel/StartBtn");
-            Assert.True(game.RunUntil(() => GameHarness.Text(Gold) == Shown(account.gold), 15f), game.Tail());
-            Assert.Equal(Shown(account.jewel), GameHarness.Text(Jewel));
+            Assert.True(game.RunUntil(() => GameHarness.Text(Gold) == GameHarness.Shown(account.gold), 15f), game.Tail());
+            Assert.Equal(GameHarness.Shown(account.jewel), GameHarness.Text(Jewel));
             Assert.Equal(account.gold, AccountManager.gold);
             Assert.Equal(3, AccountManager.m_LeagueOven.open_count);
             Assert.True(Singleton<ClientMGR>.Instance.IsWorldConnected);

@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Linq;
 using System.Text.Json.Nodes;
 using GameServer;
@@ -9,19 +8,13 @@ public class BootTests
     const string Gold = "LobbyPanel/TopInfo/Gold/Count";
     const string Jewel = "LobbyPanel/TopInfo/Jewel/Count";
 
-    static string Shown(int amount)
-    {
-        return amount.ToString("#,##0", CultureInfo.InvariantCulture);
-    }
-
     // Guest login, nickname of the new account, lobby with its gold and jewels; a second start logs straight in.
     [Fact]
     public void GuestLoginAsksNicknameShowsLobbyAndLogsStraightInNextTime()
     {
         using (GameHarness game = new GameHarness())
         {
-            Assert.True(game.RunUntil(() => GameHarness.Find("TitlePanel/Buttons/GuestBtn") != null), game.Tail());
-            game.Run(1f); // the title ignores presses during its first second
+            game.WaitTitle();
             game.Click("TitlePanel/Buttons/GuestBtn");
             game.Click("popup_notice_yn/OkBtn");
             game.Type("popup_nickname/Input", "Tester");
@@ -29,8 +22,8 @@ public class BootTests
 
             Assert.True(game.RunUntil(() => GameHarness.Find("popup_Event") != null), game.Tail()); // the last step of the start
             Account account = game.Server.Accounts.FindByNick("Tester");
-            Assert.Equal(Shown(account.gold), GameHarness.Text(Gold));
-            Assert.Equal(Shown(account.jewel), GameHarness.Text(Jewel));
+            Assert.Equal(GameHarness.Shown(account.gold), GameHarness.Text(Gold));
+            Assert.Equal(GameHarness.Shown(account.jewel), GameHarness.Text(Jewel));
             Assert.Null(GameHarness.Find("TitlePanel"));
 
             // issue 5: AccountManager holds what the login reply gave
@@ -58,7 +51,7 @@ public class BootTests
             int accounts = game.Server.Accounts.All.Count();
             game.StartClient();
             Assert.True(game.RunUntil(() => GameHarness.Find("popup_Event") != null), game.Tail());
-            Assert.Equal(Shown(account.gold), GameHarness.Text(Gold));
+            Assert.Equal(GameHarness.Shown(account.gold), GameHarness.Text(Gold));
             Assert.Equal(account.user_idx, AccountManager.user_idx);
             Assert.Equal(accounts, game.Server.Accounts.All.Count());
             Assert.Null(GameHarness.Find("popup_nickname"));

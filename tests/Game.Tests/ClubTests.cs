@@ -1,10 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
-using System.Net.Sockets;
 using System.Text.Json.Nodes;
-using System.Threading;
 using GAME_COMMONHEADPACKET;
 using GAME_PROTOCOL;
 using GameServer;
@@ -15,174 +11,14 @@ public class ClubTests
     const string ClubTab = "SocialPanel/Tabs/Club";
     const string MakeClubTab = "SocialPanel/Tabs/MakeClub";
 
-    /// <summary>
-    /// The second person of a club job, at the packet level: an account of the server stand-in that speaks
-    /// the web API (HTTP) and the club and world servers (TCP) as a client would.
-    /// </summary>
-    sealed class Peer : IDisposable
+    static void Chat(PacketPeer peer, ClubChat type, string content, int cookie = 0)
     {
-        public readonly Account Account;
-        readonly GameHarness m_Game;
-        readonly List<TcpClient> m_Sockets = new List<TcpClient>();
-        readonly List<byte[]> m_Frames = new List<byte[]>();
-        NetworkStream m_Club, m_World;
-
-        public Peer(GameHarness game, string nick, ushort cookie = 0, int count = 0)
+        peer.SendClub(TCP_PACKET.C_CLUB_CHAT, p =>
         {
-            m_Game = game;
-            AccountStore store = game.Server.Accounts;
-            Account = store.Create("peer-" + nick, 0);
-            lock (store.Sync)
-            {
-                Account.nick_name = nick;
-                Account.access_token = "token-" + nick;
-                if (cookie != 0)
-                    Account.AddCookie(cookie, count);
-            }
-        }
-
-        public JsonNode Web(string path, params string[] fields)
-        {
-            var form = new Dictionary<string, string> { ["user_idx"] = Account.user_idx.ToString(), ["access_token"] = Account.access_token };
-            for (int i = 0; i + 1 < fields.Length; i += 2)
-                form[fields[i]] = fields[i + 1];
-            using (var http = new HttpClient())
-            {
-                var reply = http.PostAsync("http://127.0.0.1:" + m_Game.Server.WebPort + "/" + path, new FormUrlEncodedContent(form));
-                JsonNode node = JsonNode.Parse(reply.Result.Content.ReadAsStringAsync().Result);
-                Assert.Equal(1, (int)node["retcode"]);
-                return node;
-            }
-        }
-
-        NetworkStream Connect(int port, TCP_PACKET hello, TCP_PACKET login, TCP_PACKET ack, Action<PACKET_BASE> fill)
-        {
-            var tcp = new TcpClient("127.0.0.1", port);
-            m_Sockets.Add(tcp);
-            NetworkStream stream = tcp.GetStream();
-            new Thread(() => Read(stream)) { IsBackground = true }.Start();
-            Wait(hello);
-            Send(stream, login, fill);
-            Wait(ack);
-            return stream;
-        }
-
-        public void ConnectClub()
-        {
-            m_Club = Connect(m_Game.Server.ClubPort, TCP_PACKET.S_CLUB_ACCEPT_SERVER, TCP_PACKET.C_CLUB_LOGIN, TCP_PACKET.S_CLUB_LOGIN_ACK, p =>
-            {
-                p.Encode(Account.user_idx);
-                p.EncodeTstring(Account.access_token);
-            });
-        }
-
-        public void ConnectWorld()
-        {
-            m_World = Connect(m_Game.Server.WorldPort, TCP_PACKET.S_NOTIFY_LOGIN, TCP_PACKET.C_LOGIN, TCP_PACKET.S_LOGIN_ACK, p =>
-            {
-                p.Encode(Account.user_idx);
-                p.EncodeTstring(Account.access_token);
-                p.EncodeTstring(Account.nick_name);
-            });
-        }
-
-        void Read(NetworkStream stream)
-        {
-            var head = new byte[8];
-            try
-            {
-                while (true)
-                {
-                    for (int got = 0; got < 8;)
-                    {
-                        int n = stream.Read(head, got, 8 - got);
-                        if (n <= 0) return;
-                        got += n;
-                    }
-                    var frame = new byte[BitConverter.ToUInt32(head, 0)];
-                    Buffer.BlockCopy(head, 0, frame, 0, 8);
-                    for (int got = 8; got < frame.Length;)
-                    {
-                        int n = stream.Read(frame, got, frame.Length - got);
-                        if (n <= 0) return;
-                        got += n;
-                    }
-                    lock (m_Frames) m_Frames.Add(frame);
-                }
-            }
-            catch (Exception) { }
-        }
-
-        static void Send(NetworkStream stream, TCP_PACKET id, Action<PACKET_BASE> fill)
-        {
-            var p = new PACKET_BASE(id);
-            fill?.Invoke(p);
-            p.InsertPacketLen();
-            stream.Write(p.GetBuffer(), 0, p.GetPacketLen());
-        }
-
-        public void SendClub(TCP_PACKET id, Action<PACKET_BASE> fill) { Send(m_Club, id, fill); }
-
-        public void SendWorld(TCP_PACKET id, Action<PACKET_BASE> fill) { Send(m_World, id, fill); }
-
-        public void Chat(ClubChat type, string content, int cookie = 0)
-        {
-            SendClub(TCP_PACKET.C_CLUB_CHAT, p =>
-            {
-                p.Encode((ushort)type);
-                p.EncodeTstring(content);
-                p.Encode(cookie);
-            });
-        }
-
-        /// <summary>The first received frame of that id not taken yet, after running the client's frames until it comes.</summary>
-        public byte[] Wait(TCP_PACKET id, Func<byte[], bool> match = null)
-        {
-            byte[] found = null;
-            Func<bool> take = () =>
-            {
-                lock (m_Frames)
-                {
-                    found = m_Frames.FirstOrDefault(f => Pkt.Id(f) == id && (match == null || match(f)));
-                    if (found != null) m_Frames.Remove(found);
-                }
-                return found != null;
-            };
-            Assert.True(m_Game.RunUntil(take, 20f), "peer got no " + id + "\n" + m_Game.Tail());
-            return found;
-        }
-
-        public void Dispose()
-        {
-            foreach (TcpClient t in m_Sockets) t.Close();
-        }
-    }
-
-    static Account Login(GameHarness game, string nick = "Tester", Action<Account> before = null)
-    {
-        // a new process starts without a club; the harness keeps AccountManager's statics between tests
-        AccountManager.club = default(AccountManager.AccountClubInfo);
-        AccountManager.isConnectClubServer = false;
-        Assert.True(game.RunUntil(() => GameHarness.Find("TitlePanel/Buttons/GuestBtn") != null), game.Tail());
-        game.Run(1f);
-        game.Click("TitlePanel/Buttons/GuestBtn");
-        game.Run(0.5f);
-        game.Click("popup_notice_yn/OkBtn");
-        game.Type("popup_nickname/Input", nick);
-        if (before != null)
-        {
-            // the account exists once the guest login went through; its changes are read by the login reply
-            Assert.True(game.RunUntil(() => game.Server.Accounts.All.Any(a => a.pub_id != null && !a.pub_id.StartsWith("peer-"))), game.Tail());
-            Account fresh = game.Server.Accounts.All.First(a => a.pub_id != null && !a.pub_id.StartsWith("peer-"));
-            lock (game.Server.Accounts.Sync) before(fresh);
-        }
-        game.Click("popup_nickname/OkBtn");
-        Assert.True(game.RunUntil(() => GameHarness.Find("popup_Event") != null), game.Tail());
-        game.Click("popup_Event/CloseBtn");
-        game.Run(0.5f);
-        Account account = game.Server.Accounts.FindByNick(nick);
-        Assert.NotNull(account);
-        return account;
+            p.Encode((ushort)type);
+            p.EncodeTstring(content);
+            p.Encode(cookie);
+        });
     }
 
     /// <summary>A club made on the server with its master (and the other members), as the web API leaves it.</summary>
@@ -238,7 +74,7 @@ public class ClubTests
             JsonNode config = game.Server.Tables.Root["static_data"];
             config["club_join_level"] = 3;
             config["club_create_level"] = 5;
-            Login(game);
+            game.ToLobby("Tester");
             OpenSocial(game, ClubTab);
             Assert.True(game.RunUntil(() => Shows("club_intro_panel/Title", "Clubs open at level 3")), game.Tail());
             Assert.False(Panel("Club_list_Panel"));
@@ -254,9 +90,9 @@ public class ClubTests
     {
         using (GameHarness game = new GameHarness())
         {
-            MakeClub(game, "Eagles", new Peer(game, "Ed").Account, "US");
-            Club tigers = MakeClub(game, "Tigers", new Peer(game, "Ty").Account, "KR");
-            Login(game);
+            MakeClub(game, "Eagles", new PacketPeer(game, "Ed").Account, "US");
+            Club tigers = MakeClub(game, "Tigers", new PacketPeer(game, "Ty").Account, "KR");
+            game.ToLobby("Tester");
             OpenSocial(game, ClubTab);
             game.Click("Club_list_Panel/SearchBtn");
             Assert.True(game.RunUntil(() => Shows("popup_notice/Text", "Enter valid characters.")), game.Tail());
@@ -284,8 +120,8 @@ public class ClubTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Club club = MakeClub(game, "Eagles", new Peer(game, "Ed").Account);
-            Account me = Login(game);
+            Club club = MakeClub(game, "Eagles", new PacketPeer(game, "Ed").Account);
+            Account me = game.ToLobby("Tester");
             OpenSocial(game, ClubTab);
             game.Type("Club_list_Panel/Search", "Eagles");
             game.Click("Club_list_Panel/SearchBtn");
@@ -317,7 +153,7 @@ public class ClubTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account me = Login(game);
+            Account me = game.ToLobby("Tester");
             int gold = me.gold;
             OpenSocial(game, MakeClubTab);
             game.Type("Club_Create_Panel/Name", "Eagles");
@@ -349,17 +185,17 @@ public class ClubTests
     public void ChatBetweenTwoMembers()
     {
         using (GameHarness game = new GameHarness())
-        using (Peer ed = new Peer(game, "Ed"))
+        using (PacketPeer ed = new PacketPeer(game, "Ed"))
         {
             Club club = MakeClub(game, "Eagles", ed.Account);
-            Login(game, "Tester", a => { club.members[a.user_idx] = 0; a.club_idx = club.club_idx; a.club_status = 1; });
+            game.ToLobby("Tester", a => JoinBeforeLogin(club, a));
             ed.ConnectClub();
             OpenSocial(game, ClubTab);
             Assert.True(game.RunUntil(() => Shows("Club_Panel/Name", "Eagles") && Singleton<ClientMGR>.Instance.isClubLoginSuccess), game.Tail());
 
             game.Click("Club_Panel/Bottom/ChatBtn");
             game.Device.Execute("text keyboard Hello Ed");
-            byte[] f = ed.Wait(TCP_PACKET.S_CLUB_CHAT_ACK);
+            byte[] f = ed.Expect(TCP_PACKET.S_CLUB_CHAT_ACK);
             PACKET_BASE r = Pkt.Reader(f);
             r.DecodeTulong(f);
             r.DecodeTulong(f);
@@ -370,7 +206,7 @@ public class ClubTests
             Assert.Equal("Hello Ed", r.DecodeTstring(f));
             Assert.True(game.RunUntil(() => Shows("Club_Panel/History/Club_chat_p1/Text", "Hello Ed")), game.Tail());
 
-            ed.Chat(ClubChat.chat, "Hi Tester");
+            Chat(ed, ClubChat.chat, "Hi Tester");
             Assert.True(game.RunUntil(() => Shows("Club_Panel/History/Club_chat_p2/Text", "Hi Tester")), game.Tail());
             Assert.Equal("Ed", GameHarness.Text("Club_Panel/History/Club_chat_p2/Sender"));
         }
@@ -390,9 +226,9 @@ public class ClubTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Club club = MakeClub(game, "Eagles", new Peer(game, "Ed").Account);
+            Club club = MakeClub(game, "Eagles", new PacketPeer(game, "Ed").Account);
             club.goal_count = 5;
-            Account me = Login(game, "Tester", a => JoinBeforeLogin(club, a));
+            Account me = game.ToLobby("Tester", a => JoinBeforeLogin(club, a));
             int gold = me.gold;
             OpenSocial(game, ClubTab);
             game.Click("Club_Panel/OvenBtn");
@@ -409,12 +245,12 @@ public class ClubTests
     public void RequestCookieAndReceiveIt()
     {
         using (GameHarness game = new GameHarness())
-        using (Peer ed = new Peer(game, "Ed"))
+        using (PacketPeer ed = new PacketPeer(game, "Ed"))
         {
             Club club = MakeClub(game, "Eagles", ed.Account);
             lock (game.Server.Accounts.Sync)
                 foreach (ushort id in ed.Account.cookies.Keys.ToList()) ed.Account.AddCookie(id, 2);
-            Account me = Login(game, "Tester", a => JoinBeforeLogin(club, a));
+            Account me = game.ToLobby("Tester", a => JoinBeforeLogin(club, a));
             ed.ConnectClub();
             OpenSocial(game, ClubTab);
             Assert.True(game.RunUntil(() => Singleton<ClientMGR>.Instance.isClubLoginSuccess), game.Tail());
@@ -422,7 +258,7 @@ public class ClubTests
             game.Click("popup_request_cookie/Scroll/Cookie_Parent/cookie#1");
             game.Click("popup_notice_yn/OkBtn");
 
-            byte[] f = ed.Wait(TCP_PACKET.S_CLUB_CHAT_ACK);
+            byte[] f = ed.Expect(TCP_PACKET.S_CLUB_CHAT_ACK);
             PACKET_BASE r = Pkt.Reader(f);
             ulong history = r.DecodeTulong(f);
             r.DecodeTulong(f);
@@ -455,19 +291,19 @@ public class ClubTests
     public void SupportAnotherMembersRequest()
     {
         using (GameHarness game = new GameHarness())
-        using (Peer ed = new Peer(game, "Ed"))
+        using (PacketPeer ed = new PacketPeer(game, "Ed"))
         {
             Club club = MakeClub(game, "Eagles", ed.Account);
-            Account me = Login(game, "Tester", a => { JoinBeforeLogin(club, a); a.AddCookie(1, 2); });
+            Account me = game.ToLobby("Tester", a => { JoinBeforeLogin(club, a); a.AddCookie(1, 2); });
             ed.ConnectClub();
             OpenSocial(game, ClubTab);
             Assert.True(game.RunUntil(() => Singleton<ClientMGR>.Instance.isClubLoginSuccess), game.Tail());
-            ed.Chat(ClubChat.request, "", 1);
+            Chat(ed, ClubChat.request, "", 1);
             Assert.True(game.RunUntil(() => Shows("Club_Panel/History/Club_Request_info/Title", "Ed asks for this cookie")), game.Tail());
 
             int gold = me.gold, mine = me.cookies[1].count, theirs = ed.Account.cookies[1].count;
             game.Click("Club_Panel/History/Club_Request_info/SupplyBtn");
-            ed.Wait(TCP_PACKET.S_CLUB_SUPPORT_COOKIE_ACK);
+            ed.Expect(TCP_PACKET.S_CLUB_SUPPORT_COOKIE_ACK);
             Assert.True(game.RunUntil(() => AccountManager.GetUserCookieInfo(1).count == mine - 1 && AccountManager.gold == me.gold), game.Tail());
             Assert.Equal(mine - 1, me.cookies[1].count);
             Assert.Equal(theirs + 1, ed.Account.cookies[1].count);
@@ -482,10 +318,10 @@ public class ClubTests
     public void ManageClubAndBreakItUp()
     {
         using (GameHarness game = new GameHarness())
-        using (Peer ed = new Peer(game, "Ed"))
+        using (PacketPeer ed = new PacketPeer(game, "Ed"))
         {
             Club club = MakeClub(game, "Eagles", ed.Account);
-            Account me = Login(game, "Tester", a => { JoinBeforeLogin(club, a, 3); club.members[ed.Account.user_idx] = 0; ed.Account.club_authority = 0; });
+            Account me = game.ToLobby("Tester", a => { JoinBeforeLogin(club, a, 3); club.members[ed.Account.user_idx] = 0; ed.Account.club_authority = 0; });
             ed.ConnectClub();
             OpenSocial(game, MakeClubTab);
             game.Click("Club_Manage_Panel/Condition/RightBtn");
@@ -501,7 +337,7 @@ public class ClubTests
             game.Click("Club_Manage_Panel/Mark");
             game.Click("popup_select_mark/Scroll/Club_mark_item#3");
             game.Click("popup_select_mark/OkBtn");
-            byte[] f = ed.Wait(TCP_PACKET.S_CLUB_CHANGE_MARK_ACK);
+            byte[] f = ed.Expect(TCP_PACKET.S_CLUB_CHANGE_MARK_ACK);
             Assert.Equal(3, Pkt.Reader(f).DecodeTbyte(f));
             Assert.True(game.RunUntil(() => club.mark == 3), game.Tail());
 
@@ -521,9 +357,9 @@ public class ClubTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account ed = new Peer(game, "Ed").Account, fay = new Peer(game, "Fay").Account;
+            Account ed = new PacketPeer(game, "Ed").Account, fay = new PacketPeer(game, "Fay").Account;
             Club club = MakeClub(game, "Eagles", ed);
-            Account me = Login(game, "Tester", a => { JoinBeforeLogin(club, a, 3); JoinBeforeLogin(club, ed); JoinBeforeLogin(club, fay); });
+            Account me = game.ToLobby("Tester", a => { JoinBeforeLogin(club, a, 3); JoinBeforeLogin(club, ed); JoinBeforeLogin(club, fay); });
             OpenSocial(game, ClubTab);
             game.Click("Club_Panel/InfoBtn");
             Assert.True(game.RunUntil(() => Shows("Club_info_Panel/Count", "3/30")), game.Tail());
@@ -555,10 +391,10 @@ public class ClubTests
     public void InvitationRejectedThenAccepted()
     {
         using (GameHarness game = new GameHarness())
-        using (Peer ed = new Peer(game, "Ed"))
+        using (PacketPeer ed = new PacketPeer(game, "Ed"))
         {
             Club club = MakeClub(game, "Eagles", ed.Account);
-            Account me = Login(game);
+            Account me = game.ToLobby("Tester");
             ed.ConnectWorld();
             OpenSocial(game, ClubTab);
             Action invite = () =>
@@ -587,16 +423,16 @@ public class ClubTests
     public void KickedMemberIsToldAtOnce()
     {
         using (GameHarness game = new GameHarness())
-        using (Peer ed = new Peer(game, "Ed"))
+        using (PacketPeer ed = new PacketPeer(game, "Ed"))
         {
             Club club = MakeClub(game, "Eagles", ed.Account);
-            Account me = Login(game, "Tester", a => JoinBeforeLogin(club, a));
+            Account me = game.ToLobby("Tester", a => JoinBeforeLogin(club, a));
             ed.ConnectClub();
             OpenSocial(game, ClubTab);
             Assert.True(game.RunUntil(() => Shows("Club_Panel/Name", "Eagles") && Singleton<ClientMGR>.Instance.isClubLoginSuccess), game.Tail());
 
             ed.Web("Club/kickClub", "club_idx", club.club_idx.ToString(), "other_idx", me.user_idx.ToString(), "other_shard_id", "1");
-            ed.Chat(ClubChat.kick, "Tester");
+            Chat(ed, ClubChat.kick, "Tester");
             Assert.True(game.RunUntil(() => Shows("popup_notice/Text", "You were kicked from the club")), game.Tail());
             Assert.True(Panel("Club_list_Panel"));
             Assert.Equal(4, me.club_status);

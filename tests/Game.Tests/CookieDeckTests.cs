@@ -9,27 +9,6 @@ using Xunit;
 /// </summary>
 public class CookieDeckTests
 {
-    // Guest login with a nickname, up to the lobby with its event popup closed; the server's account.
-    static Account ToLobby(GameHarness game, string nick)
-    {
-        Assert.True(game.RunUntil(() => GameHarness.Find("TitlePanel/Buttons/GuestBtn") != null), game.Tail());
-        game.Run(1f); // the title ignores presses during its first second
-        game.Click("TitlePanel/Buttons/GuestBtn");
-        game.Click("popup_notice_yn/OkBtn");
-        game.Type("popup_nickname/Input", nick);
-        game.Click("popup_nickname/OkBtn");
-        game.Click("popup_Event/CloseBtn");
-        return game.Server.Accounts.FindByNick(nick);
-    }
-
-    // The client started again (a new process), then the cookie tab.
-    static void RestartToCookies(GameHarness game)
-    {
-        game.StartClient();
-        game.Click("popup_Event/CloseBtn");
-        game.Click("LobbyPanel/Tabs/Cookie");
-    }
-
     // Taps the owned cookie's item in the list (the items share one name, so it is found by its cookie).
     static void TapCookie(GameHarness game, ushort id)
     {
@@ -67,7 +46,7 @@ public class CookieDeckTests
     {
         using (GameHarness game = new GameHarness())
         {
-            ToLobby(game, "CkList");
+            game.ToLobby("CkList");
             game.Click("LobbyPanel/Tabs/Cookie");
             Assert.True(game.RunUntil(() => GameHarness.Text("CookiePanel/m_CookieCount") == "5 / 8", 5f), game.Tail());
             Assert.Equal("img_cha_choco", Sprite("CookiePanel/Deck/1/m_CookieSprite"));
@@ -89,7 +68,7 @@ public class CookieDeckTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account me = ToLobby(game, "CkDeck");
+            Account me = game.ToLobby("CkDeck");
             game.Click("LobbyPanel/Tabs/Cookie");
             TapCookie(game, 5);
             game.Click("cookie_select/m_useBtn");
@@ -98,7 +77,7 @@ public class CookieDeckTests
             game.Click("LobbyPanel/Tabs/Stadium");
             Assert.True(game.RunUntil(() => Deck(me, 1) == "1,5,3,4", 5f), Deck(me, 1) + "\n" + game.Tail());
 
-            RestartToCookies(game);
+            game.Restart("Cookie");
             Assert.True(game.RunUntil(() => InSlot(1) == 5, 5f), game.Tail());
             Assert.Equal("img_cha_berry", Sprite("CookiePanel/Deck/4/m_CookieSprite"));
             Assert.Equal("img_cha_vanilla", Sprite("Cookie_Parent/cookie/m_CookieSprite"));
@@ -112,7 +91,7 @@ public class CookieDeckTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account me = ToLobby(game, "CkMove");
+            Account me = game.ToLobby("CkMove");
             game.Click("LobbyPanel/Tabs/Cookie");
             game.Click("CookiePanel/Deck/1");
             game.Click("cookie_select/m_positionBtn");
@@ -136,7 +115,7 @@ public class CookieDeckTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account me = ToLobby(game, "CkForm");
+            Account me = game.ToLobby("CkForm");
             game.Click("LobbyPanel/Tabs/Cookie");
             game.Click("CookiePanel/m_FormationBtn");
             game.Click("FormationPanel/m_FormationScrollView/setFormationItem/SelectBtn");
@@ -164,10 +143,10 @@ public class CookieDeckTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account me = ToLobby(game, "CkUp");
+            Account me = game.ToLobby("CkUp");
             me.cookies[1].count = 2;
             me.exp = 45;
-            RestartToCookies(game);
+            game.Restart("Cookie");
             game.Click("CookiePanel/Deck/1");
             game.Click("cookie_select/m_UpgradeBtn");
             game.Click("popup_info_cookie/UpgradeBtn");
@@ -194,10 +173,10 @@ public class CookieDeckTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account me = ToLobby(game, "CkPoor");
+            Account me = game.ToLobby("CkPoor");
             me.cookies[1].count = 2;
             me.gold = 50;
-            RestartToCookies(game);
+            game.Restart("Cookie");
             game.Click("CookiePanel/Deck/1");
             game.Click("cookie_select/m_UpgradeBtn");
             game.Click("popup_info_cookie/UpgradeBtn");

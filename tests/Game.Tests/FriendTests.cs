@@ -14,18 +14,6 @@ public class FriendTests
     const string Received = "MessagePanel/Receive/Scroll";
     const string Sent = "MessagePanel/Request/Scroll";
 
-    static Account Login(GameHarness game, string nick = "Alice")
-    {
-        Assert.True(game.RunUntil(() => GameHarness.Find("TitlePanel/Buttons/GuestBtn") != null), game.Tail());
-        game.Run(1f); // the title ignores presses during its first second
-        game.Click("TitlePanel/Buttons/GuestBtn");
-        game.Click("popup_notice_yn/OkBtn");
-        game.Type("popup_nickname/Input", nick);
-        game.Click("popup_nickname/OkBtn");
-        game.Click("popup_Event/CloseBtn");
-        return game.Server.Accounts.FindByNick(nick);
-    }
-
     /// <summary>A second player, made straight in the server.</summary>
     static Account Other(GameHarness game, string nick, bool online = false)
     {
@@ -36,15 +24,6 @@ public class FriendTests
             a.online = online;
         }
         return a;
-    }
-
-    static void MakeFriends(GameHarness game, Account a, Account b)
-    {
-        lock (game.Server.Accounts.Sync)
-        {
-            a.friends.Add(b.user_idx);
-            b.friends.Add(a.user_idx);
-        }
     }
 
     static void Request(GameHarness game, Account from, Account to)
@@ -96,13 +75,13 @@ public class FriendTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account me = Login(game);
+            Account me = game.ToLobby("Alice");
             Account bob = Other(game, "Bob", online: true);
             Account carol = Other(game, "Carol");
             bob.l_point = 50; bob.level = 7;
             carol.l_point = 10; carol.level = 5;
-            MakeFriends(game, me, carol);
-            MakeFriends(game, me, bob);
+            game.MakeFriends(me, carol);
+            game.MakeFriends(me, bob);
 
             game.Click("LobbyPanel/Tabs/Social");
             Assert.True(game.RunUntil(() => Shows(FriendList, "Bob", "Carol"), 10f), game.Tail()); // online first
@@ -130,11 +109,11 @@ public class FriendTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account me = Login(game);
+            Account me = game.ToLobby("Alice");
             Account bob = Other(game, "Bob");
             Other(game, "Carol");
             Account dave = Other(game, "Dave");
-            MakeFriends(game, me, dave); // a friend is not recommended
+            game.MakeFriends(me, dave); // a friend is not recommended
 
             game.Click("LobbyPanel/Tabs/Social");
             game.Click("FriendsPanel/AddFriendsBtn");
@@ -157,7 +136,7 @@ public class FriendTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Login(game);
+            game.ToLobby("Alice");
             game.Click("LobbyPanel/Tabs/Social");
             game.Click("FriendsPanel/AddFriendsBtn");
             game.Type("popup_addfriends/NickInput", "   ");
@@ -179,7 +158,7 @@ public class FriendTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account me = Login(game);
+            Account me = game.ToLobby("Alice");
             Account bob = Other(game, "Bob");
             game.Click("LobbyPanel/Tabs/Social");
             game.Click("FriendsPanel/AddFriendsBtn");
@@ -200,7 +179,7 @@ public class FriendTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account me = Login(game);
+            Account me = game.ToLobby("Alice");
             Account bob = Other(game, "Bob");
             Account carol = Other(game, "Carol");
             Request(game, bob, me);
@@ -235,7 +214,7 @@ public class FriendTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account me = Login(game);
+            Account me = game.ToLobby("Alice");
             Account bob = Other(game, "Bob");
             Account carol = Other(game, "Carol");
             Request(game, bob, me);
@@ -272,7 +251,7 @@ public class FriendTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account me = Login(game);
+            Account me = game.ToLobby("Alice");
             Account bob = Other(game, "Bob");
             Account carol = Other(game, "Carol");
             Account dave = Other(game, "Dave");
@@ -309,9 +288,9 @@ public class FriendTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account me = Login(game);
+            Account me = game.ToLobby("Alice");
             Account bob = Other(game, "Bob");
-            MakeFriends(game, me, bob);
+            game.MakeFriends(me, bob);
 
             game.Click("LobbyPanel/Tabs/Social");
             Tap(game, FriendList, "Bob");
@@ -332,11 +311,11 @@ public class FriendTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account me = Login(game);
+            Account me = game.ToLobby("Alice");
             Account bob = Other(game, "Bob");
             bob.level = 4;
             bob.l_point = 120;
-            MakeFriends(game, me, bob);
+            game.MakeFriends(me, bob);
 
             game.Click("LobbyPanel/Tabs/Social");
             Tap(game, FriendList, "Bob");

@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Threading;
+using GameServer;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -76,6 +79,96 @@ public sealed class GameHarness : IDisposable
     public void Run(float seconds)
     {
         RunUntil(() => false, seconds);
+    }
+
+    /// <summary>Waits for the title's guest button; the title ignores presses during its first second.</summary>
+    public void WaitTitle()
+    {
+        Assert.True(RunUntil(() => Find("TitlePanel/Buttons/GuestBtn") != null), Tail());
+        Run(1f);
+    }
+
+    /// <summary>Guest login of a new account with that nickname, up to the lobby with its event popup closed;
+    /// the server's account. `before` changes the new account before the login reply reads it; `world` waits
+    /// for the world server's login too.</summary>
+    public Account ToLobby(string nick, Action<Account> before = null, bool world = false)
+    {
+        // a new process starts without a club; AccountManager's statics stay between tests
+        AccountManager.club = default(AccountManager.AccountClubInfo);
+        AccountManager.isConnectClubServer = false;
+        WaitTitle();
+        Click("TitlePanel/Buttons/GuestBtn");
+        Click("popup_notice_yn/OkBtn");
+        return NicknameToLobby(nick, before, world);
+    }
+
+    /// <summary>From the nickname popup of a new account up to the lobby, as <see cref="ToLobby"/>.</summary>
+    public Account NicknameToLobby(string nick, Action<Account> before = null, bool world = false)
+    {
+        Type("popup_nickname/Input", nick);
+        if (before != null)
+        {
+            // the account exists once the guest login went through; its changes are read by the login reply
+            Func<Account> fresh = () => Server.Accounts.All.FirstOrDefault(a => a.pub_id != null && !a.pub_id.StartsWith("peer-"));
+            Assert.True(RunUntil(() => fresh() != null), Tail());
+            lock (Server.Accounts.Sync) before(fresh());
+        }
+        Click("popup_nickname/OkBtn");
+        Click("popup_Event/CloseBtn");
+        Run(0.5f);
+        if (world)
+            Assert.True(RunUntil(() => Singleton<ClientMGR>.Instance.isWorldLoginSuccess), Tail());
+        Account account = Server.Accounts.FindByNick(nick);
+        Assert.NotNull(account);
+        Assert.Equal(account.user_idx, AccountManager.user_idx);
+        return account;
+    }
+
+    /// <summary>The client started again (a new process) after the test changed the account on the server, its
+    /// event popup closed, then the lobby's tab if given.</summary>
+    public void Restart(string tab = null)
+    {
+        StartClient();
+        Click("popup_Event/CloseBtn");
+        if (tab != null)
+            Click("LobbyPanel/Tabs/" + tab);
+    }
+
+    public void MakeFriends(Account a, Account b)
+    {
+        lock (Server.Accounts.Sync)
+        {
+            a.friends.Add(b.user_idx);
+            b.friends.Add(a.user_idx);
+        }
+    }
+
+    /// <summary>Gold and jewels as the lobby shows them.</summary>
+    public static string Shown(int amount)
+    {
+        return amount.ToString("#,##0", CultureInfo.InvariantCulture);
+    }
+
+    static string F(float v)
+    {
+        return v.ToString(CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>Finger 0 on the cookie, dragged away from the target (the shot goes the other way) by `pull`
+    /// world units; world (x, y) is screen (360 + 58.18x, 640 + 58.18y) (Prefabs/Ground).</summary>
+    public void Shoot(Player p, Vector3 target, float pull = 1.5f)
+    {
+        Func<Vector3, string> at = w => F(360f + w.x * 1280f / 22f) + " " + F(640f + w.y * 1280f / 22f);
+        Vector3 from = p.Position;
+        Vector3 back = from - (target - from).normalized * pull;
+        Device.Execute("touch down " + at(from));
+        Run(0.2f);
+        Device.Execute("touch move " + at((from + back) / 2f));
+        Run(0.2f);
+        Device.Execute("touch move " + at(back));
+        Run(0.2f);
+        Device.Execute("touch up " + at(back));
+        Run(0.1f);
     }
 
     /// <summary>The active object at a path (full, or its end as the console takes it), or null.</summary>

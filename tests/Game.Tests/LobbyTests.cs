@@ -10,26 +10,6 @@ using Xunit;
 /// </summary>
 public class LobbyTests
 {
-    // Guest login with a nickname, up to the lobby with its event popup closed; the server's account.
-    static Account ToLobby(GameHarness game, string nick)
-    {
-        Assert.True(game.RunUntil(() => GameHarness.Find("TitlePanel/Buttons/GuestBtn") != null), game.Tail());
-        game.Run(1f); // the title ignores presses during its first second
-        game.Click("TitlePanel/Buttons/GuestBtn");
-        game.Click("popup_notice_yn/OkBtn");
-        game.Type("popup_nickname/Input", nick);
-        game.Click("popup_nickname/OkBtn");
-        game.Click("popup_Event/CloseBtn");
-        return game.Server.Accounts.FindByNick(nick);
-    }
-
-    // The client started again (a new process) after the test changed the account on the server.
-    static void Restart(GameHarness game)
-    {
-        game.StartClient();
-        game.Click("popup_Event/CloseBtn");
-    }
-
     // Taps the open-box popup until every reward is shown and it closes.
     static void TakeBox(GameHarness game)
     {
@@ -49,7 +29,7 @@ public class LobbyTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account me = ToLobby(game, "FreeOven");
+            Account me = game.ToLobby("FreeOven");
             int gold = me.gold;
             game.Click("StadiumPanel/m_freeOvenBtn");
             Assert.True(game.RunUntil(() => GameHarness.Find("popup_open_box") != null), game.Tail());
@@ -72,14 +52,14 @@ public class LobbyTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account me = ToLobby(game, "LeagueOven");
+            Account me = game.ToLobby("LeagueOven");
             AccountOven oven;
             lock (game.Server.Accounts.Sync)
             {
                 oven = me.LeagueOven(game.Server.Tables);
                 oven.open_count = 10;
             }
-            Restart(game);
+            game.Restart();
             int gold = me.gold;
             game.Click("StadiumPanel/m_LeagueOvenBtn");
             TakeBox(game);
@@ -139,7 +119,7 @@ public class LobbyTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account me = ToLobby(game, "Inventory");
+            Account me = game.ToLobby("Inventory");
             game.Click("StadiumPanel/MailBoxBtn");
             ClickSlot(game, 1, "Start");
             Assert.True(game.RunUntil(() => Slot(1, "Opening") != null), game.Tail());
@@ -178,7 +158,7 @@ public class LobbyTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account me = ToLobby(game, "Timer");
+            Account me = game.ToLobby("Timer");
             lock (game.Server.Accounts.Sync)
             {
                 me.AddInventoryOven(me.slots[0].oven_id, 1);
@@ -210,7 +190,7 @@ public class LobbyTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account me = ToLobby(game, "Poor");
+            Account me = game.ToLobby("Poor");
             lock (game.Server.Accounts.Sync)
                 me.jewel = 100;
             game.Click("StadiumPanel/MailBoxBtn");
@@ -230,7 +210,7 @@ public class LobbyTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account me = ToLobby(game, "OvenCount");
+            Account me = game.ToLobby("OvenCount");
             Assert.Equal("[FFFFFF]0 / 10", GameHarness.Text("StadiumPanel/m_LeagueOvenCountLabel"));
             lock (game.Server.Accounts.Sync)
                 me.AddLeagueOvenCount(3, game.Server.Tables);
@@ -254,7 +234,7 @@ public class LobbyTests
     {
         using (GameHarness game = new GameHarness())
         {
-            ToLobby(game, "Tabs");
+            game.ToLobby("Tabs");
             string[] tabs = { "Cookie", "Shop", "Social", "Champion", "Stadium" };
             foreach (string tab in tabs)
             {
@@ -293,7 +273,7 @@ public class LobbyTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account me = ToLobby(game, "Mailbox");
+            Account me = game.ToLobby("Mailbox");
             Assert.Equal(2, me.mails.Count);
             game.Click("StadiumPanel/MailBoxBtn");
             game.Click("popup_giftbox/Tabs/Mail");
@@ -325,7 +305,7 @@ public class LobbyTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account me = ToLobby(game, "NewMail");
+            Account me = game.ToLobby("NewMail");
             Assert.True(game.RunUntil(() => GameHarness.Text("StadiumPanel/MailBoxBtn/New") == "2", 5f), game.Tail());
             lock (game.Server.Accounts.Sync)
                 me.mails.Add(new Mail { mail_idx = game.Server.Accounts.NextMailIdx(), recv_type = 1, reward_oven_id = 3 });
@@ -341,8 +321,7 @@ public class LobbyTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Assert.True(game.RunUntil(() => GameHarness.Find("TitlePanel/Buttons/GuestBtn") != null), game.Tail());
-            game.Run(1f);
+            game.WaitTitle();
             game.Click("TitlePanel/Buttons/GuestBtn");
             game.Click("popup_notice_yn/OkBtn");
             game.Type("popup_nickname/Input", "Events");
@@ -384,8 +363,7 @@ public class LobbyTests
         using (GameHarness game = new GameHarness())
         {
             game.Server.Accounts.AttendanceEvent = true;
-            Assert.True(game.RunUntil(() => GameHarness.Find("TitlePanel/Buttons/GuestBtn") != null), game.Tail());
-            game.Run(1f);
+            game.WaitTitle();
             game.Click("TitlePanel/Buttons/GuestBtn");
             game.Click("popup_notice_yn/OkBtn");
             game.Type("popup_nickname/Input", "Daily");
@@ -423,7 +401,7 @@ public class LobbyTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account me = ToLobby(game, "Champion");
+            Account me = game.ToLobby("Champion");
             lock (game.Server.Accounts.Sync)
                 me.l_point = 500;
             game.Server.EndSeason();

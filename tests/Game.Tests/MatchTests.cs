@@ -5,60 +5,9 @@ using Xunit;
 
 /// <summary>
 /// Matches played on this device: the offline match for two, the AI match, the tutorial, and their results.
-/// Field to screen (Prefabs/Ground): world (x, y) is screen (360 + 58.18x, 640 + 58.18y).
 /// </summary>
 public class MatchTests
 {
-    const float PxPerUnit = 1280f / 22f;
-
-    static Vector2 Screen(Vector3 world)
-    {
-        return new Vector2(360f + world.x * PxPerUnit, 640f + world.y * PxPerUnit);
-    }
-
-    // Guest login with a nickname, up to the lobby with its event popup closed.
-    static Account Login(GameHarness game, string nick = "Tester")
-    {
-        Assert.True(game.RunUntil(() => GameHarness.Find("TitlePanel/Buttons/GuestBtn") != null), game.Tail());
-        game.Run(1f);
-        game.Click("TitlePanel/Buttons/GuestBtn");
-        game.Run(0.5f);
-        game.Click("popup_notice_yn/OkBtn");
-        game.Type("popup_nickname/Input", nick);
-        game.Click("popup_nickname/OkBtn");
-        Assert.True(game.RunUntil(() => GameHarness.Find("StadiumPanel/StartBtn") != null), game.Tail());
-        Account account = game.Server.Accounts.FindByNick(nick);
-        Assert.NotNull(account);
-        return account;
-    }
-
-    static void CloseEvent(GameHarness game)
-    {
-        game.Click("popup_Event/CloseBtn");
-        game.Run(0.5f);
-    }
-
-    static string F(float v)
-    {
-        return v.ToString(System.Globalization.CultureInfo.InvariantCulture);
-    }
-
-    // Finger 0 on the cookie, dragged away from the target (the shot goes the other way) by `pull` world units.
-    static void Shoot(GameHarness game, Player p, Vector3 target, float pull = 1.5f)
-    {
-        Vector3 from = p.Position;
-        Vector3 back = from - (target - from).normalized * pull;
-        Vector2 a = Screen(from), b = Screen((from + back) / 2f), c = Screen(back);
-        game.Device.Execute("touch down " + F(a.x) + " " + F(a.y));
-        game.Run(0.2f);
-        game.Device.Execute("touch move " + F(b.x) + " " + F(b.y));
-        game.Run(0.2f);
-        game.Device.Execute("touch move " + F(c.x) + " " + F(c.y));
-        game.Run(0.2f);
-        game.Device.Execute("touch up " + F(c.x) + " " + F(c.y));
-        game.Run(0.1f);
-    }
-
     static bool Errors(GameHarness game, out string first)
     {
         lock (game.Log)
@@ -84,7 +33,7 @@ public class MatchTests
     {
         float towards = BaseMode.m_MyTurn ? 1f : -1f;
         Player p = BaseMode.FindTeam().Values.OrderByDescending(c => Mathf.Abs(c.Position.y)).ThenBy(c => c.Position.x).First();
-        Shoot(game, p, BaseMode.m_Ball.Position - new Vector3(0f, 0.8f * towards, 0f));
+        game.Shoot(p, BaseMode.m_Ball.Position - new Vector3(0f, 0.8f * towards, 0f));
     }
 
     // Offline match for two: coin flip, the first turn runs out, the other side scores by touch, the clock ends
@@ -95,8 +44,7 @@ public class MatchTests
         using (GameHarness game = new GameHarness())
         {
             SetGameTime(game, 45);
-            Login(game);
-            CloseEvent(game);
+            game.ToLobby("Tester");
             game.Click("StadiumPanel/SingleBtn");
             game.Click("popup_single/OkBtn");
             Assert.True(game.RunUntil(() => GameManager.m_GameMode == eGameMode.LOCAL && GameHarness.Find("ingame/Score") != null && State() == FlowState.PLAYER_CONTROL, 30f), game.Tail());
@@ -134,8 +82,7 @@ public class MatchTests
         using (GameHarness game = new GameHarness())
         {
             SetGameTime(game, 50);
-            Account account = Login(game);
-            CloseEvent(game);
+            Account account = game.ToLobby("Tester");
             int gold = account.gold;
             game.Click("StadiumPanel/StartBtn");
             Assert.True(game.RunUntil(() => GameManager.m_GameMode == eGameMode.AI && GameHarness.Find("ingame/Score") != null, 60f), game.Tail());
@@ -182,8 +129,7 @@ public class MatchTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Login(game);
-            CloseEvent(game);
+            game.ToLobby("Tester");
             game.Click("StadiumPanel/SingleBtn");
             game.Click("popup_single/OkBtn");
             Assert.True(game.RunUntil(() => GameHarness.Find("ReadyPanel") != null, 30f), game.Tail());
@@ -222,7 +168,7 @@ public class MatchTests
         Assert.True(game.RunUntil(() => State() == FlowState.TUTORIAL_PLAYER_CONTROL && BaseMode.canShoot, 30f), game.Tail());
         game.Run(0.5f);
         Player me = BaseMode.m_PlayerCookieDic[AccountManager.user_idx].Values.First();
-        Shoot(game, me, target());
+        game.Shoot(me, target());
         StepButton(game, "NEXT");
     }
 
@@ -297,8 +243,7 @@ public class MatchTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account account = Login(game);
-            CloseEvent(game);
+            Account account = game.ToLobby("Tester");
             int gold = account.gold;
             game.Click("StadiumPanel/StageBtn");
             game.Click("list_league00/TutorialBtn");

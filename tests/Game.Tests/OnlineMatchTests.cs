@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Net.Sockets;
 using System.Threading;
 using GAME_COMMONHEADPACKET;
 using GAME_PROTOCOL;
@@ -12,140 +10,28 @@ using Xunit;
 /// <summary>
 /// Matches against another player through the world server: the online match, the friendly match, and what
 /// happens in them (skills, emoticons, a client sent to the background). The other player is played at the
-/// packet level by <see cref="Opponent"/> (one engine per process).
+/// packet level by <see cref="PacketPeer"/> (one engine per process).
 /// </summary>
 public class OnlineMatchTests
 {
-    /// <summary>A second player on the world server: its own account, a socket, the frames it received.</summary>
-    sealed class Opponent : IDisposable
-    {
-        public readonly Account Account;
-        readonly TcpClient m_Tcp;
-        readonly NetworkStream m_Stream;
-        readonly List<byte[]> m_Frames = new List<byte[]>();
-        readonly Thread m_Reader;
-
-        public Opponent(GameHarness game, string nick)
-        {
-            Account = game.Server.Accounts.Create("opp-" + nick, 1);
-            lock (game.Server.Accounts.Sync) Account.nick_name = nick;
-            m_Tcp = new TcpClient("127.0.0.1", game.Server.WorldPort);
-            m_Stream = m_Tcp.GetStream();
-            m_Reader = new Thread(Read) { IsBackground = true };
-            m_Reader.Start();
-            Assert.True(Wait(TCP_PACKET.S_NOTIFY_LOGIN), "no S_NOTIFY_LOGIN");
-            PACKET_BASE login = New(TCP_PACKET.C_LOGIN);
-            login.Encode(Account.user_idx);
-            login.EncodeTstring(Account.access_token ?? "");
-            login.EncodeTstring(nick);
-            Send(login);
-            Assert.True(Wait(TCP_PACKET.S_LOGIN_ACK), "no S_LOGIN_ACK");
-        }
-
-        public ulong Idx { get { return Account.user_idx; } }
-
-        void Read()
-        {
-            byte[] head = new byte[8];
-            try
-            {
-                while (true)
-                {
-                    ReadFully(head, 0, 8);
-                    int len = BitConverter.ToInt32(head, 0);
-                    byte[] frame = new byte[len];
-                    Buffer.BlockCopy(head, 0, frame, 0, 8);
-                    ReadFully(frame, 8, len - 8);
-                    lock (m_Frames) m_Frames.Add(frame);
-                }
-            }
-            catch (Exception) { }
-        }
-
-        void ReadFully(byte[] b, int at, int n)
-        {
-            while (n > 0)
-            {
-                int r = m_Stream.Read(b, at, n);
-                if (r <= 0) throw new System.IO.EndOfStreamException();
-                at += r;
-                n -= r;
-            }
-        }
-
-        public static PACKET_BASE New(TCP_PACKET id) { return new PACKET_BASE(id); }
-
-        public void Send(PACKET_BASE p)
-        {
-            p.InsertPacketLen();
-            m_Stream.Write(p.GetPacket(), 0, p.GetPacketLen());
-        }
-
-        public void Send(TCP_PACKET id) { Send(New(id)); }
-
-        /// <summary>The first frame of that id not taken yet (taken now), or null.</summary>
-        public byte[] Take(TCP_PACKET id)
-        {
-            lock (m_Frames)
-            {
-                int i = m_Frames.FindIndex(f => (TCP_PACKET)BitConverter.ToUInt32(f, 4) == id);
-                if (i < 0) return null;
-                byte[] f = m_Frames[i];
-                m_Frames.RemoveAt(i);
-                return f;
-            }
-        }
-
-        public bool Has(TCP_PACKET id)
-        {
-            lock (m_Frames) return m_Frames.Any(f => (TCP_PACKET)BitConverter.ToUInt32(f, 4) == id);
-        }
-
-        /// <summary>Waits in real time (no game frames) for a frame of that id.</summary>
-        public bool Wait(TCP_PACKET id)
-        {
-            for (int i = 0; i < 500 && !Has(id); i++) Thread.Sleep(10);
-            return Has(id);
-        }
-
-        /// <summary>Runs the game's frames until the opponent has received a frame of that id; takes it.</summary>
-        public byte[] Expect(GameHarness game, TCP_PACKET id, float seconds = 30f)
-        {
-            Assert.True(game.RunUntil(() => Has(id), seconds), "opponent got no " + id + "\n" + game.Tail());
-            return Take(id);
-        }
-
-        public static PACKET_BASE Reader(byte[] frame)
-        {
-            PACKET_BASE r = new PACKET_BASE();
-            r.MasterDecode(frame);
-            return r;
-        }
-
-        public void Dispose()
-        {
-            m_Tcp.Close();
-        }
-    }
-
     /// <summary>The opponent's turn as its client sends it: aim, shot, the replay of the ball (in its own frame,
     /// the client's is turned round) and the turn's end, with or without the ball in its own goal.</summary>
-    static void OpponentTurn(GameHarness game, Opponent opp, bool goal, Player mine = null, int energy = 0)
+    static void OpponentTurn(GameHarness game, PacketPeer opp, bool goal, Player mine = null, int energy = 0)
     {
         ushort shooter = 1;
-        PACKET_BASE aim = Opponent.New(TCP_PACKET.C_SYNC_INDICATOR);
+        PACKET_BASE aim = Pkt.New(TCP_PACKET.C_SYNC_INDICATOR);
         aim.Encode((byte)SYNC_INDICATOR_TYPE.START);
         aim.Encode(shooter);
         aim.Encode(0f);
         aim.Encode(0f);
         opp.Send(aim);
-        PACKET_BASE end = Opponent.New(TCP_PACKET.C_SYNC_INDICATOR);
+        PACKET_BASE end = Pkt.New(TCP_PACKET.C_SYNC_INDICATOR);
         end.Encode((byte)SYNC_INDICATOR_TYPE.END);
         end.Encode(shooter);
         end.Encode(0f);
         end.Encode(0f);
         opp.Send(end);
-        PACKET_BASE shoot = Opponent.New(TCP_PACKET.C_SYNC_SHOOT);
+        PACKET_BASE shoot = Pkt.New(TCP_PACKET.C_SYNC_SHOOT);
         shoot.Encode(shooter);
         opp.Send(shoot);
         float y = goal ? -10.3f : 4f;
@@ -154,7 +40,7 @@ public class OnlineMatchTests
         opp.Send(Replay(ReplayType.LAST, 1f, 0f, y, 0f, 0f, mine, energy));
         if (goal)
         {
-            PACKET_BASE check = Opponent.New(TCP_PACKET.C_CHECK_GOAL);
+            PACKET_BASE check = Pkt.New(TCP_PACKET.C_CHECK_GOAL);
             check.Encode((ushort)1);
             check.Encode(AccountManager.user_idx);
             opp.Send(check);
@@ -163,11 +49,11 @@ public class OnlineMatchTests
     }
 
     /// <summary>The opponent watches the client's turn: its replay frames up to the LAST one, then the turn's end.</summary>
-    static void WatchTurn(GameHarness game, Opponent opp)
+    static void WatchTurn(GameHarness game, PacketPeer opp)
     {
         while (true)
         {
-            byte[] f = opp.Expect(game, TCP_PACKET.C_SYNC_OBJECT_SYN);
+            byte[] f = opp.Expect(TCP_PACKET.C_SYNC_OBJECT_SYN);
             if (f[8] == (byte)ReplayType.LAST) break;
         }
         opp.Send(ReplayEnd(opp.Idx, 0UL));
@@ -177,7 +63,7 @@ public class OnlineMatchTests
     // the client as the opponent's client saw it at that time (its frame is the client's turned round).
     static PACKET_BASE Replay(ReplayType type, float time, float x, float y, float vx, float vy, Player cookie = null, int energy = 0)
     {
-        PACKET_BASE p = Opponent.New(TCP_PACKET.C_SYNC_OBJECT_SYN);
+        PACKET_BASE p = Pkt.New(TCP_PACKET.C_SYNC_OBJECT_SYN);
         p.Encode((byte)type);
         p.Encode((ushort)1);
         p.Encode(time);
@@ -206,7 +92,7 @@ public class OnlineMatchTests
 
     static PACKET_BASE ReplayEnd(ulong idx, ulong scorer)
     {
-        PACKET_BASE p = Opponent.New(TCP_PACKET.C_REPLAY_END);
+        PACKET_BASE p = Pkt.New(TCP_PACKET.C_REPLAY_END);
         p.Encode(idx);
         p.EncodeTstring("");
         p.Encode((byte)(scorer != 0 ? 1 : 0));
@@ -217,81 +103,42 @@ public class OnlineMatchTests
         return p;
     }
 
-    static string F(float v)
-    {
-        return v.ToString(System.Globalization.CultureInfo.InvariantCulture);
-    }
-
-    // Finger 0 on the cookie, dragged away from the target (the shot goes the other way); world (x, y) is
-    // screen (360 + 58.18x, 640 + 58.18y) (Prefabs/Ground).
-    static void Shoot(GameHarness game, Player p, Vector3 target, float pull = 1.5f)
-    {
-        Func<Vector3, string> at = w => F(360f + w.x * 1280f / 22f) + " " + F(640f + w.y * 1280f / 22f);
-        Vector3 from = p.Position;
-        Vector3 back = from - (target - from).normalized * pull;
-        game.Device.Execute("touch down " + at(from));
-        game.Run(0.2f);
-        game.Device.Execute("touch move " + at((from + back) / 2f));
-        game.Run(0.2f);
-        game.Device.Execute("touch move " + at(back));
-        game.Run(0.2f);
-        game.Device.Execute("touch up " + at(back));
-        game.Run(0.1f);
-    }
-
-    // Guest login with a nickname, up to the lobby with its event popup closed.
-    static Account Login(GameHarness game, string nick)
-    {
-        Assert.True(game.RunUntil(() => GameHarness.Find("TitlePanel/Buttons/GuestBtn") != null), game.Tail());
-        game.Run(1f);
-        game.Click("TitlePanel/Buttons/GuestBtn");
-        game.Run(0.5f);
-        game.Click("popup_notice_yn/OkBtn");
-        game.Type("popup_nickname/Input", nick);
-        game.Click("popup_nickname/OkBtn");
-        Assert.True(game.RunUntil(() => GameHarness.Find("StadiumPanel/StartBtn") != null), game.Tail());
-        game.Click("popup_Event/CloseBtn");
-        game.Run(0.5f);
-        Assert.True(game.RunUntil(() => Singleton<ClientMGR>.Instance.isWorldLoginSuccess), game.Tail());
-        return game.Server.Accounts.FindByNick(nick);
-    }
-
     /// <summary>The opponent's side of a room: join, load, ready, start, as its client would after the move ack.</summary>
-    static void OpponentJoins(GameHarness game, Opponent opp)
+    static void OpponentJoins(GameHarness game, PacketPeer opp)
     {
-        byte[] move = opp.Expect(game, TCP_PACKET.S_NOTIFY_SERVER_MOVE_AND_JOIN_ROOM_ACK);
-        PACKET_BASE r = Opponent.Reader(move);
+        byte[] move = opp.Expect(TCP_PACKET.S_NOTIFY_SERVER_MOVE_AND_JOIN_ROOM_ACK);
+        PACKET_BASE r = Pkt.Reader(move);
         r.DecodeTstring(move);
         r.DecodeTuint(move);
         string room = r.DecodeTstring(move);
-        PACKET_BASE join = Opponent.New(TCP_PACKET.C_JOIN_ROOM);
+        PACKET_BASE join = Pkt.New(TCP_PACKET.C_JOIN_ROOM);
         join.EncodeTstring("");
         join.EncodeTstring(room);
         join.Encode(false);
         opp.Send(join);
-        opp.Expect(game, TCP_PACKET.S_GAME_LOAD_ACK);
-        PACKET_BASE loaded = Opponent.New(TCP_PACKET.C_LOADING_END);
+        opp.Expect(TCP_PACKET.S_GAME_LOAD_ACK);
+        PACKET_BASE loaded = Pkt.New(TCP_PACKET.C_LOADING_END);
         loaded.Encode(opp.Idx);
         loaded.EncodeTstring("");
         opp.Send(loaded);
-        opp.Expect(game, TCP_PACKET.S_NOTIFY_READY_GAME);
+        opp.Expect(TCP_PACKET.S_NOTIFY_READY_GAME);
         opp.Send(TCP_PACKET.C_READY_GAME);
-        opp.Expect(game, TCP_PACKET.S_READY_GAME_ACK);
+        opp.Expect(TCP_PACKET.S_READY_GAME_ACK);
         opp.Send(TCP_PACKET.C_START_GAME);
-        opp.Expect(game, TCP_PACKET.S_START_GAME_ACK);
+        opp.Expect(TCP_PACKET.S_START_GAME_ACK);
     }
 
     /// <summary>The client's turn: finger on its first cookie, shot at the ball; the opponent watches it.</summary>
-    static void MyTurn(GameHarness game, Opponent opp)
+    static void MyTurn(GameHarness game, PacketPeer opp)
     {
         Assert.True(game.RunUntil(() => GameManager.EqualState(FlowState.PLAYER_CONTROL) && BaseMode.m_MyTurn), game.Tail());
         Player mine = BaseMode.FindTeam().Values.First(p => !p.isDead);
-        Shoot(game, mine, BaseMode.m_Ball.Position);
+        game.Shoot(mine, BaseMode.m_Ball.Position);
         WatchTurn(game, opp);
     }
 
     /// <summary>The opponent waits first (it is the host), the client presses Start; both are in the match.</summary>
-    static void StartOnlineMatch(GameHarness game, Opponent opp)
+    static void StartOnlineMatch(GameHarness game, PacketPeer opp)
     {
         opp.Send(TCP_PACKET.C_REQUEST_MATCH);
         game.Click("StadiumPanel/StartBtn");
@@ -301,7 +148,7 @@ public class OnlineMatchTests
 
     static PACKET_BASE Emoticon(int id)
     {
-        PACKET_BASE p = Opponent.New(TCP_PACKET.C_EMOTICON);
+        PACKET_BASE p = Pkt.New(TCP_PACKET.C_EMOTICON);
         p.Encode(id);
         return p;
     }
@@ -313,9 +160,9 @@ public class OnlineMatchTests
     public void OnlineMatchPairsPlaysTurnsAndGivesTheResultToBoth()
     {
         using (GameHarness game = new GameHarness())
-        using (Opponent opp = new Opponent(game, "Rival"))
+        using (PacketPeer opp = new PacketPeer(game, "Rival").ConnectWorld())
         {
-            Account me = Login(game, "Tester");
+            Account me = game.ToLobby("Tester", world: true);
             int gold = me.gold, exp = me.exp, point = me.l_point;
             StartOnlineMatch(game, opp);
             Assert.False(BaseMode.m_MyTurn);
@@ -325,12 +172,12 @@ public class OnlineMatchTests
             {
                 OpponentTurn(game, opp, true);
                 if (turn == 3) break;
-                opp.Expect(game, TCP_PACKET.S_NOTIFY_NEXT_TURN);
+                opp.Expect(TCP_PACKET.S_NOTIFY_NEXT_TURN);
                 Assert.True(game.RunUntil(() => GameHarness.Text("ingame/Score/Goal1P") == turn.ToString()), game.Tail());
                 MyTurn(game, opp);
-                opp.Expect(game, TCP_PACKET.S_NOTIFY_NEXT_TURN);
+                opp.Expect(TCP_PACKET.S_NOTIFY_NEXT_TURN);
             }
-            byte[] result = opp.Expect(game, TCP_PACKET.S_NOTIFY_GAME_RESULT);
+            byte[] result = opp.Expect(TCP_PACKET.S_NOTIFY_GAME_RESULT);
             Assert.Equal(2, result[8]);   // the opponent lost
             Assert.True(game.RunUntil(() => GameHarness.Find("RewardPanel") != null), game.Tail());
             Assert.Equal("3", GameHarness.Text("ingame/Score/Goal1P"));
@@ -355,7 +202,7 @@ public class OnlineMatchTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Login(game, "Tester");
+            game.ToLobby("Tester", world: true);
             game.Click("StadiumPanel/StartBtn");
             game.Run(0.6f);
             game.Click("StadiumPanel/m_CancleBtn");
@@ -368,15 +215,6 @@ public class OnlineMatchTests
             Assert.True(game.RunUntil(() => stadium.animator.GetCurrentAnimatorStateInfo(0).IsName("stadium_idle"), 2f));
             game.Run((float)WorldServer.AiWaitSeconds + 2f);
             Assert.Equal(eGameMode.DEFAULT, GameManager.m_GameMode);
-        }
-    }
-
-    static void MakeFriends(GameHarness game, Account a, Account b)
-    {
-        lock (game.Server.Accounts.Sync)
-        {
-            a.friends.Add(b.user_idx);
-            b.friends.Add(a.user_idx);
         }
     }
 
@@ -398,13 +236,13 @@ public class OnlineMatchTests
         return item != null ? item.gameObject : null;
     }
 
-    static void OpponentAnswers(GameHarness game, Opponent opp, bool accept)
+    static void OpponentAnswers(GameHarness game, PacketPeer opp, bool accept)
     {
-        byte[] ask = opp.Expect(game, TCP_PACKET.S_NOTIFY_FRIEND_MATCH);
-        PACKET_BASE r = Opponent.Reader(ask);
+        byte[] ask = opp.Expect(TCP_PACKET.S_NOTIFY_FRIEND_MATCH);
+        PACKET_BASE r = Pkt.Reader(ask);
         Assert.Equal(AccountManager.user_idx, r.DecodeTulong(ask));
         Assert.Contains("nickName:Tester", r.DecodeTstring(ask));
-        PACKET_BASE answer = Opponent.New(TCP_PACKET.C_RESPONSE_FRIEND_MATCH);
+        PACKET_BASE answer = Pkt.New(TCP_PACKET.C_RESPONSE_FRIEND_MATCH);
         answer.Encode(AccountManager.user_idx);
         answer.Encode(accept ? 1 : -56);
         answer.Encode(accept);
@@ -418,10 +256,10 @@ public class OnlineMatchTests
     public void FriendlyMatchRequestedAcceptedAndPlayed()
     {
         using (GameHarness game = new GameHarness())
-        using (Opponent opp = new Opponent(game, "Buddy"))
+        using (PacketPeer opp = new PacketPeer(game, "Buddy").ConnectWorld())
         {
-            Account me = Login(game, "Tester");
-            MakeFriends(game, me, opp.Account);
+            Account me = game.ToLobby("Tester", world: true);
+            game.MakeFriends(me, opp.Account);
             RequestFriendMatch(game, "Buddy");
             Assert.True(game.RunUntil(() => GameHarness.Find("SocialPanel/FriendshipMatch/RequestView/CancelBtn") != null, 5f), game.Tail());
             Assert.Equal("Buddy", GameHarness.Text("SocialPanel/FriendshipMatch/Name"));
@@ -431,9 +269,9 @@ public class OnlineMatchTests
             Assert.Equal("Buddy", GameHarness.Text("ingame/P2/Name"));
 
             MyTurn(game, opp);
-            opp.Expect(game, TCP_PACKET.S_NOTIFY_NEXT_TURN);
+            opp.Expect(TCP_PACKET.S_NOTIFY_NEXT_TURN);
             OpponentTurn(game, opp, true);
-            opp.Expect(game, TCP_PACKET.S_NOTIFY_NEXT_TURN);
+            opp.Expect(TCP_PACKET.S_NOTIFY_NEXT_TURN);
             Assert.True(game.RunUntil(() => GameHarness.Text("ingame/Score/Goal1P") == "1"), game.Tail());
             opp.Send(TCP_PACKET.C_GAME_END);
             Assert.True(game.RunUntil(() => GameHarness.Find("RewardPanel") != null), game.Tail());
@@ -445,9 +283,9 @@ public class OnlineMatchTests
         }
     }
 
-    static void OpponentAsks(Opponent opp, ulong friend)
+    static void OpponentAsks(PacketPeer opp, ulong friend)
     {
-        PACKET_BASE ask = Opponent.New(TCP_PACKET.C_REQUEST_FRIEND_MATCH);
+        PACKET_BASE ask = Pkt.New(TCP_PACKET.C_REQUEST_FRIEND_MATCH);
         ask.Encode(friend);
         ask.EncodeTstring("{type:1,mark:0,profile:2,nickName:Buddy,clubName:,medal_id:0}");
         opp.Send(ask);
@@ -460,10 +298,10 @@ public class OnlineMatchTests
     public void FriendlyMatchReceivedDeclinedThenAccepted()
     {
         using (GameHarness game = new GameHarness())
-        using (Opponent opp = new Opponent(game, "Buddy"))
+        using (PacketPeer opp = new PacketPeer(game, "Buddy").ConnectWorld())
         {
-            Account me = Login(game, "Tester");
-            MakeFriends(game, me, opp.Account);
+            Account me = game.ToLobby("Tester", world: true);
+            game.MakeFriends(me, opp.Account);
             game.Click("LobbyPanel/Tabs/Social");
             Assert.True(game.RunUntil(() => FriendRow("Buddy") != null, 10f), game.Tail());
 
@@ -471,8 +309,8 @@ public class OnlineMatchTests
             Assert.True(game.RunUntil(() => GameHarness.Text("popup_dialog/Text") == "Buddy asks you for a friendly match.", 5f), game.Tail());
             game.Click("SocialPanel/FriendshipMatch/AcceptView/DeclineBtn", 5f);
             Assert.Equal("Buddy", GameHarness.Text("SocialPanel/FriendshipMatch/Name"));
-            byte[] no = opp.Expect(game, TCP_PACKET.S_NOTIFY_FRIEND_MATCH_ACK);
-            PACKET_BASE r = Opponent.Reader(no);
+            byte[] no = opp.Expect(TCP_PACKET.S_NOTIFY_FRIEND_MATCH_ACK);
+            PACKET_BASE r = Pkt.Reader(no);
             Assert.Equal(me.user_idx, r.DecodeTulong(no));
             Assert.Equal((int)Didaccino.ErrorType.STATUS_MATCH_REJECT, r.DecodeTint(no));
             Assert.False(r.DecodeTbool(no));
@@ -480,9 +318,9 @@ public class OnlineMatchTests
 
             OpponentAsks(opp, me.user_idx);
             game.Click("SocialPanel/FriendshipMatch/AcceptView/AcceptBtn", 5f);
-            byte[] yes = opp.Expect(game, TCP_PACKET.S_NOTIFY_FRIEND_MATCH_ACK);
+            byte[] yes = opp.Expect(TCP_PACKET.S_NOTIFY_FRIEND_MATCH_ACK);
             Assert.True(yes[yes.Length - 1] == 1);
-            PACKET_BASE create = Opponent.New(TCP_PACKET.C_CREATE_FRIEND_MATCH_GAME);
+            PACKET_BASE create = Pkt.New(TCP_PACKET.C_CREATE_FRIEND_MATCH_GAME);
             create.Encode(me.user_idx);
             opp.Send(create);
             OpponentJoins(game, opp);
@@ -498,20 +336,20 @@ public class OnlineMatchTests
     public void FriendlyMatchRequestCancelledEitherWay()
     {
         using (GameHarness game = new GameHarness())
-        using (Opponent opp = new Opponent(game, "Buddy"))
+        using (PacketPeer opp = new PacketPeer(game, "Buddy").ConnectWorld())
         {
-            Account me = Login(game, "Tester");
-            MakeFriends(game, me, opp.Account);
+            Account me = game.ToLobby("Tester", world: true);
+            game.MakeFriends(me, opp.Account);
             RequestFriendMatch(game, "Buddy");
-            opp.Expect(game, TCP_PACKET.S_NOTIFY_FRIEND_MATCH);
+            opp.Expect(TCP_PACKET.S_NOTIFY_FRIEND_MATCH);
             game.Click("SocialPanel/FriendshipMatch/RequestView/CancelBtn", 5f);
-            opp.Expect(game, TCP_PACKET.S_CANCEL_FRIEND_MATCH_ACK);
+            opp.Expect(TCP_PACKET.S_CANCEL_FRIEND_MATCH_ACK);
             Assert.True(game.RunUntil(() => GameHarness.Find("SocialPanel/FriendshipMatch") == null, 3f), game.Tail());
             Assert.Equal(SocialPanel.State.None, SingletonObject<UIManager>.Instance.GetPanel<SocialPanel>(UIKey.SocialPanel).GetMatchState());
 
             OpponentAsks(opp, me.user_idx);
             Assert.True(game.RunUntil(() => GameHarness.Find("SocialPanel/FriendshipMatch/AcceptView/AcceptBtn") != null, 5f), game.Tail());
-            PACKET_BASE cancel = Opponent.New(TCP_PACKET.C_CANCEL_FRIEND_MATCH);
+            PACKET_BASE cancel = Pkt.New(TCP_PACKET.C_CANCEL_FRIEND_MATCH);
             cancel.Encode(me.user_idx);
             opp.Send(cancel);
             Assert.True(game.RunUntil(() => GameHarness.Text("popup_dialog/Text") == "Buddy cancelled the friendly match.", 5f), game.Tail());
@@ -525,10 +363,10 @@ public class OnlineMatchTests
     public void FriendlyMatchWithABusyFriendShowsTheNotice()
     {
         using (GameHarness game = new GameHarness())
-        using (Opponent opp = new Opponent(game, "Buddy"))
+        using (PacketPeer opp = new PacketPeer(game, "Buddy").ConnectWorld())
         {
-            Account me = Login(game, "Tester");
-            MakeFriends(game, me, opp.Account);
+            Account me = game.ToLobby("Tester", world: true);
+            game.MakeFriends(me, opp.Account);
             opp.Send(TCP_PACKET.C_REQUEST_MATCH);
             RequestFriendMatch(game, "Buddy");
             Assert.True(game.RunUntil(() => GameHarness.Find("popup_notice") != null, 15f), game.Tail());
@@ -544,15 +382,15 @@ public class OnlineMatchTests
     public void PhrasesAndEmoticonsReachTheOtherSide()
     {
         using (GameHarness game = new GameHarness())
-        using (Opponent opp = new Opponent(game, "Rival"))
+        using (PacketPeer opp = new PacketPeer(game, "Rival").ConnectWorld())
         {
-            Login(game, "Tester");
+            game.ToLobby("Tester", world: true);
             StartOnlineMatch(game, opp);
             game.Click("ingame/MsgBtn");
             game.Click("popup_chatlist/ChatMenu/Chat5");
             Assert.Equal("Nice shot!", GameHarness.Text("popup_chatlist/P1/Text"));
-            byte[] sent = opp.Expect(game, TCP_PACKET.C_EMOTICON);
-            Assert.Equal(5, Opponent.Reader(sent).DecodeTint(sent));
+            byte[] sent = opp.Expect(TCP_PACKET.C_EMOTICON);
+            Assert.Equal(5, Pkt.Reader(sent).DecodeTint(sent));
             Assert.Null(GameHarness.Find("popup_chatlist/ChatMenu"));
 
             opp.Send(Emoticon(1));
@@ -566,7 +404,7 @@ public class OnlineMatchTests
 
     static PACKET_BASE SyncRoom(string json)
     {
-        PACKET_BASE p = Opponent.New(TCP_PACKET.C_SYNC_ROOM);
+        PACKET_BASE p = Pkt.New(TCP_PACKET.C_SYNC_ROOM);
         p.EncodeTstring(json);
         return p;
     }
@@ -579,36 +417,36 @@ public class OnlineMatchTests
     public void BackgroundAndBackResyncsTheRoom()
     {
         using (GameHarness game = new GameHarness())
-        using (Opponent opp = new Opponent(game, "Rival"))
+        using (PacketPeer opp = new PacketPeer(game, "Rival").ConnectWorld())
         {
-            Login(game, "Tester");
+            game.ToLobby("Tester", world: true);
             StartOnlineMatch(game, opp);
 
             EngineLoop.Pause(true);
             Assert.True(opp.Wait(TCP_PACKET.S_CHANGE_ROOM_STATE_ACK), "the opponent was not told of the pause");
             byte[] state = opp.Take(TCP_PACKET.S_CHANGE_ROOM_STATE_ACK);
-            Assert.Equal(3, Opponent.Reader(state).DecodeTint(state));   // APP_PAUSE
+            Assert.Equal(3, Pkt.Reader(state).DecodeTint(state));   // APP_PAUSE
             Thread.Sleep(300);
             EngineLoop.Pause(false);
 
-            byte[] sync = opp.Expect(game, TCP_PACKET.S_START_SYNC_ROOM_ACK);
-            Assert.Equal(1, Opponent.Reader(sync).DecodeTint(sync));   // the opponent sends the room
+            byte[] sync = opp.Expect(TCP_PACKET.S_START_SYNC_ROOM_ACK);
+            Assert.Equal(1, Pkt.Reader(sync).DecodeTint(sync));   // the opponent sends the room
             opp.Send(SyncRoom("{\"type\":\"Ball\",\"ball\":[]}"));
             opp.Send(SyncRoom("{\"type\":\"MyCookie\",\"cookie\":[]}"));
             opp.Send(SyncRoom("{\"type\":\"OtherCookie\",\"cookie\":[]}"));
             opp.Send(SyncRoom("{\"type\":\"Master\",\"master\":\"1,150,0,0,0,0\"}"));
             opp.Send(SyncRoom("{\"type\":\"UiUpper\"}"));
             opp.Send(TCP_PACKET.C_SYNC_END_ROOM);
-            byte[] next = opp.Expect(game, TCP_PACKET.S_NOTIFY_NEXT_TURN);
+            byte[] next = opp.Expect(TCP_PACKET.S_NOTIFY_NEXT_TURN);
             Assert.Equal(opp.Idx, BitConverter.ToUInt64(next, next.Length - 8));   // the one who stayed plays
             Assert.True(game.RunUntil(() => GameManager.EqualState(FlowState.PLAYER_CONTROL) && !BaseMode.m_MyTurn), game.Tail());
             Assert.Equal(eSyncState.NONE, GameManager.SyncState);
 
             OpponentTurn(game, opp, true);
-            opp.Expect(game, TCP_PACKET.S_NOTIFY_NEXT_TURN);
+            opp.Expect(TCP_PACKET.S_NOTIFY_NEXT_TURN);
             Assert.True(game.RunUntil(() => GameHarness.Text("ingame/Score/Goal1P") == "1"), game.Tail());
             MyTurn(game, opp);
-            opp.Expect(game, TCP_PACKET.S_NOTIFY_NEXT_TURN);
+            opp.Expect(TCP_PACKET.S_NOTIFY_NEXT_TURN);
         }
     }
 
@@ -619,23 +457,23 @@ public class OnlineMatchTests
     public void FullGaugeFiresTheCookiesSkill()
     {
         using (GameHarness game = new GameHarness())
-        using (Opponent opp = new Opponent(game, "Rival"))
+        using (PacketPeer opp = new PacketPeer(game, "Rival").ConnectWorld())
         {
-            Login(game, "Tester");
+            game.ToLobby("Tester", world: true);
             StartOnlineMatch(game, opp);
             Player cookie = BaseMode.FindCookie(1, true);
             OpponentTurn(game, opp, false, cookie, cookie.Max_SkillEnergy);
             // the opponent's shot replayed here, turned round: its ball at (0, 4) is at (0, -4) on this side
             Assert.True(game.RunUntil(() => Vector3.Distance(BaseMode.m_Ball.Position, new Vector3(0f, -4f, 0f)) < 0.1f, 5f), "ball at " + BaseMode.m_Ball.Position);
-            opp.Expect(game, TCP_PACKET.S_NOTIFY_NEXT_TURN);
+            opp.Expect(TCP_PACKET.S_NOTIFY_NEXT_TURN);
             Assert.True(game.RunUntil(() => GameManager.EqualState(FlowState.PLAYER_CONTROL) && BaseMode.m_MyTurn), game.Tail());
             Assert.True(cookie.isMaxSkillEnergy(), "gauge " + cookie.SkillEnergy + "/" + cookie.Max_SkillEnergy + " active " + cookie.isActiveSkill);
 
-            Shoot(game, cookie, BaseMode.m_Ball.Position);
-            byte[] aim = opp.Expect(game, TCP_PACKET.C_SYNC_INDICATOR);
+            game.Shoot(cookie, BaseMode.m_Ball.Position);
+            byte[] aim = opp.Expect(TCP_PACKET.C_SYNC_INDICATOR);
             Assert.Equal((byte)SYNC_INDICATOR_TYPE.START_SKILL, aim[8]);
             WatchTurn(game, opp);
-            opp.Expect(game, TCP_PACKET.S_NOTIFY_NEXT_TURN);
+            opp.Expect(TCP_PACKET.S_NOTIFY_NEXT_TURN);
             Assert.Equal(0, cookie.SkillEnergy);
             Assert.False(cookie.isActiveSkill);
         }

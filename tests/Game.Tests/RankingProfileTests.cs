@@ -9,26 +9,6 @@ using Xunit;
 /// </summary>
 public class RankingProfileTests
 {
-    // Guest login with a nickname, up to the lobby with its event popup closed; the server's account.
-    static Account ToLobby(GameHarness game, string nick)
-    {
-        Assert.True(game.RunUntil(() => GameHarness.Find("TitlePanel/Buttons/GuestBtn") != null), game.Tail());
-        game.Run(1f); // the title ignores presses during its first second
-        game.Click("TitlePanel/Buttons/GuestBtn");
-        game.Click("popup_notice_yn/OkBtn");
-        game.Type("popup_nickname/Input", nick);
-        game.Click("popup_nickname/OkBtn");
-        game.Click("popup_Event/CloseBtn");
-        return game.Server.Accounts.FindByNick(nick);
-    }
-
-    // The client started again (a new process) after the test changed the account on the server.
-    static void Restart(GameHarness game)
-    {
-        game.StartClient();
-        game.Click("popup_Event/CloseBtn");
-    }
-
     static string Label(GameObject row, string child)
     {
         return row.transform.Find(child).GetComponent<UILabel>().text;
@@ -72,7 +52,7 @@ public class RankingProfileTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account me = ToLobby(game, "Achiever");
+            Account me = game.ToLobby("Achiever");
             int jewel = me.jewel;
             lock (game.Server.Accounts.Sync)
             {
@@ -81,7 +61,7 @@ public class RankingProfileTests
                 me.missions[6].status = 1;
                 me.missions[3].mission_result = 4;   // mission_goal: 4 of 10 goals
             }
-            Restart(game);
+            game.Restart();
 
             game.Click("StadiumPanel/AchieveBtn");
             Assert.True(game.RunUntil(() => GameHarness.Find("popup_achievement/Scroll/achieve_info#1") != null), game.Tail());
@@ -127,7 +107,7 @@ public class RankingProfileTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account me = ToLobby(game, "Ranked");
+            Account me = game.ToLobby("Ranked");
             Player(game, "Rival", 500, me);
             Player(game, "Third", 200);
 
@@ -180,7 +160,7 @@ public class RankingProfileTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account me = ToLobby(game, "Pictor");
+            Account me = game.ToLobby("Pictor");
             game.Click("StadiumPanel/PhotoIcon");
             Assert.True(game.RunUntil(() => GameHarness.Text("popup_profile/NickName") == "Pictor"), game.Tail());
             Assert.EndsWith(me.identify_code, GameHarness.Text("popup_profile/Code"));
@@ -219,7 +199,7 @@ public class RankingProfileTests
     {
         using (GameHarness game = new GameHarness())
         {
-            ToLobby(game, "Stager");
+            game.ToLobby("Stager");
             game.Click("StadiumPanel/StageBtn");
             Assert.True(game.RunUntil(() => GameHarness.Find("StageinfoPanel/Scroll/list_league05") != null), game.Tail());
             Assert.Null(GameHarness.Find("StadiumPanel"));

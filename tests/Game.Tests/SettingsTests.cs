@@ -21,7 +21,7 @@ public class SettingsTests
     {
         using (GameHarness game = new GameHarness())
         {
-            AccountTests.GuestToLobby(game, "Sam");
+            game.ToLobby("Sam");
             AccountTests.OpenSettings(game);
             foreach (string s in new[] { "Bgm", "Sfx", "Vibration", "PushAlert", "NightAlert" })
                 Assert.Equal(1f, Switch(s));
@@ -35,9 +35,7 @@ public class SettingsTests
             Assert.Equal(0, SystemManager.Instance.BgmFlag);
             Assert.Equal(0, PlayerPrefs.GetInt("bgm"));
 
-            game.StartClient();
-            Assert.True(game.RunUntil(() => GameHarness.Find("popup_Event") != null), game.Tail());
-            game.Click("popup_Event/CloseBtn");
+            game.Restart();
             AccountTests.OpenSettings(game);
             Assert.Equal(0f, Switch("Bgm"));
             Assert.Equal(0f, Switch("Sfx"));
@@ -56,12 +54,11 @@ public class SettingsTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account account = AccountTests.GuestToLobby(game, "Nia");
+            Account account = game.ToLobby("Nia");
             System.DateTime tomorrow = System.DateTime.Now.Date.AddDays(1);
             AccountOven free = account.FreeOven(game.Server.Tables);
             free.ready_at = tomorrow.AddHours(3).ToUniversalTime();   // the free oven's timer ends at night
-            game.StartClient();
-            game.Click("popup_Event/CloseBtn");
+            game.Restart();
             EngineLoop.Pause(false);                                   // back in the app: no push is pending
 
             EngineLoop.Pause(true);
@@ -88,8 +85,7 @@ public class SettingsTests
             EngineLoop.Pause(false);
 
             free.ready_at = tomorrow.AddHours(12).ToUniversalTime();  // by day the push goes out
-            game.StartClient();
-            game.Click("popup_Event/CloseBtn");
+            game.Restart();
             EngineLoop.Pause(false);
             EngineLoop.Pause(true);
             Assert.Single(PublisherSdk.LocalPushes);
@@ -103,7 +99,7 @@ public class SettingsTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account account = AccountTests.GuestToLobby(game, "Lena");
+            Account account = game.ToLobby("Lena");
             AccountTests.OpenSettings(game);
             Assert.Equal("Settings", GameHarness.Text("popup_setting/Title"));
             game.Click("popup_setting/LanguageBtn");
@@ -123,7 +119,7 @@ public class SettingsTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account account = AccountTests.GuestToLobby(game, "Cole");
+            Account account = game.ToLobby("Cole");
             int mails = account.mails.Count;
             AccountTests.OpenSettings(game);
             game.Click("popup_setting/CouponBtn");
@@ -158,7 +154,7 @@ public class SettingsTests
     {
         using (GameHarness game = new GameHarness())
         {
-            AccountTests.GuestToLobby(game, "Cruz");
+            game.ToLobby("Cruz");
             AccountTests.OpenSettings(game);
             game.Click("popup_setting/CreditBtn");
             Assert.True(game.RunUntil(() => GameHarness.Find("popup_credits/Version") != null, 5f), game.Tail());

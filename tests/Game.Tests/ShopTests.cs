@@ -10,27 +10,6 @@ using Xunit;
 /// </summary>
 public class ShopTests
 {
-    // Guest login with a nickname, up to the lobby with its event popup closed; the server's account.
-    static Account ToLobby(GameHarness game, string nick)
-    {
-        Assert.True(game.RunUntil(() => GameHarness.Find("TitlePanel/Buttons/GuestBtn") != null), game.Tail());
-        game.Run(1f); // the title ignores presses during its first second
-        game.Click("TitlePanel/Buttons/GuestBtn");
-        game.Click("popup_notice_yn/OkBtn");
-        game.Type("popup_nickname/Input", nick);
-        game.Click("popup_nickname/OkBtn");
-        game.Click("popup_Event/CloseBtn");
-        return game.Server.Accounts.FindByNick(nick);
-    }
-
-    // The client started again (a new process) after the test changed the account, then the shop tab.
-    static void RestartToShop(GameHarness game)
-    {
-        game.StartClient();
-        game.Click("popup_Event/CloseBtn");
-        game.Click("LobbyPanel/Tabs/Shop");
-    }
-
     // Taps the shown shop entry that sells this shop item (the entries share one name per kind).
     static T Tap<T>(GameHarness game, int id) where T : Component
     {
@@ -62,10 +41,10 @@ public class ShopTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account me = ToLobby(game, "ShCookie");
+            Account me = game.ToLobby("ShCookie");
             me.shop_cookie_list = new List<int> { 101, 105, 103 };
             me.shop_cookie_buy_count = new List<int> { 0, 0, 0 };
-            RestartToShop(game);
+            game.Restart("Shop");
             ShopCharItem choco = Tap<ShopCharItem>(game, 101);
             Assert.Equal("100", GameHarness.Text("popup_buy_cookie/m_PriceLabel"));
             game.Click("popup_buy_cookie/OkBtn");
@@ -94,7 +73,7 @@ public class ShopTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account me = ToLobby(game, "ShOven");
+            Account me = game.ToLobby("ShOven");
             game.Click("LobbyPanel/Tabs/Shop");
             Tap<ShopOvenItem>(game, 201);
             Assert.Equal("80", GameHarness.Text("popup_buy_oven/m_PriceLabel"));
@@ -114,7 +93,7 @@ public class ShopTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account me = ToLobby(game, "ShGold");
+            Account me = game.ToLobby("ShGold");
             game.Click("LobbyPanel/Tabs/Shop");
             Tap<ShopGoodsItem>(game, 412);
             game.Click("popup_reward_ad/OkBtn");
@@ -131,7 +110,7 @@ public class ShopTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account me = ToLobby(game, "ShRefr");
+            Account me = game.ToLobby("ShRefr");
             game.Click("LobbyPanel/Tabs/Shop");
             Assert.Equal("5/5", GameHarness.Text("ShopPanel/m_refreshJewelCountLabel"));
             game.Click("ShopPanel/m_refreshJewelBtn");
@@ -149,9 +128,9 @@ public class ShopTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account me = ToLobby(game, "ShPoor");
+            Account me = game.ToLobby("ShPoor");
             me.jewel = 10;
-            RestartToShop(game);
+            game.Restart("Shop");
             Tap<ShopGoodsItem>(game, 412);
             game.Click("popup_reward_ad/OkBtn");
             Assert.True(game.RunUntil(() => GameHarness.Text("popup_notice/Text") == "Not enough jewels.", 5f), game.Tail());
@@ -171,7 +150,7 @@ public class ShopTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account me = ToLobby(game, "ShCash");
+            Account me = game.ToLobby("ShCash");
             game.Click("LobbyPanel/Tabs/Shop");
             Tap<ShopGoodsItem>(game, 302);
             Assert.True(game.RunUntil(() => game.Log.Any(l => l.Contains("PayFailed")), 5f), game.Tail());
@@ -196,7 +175,7 @@ public class ShopTests
     {
         using (GameHarness game = new GameHarness())
         {
-            Account me = ToLobby(game, "ShAds");
+            Account me = game.ToLobby("ShAds");
             game.Click("LobbyPanel/Tabs/Shop");
             Tap<ShopGoodsItem>(game, 411);
             game.Run(0.5f);

@@ -3,11 +3,6 @@ using UnityEngine;
 
 public static class NGUIMath
 {
-    public static Bounds CalculateAbsoluteWidgetBounds(Transform trans)
-    {
-        return CalculateAbsoluteWidgetBounds(trans, null);
-    }
-
     /// <summary>World-space bounds of the active widgets under trans, leaving out widgets named removeWidget.</summary>
     public static Bounds CalculateAbsoluteWidgetBounds(Transform trans, string removeWidget)
     {

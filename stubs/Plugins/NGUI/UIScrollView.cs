@@ -7,8 +7,6 @@ public class UIScrollView : BaseMonoBehaviour
     {
         Horizontal,
         Vertical,
-        Unrestricted,
-        Custom,
     }
 
     public enum DragEffect

@@ -113,11 +113,6 @@ public abstract class UITweener : BaseMonoBehaviour
         Play(true);
     }
 
-    public void PlayReverse()
-    {
-        Play(false);
-    }
-
     public void Play(bool forward)
     {
         mDirection = forward ? 1 : -1;
@@ -149,5 +144,15 @@ public abstract class UITweener : BaseMonoBehaviour
         comp.mDirection = 1;
         comp.enabled = true;
         return comp;
+    }
+
+    /// <summary>For a Begin with no duration: jumps to the end value at once and stops.</summary>
+    protected void EndIfInstant()
+    {
+        if (duration <= 0f)
+        {
+            Sample(1f, true);
+            enabled = false;
+        }
     }
 }
