@@ -26,6 +26,7 @@ namespace Host
             camera.AddComponent<UICamera>();
             GameObject block = new GameObject("BlockTouchEvent");
             block.transform.parent = camera.transform;
+            block.SetActive(false);
 
             // The serialized field is wired before Awake, as the engine does for a scene object.
             GameObject system = new GameObject("SystemManager");
@@ -34,9 +35,6 @@ namespace Host
             typeof(SystemManager).GetField("m_UICamera", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
                 .SetValue(manager, cam);
             system.SetActive(true);
-            // UIManager.Initialize (in SystemManager.Awake) finds the block with GameObject.Find, which sees active
-            // objects only; then it is hidden until a touch is blocked.
-            block.SetActive(false);
         }
     }
 }
