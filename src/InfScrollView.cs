@@ -54,6 +54,15 @@ public class InfScrollView : BaseMonoBehaviour
 
     public bool Init(OnInitItem InitFunc = null, int _paddingX = 0, int _paddingY = 0, string removeWidget = "")
     {
+        // A second Init on the same scroll view replaces the rows and extent of the first.
+        for (int i = 0; m_itemPool != null && i < m_itemPool.Count; i++)
+        {
+            Destroy(m_itemPool[i].gameObject);
+        }
+        if (m_extent != null)
+        {
+            Destroy(m_extent.gameObject);
+        }
         m_itemPool = new List<BaseScrollItem>();
         m_shownItem.Clear();
         m_infoIndex.Clear();
