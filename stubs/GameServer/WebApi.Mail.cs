@@ -308,7 +308,7 @@ namespace GameServer
 		// ---- the season's end ----
 
 		/// <summary>Ends the season: the players, in the ranking's order, get their rank range's rewards (SeasonJson) by mail,
-		/// and a medal with its notice at their next login.</summary>
+		/// and a medal with its notice at their next login; the ranking is kept as last season's.</summary>
 		public void EndSeason()
 		{
 			lock (m_Store.Sync)
@@ -338,6 +338,7 @@ namespace GameServer
 					if (goods.Count > 0)
 						a.mails.Add(new Mail { mail_idx = m_Store.NextMailIdx(), recv_type = 0, reward_oven_id = OvenKind.Event, title_key = "mail_season_reward", goods = goods });
 				}
+				m_PrevRanks = ranked.Select((x, i) => RankJson(x, i + 1)).ToList();
 			}
 		}
 

@@ -12,7 +12,7 @@ namespace GameServer
 		{
 			Auth("Ranking/getTopRanks", TopRanks);
 			Auth("Ranking/getFriendRanks", FriendRanks);
-			Auth("Ranking/getPrevRankList", r => new JsonObject { ["prevRank"] = new JsonArray(), ["my_prevRank"] = new JsonObject() });
+			Auth("Ranking/getPrevRankList", PrevRanks);
 			Auth("Ranking/getSeasonRankReward", r => new JsonObject { ["reward"] = new JsonObject() });
 			Auth("Ranking/updateFriendRank", r => new JsonObject());
 
@@ -45,6 +45,9 @@ namespace GameServer
 		}
 
 		// ---- rankings ----
+
+		/// <summary>The last finished season's ranking (EndSeason), rows as RankJson gave them; empty before any season ends.</summary>
+		List<JsonObject> m_PrevRanks = new List<JsonObject>();
 
 		List<Account> Ranked()
 		{
@@ -79,7 +82,7 @@ namespace GameServer
 			var rank = new JsonObject();   // keyed "1", "2", ... by rank
 			for (int i = 0; i < all.Count && i < 100; i++) rank[(i + 1).ToString()] = RankJson(all[i], i + 1);
 			int mine = all.IndexOf(r.Account) + 1;
-			var prev = new JsonArray();   // last season's top rankers {nick_name, l_point}: the stand-in keeps no finished season
+			var prev = new JsonArray(m_PrevRanks.Take(3).Select(x => (JsonNode)new JsonObject { ["nick_name"] = x["nick_name"].DeepClone(), ["l_point"] = x["l_point"].DeepClone() }).ToArray());
 			return new JsonObject
 			{
 				["rank"] = rank,
@@ -87,6 +90,17 @@ namespace GameServer
 				["my_updown"] = 2,
 				["prev_rank"] = prev,
 				["server_time"] = Date(DateTime.UtcNow),
+			};
+		}
+
+		/// <summary>Last season's rows in rank order, and the player's own row (no rank when the player was not ranked).</summary>
+		JsonObject PrevRanks(Req r)
+		{
+			JsonObject mine = m_PrevRanks.FirstOrDefault(x => (ulong)x["user_idx"] == r.Account.user_idx);
+			return new JsonObject
+			{
+				["prevRank"] = new JsonArray(m_PrevRanks.Take(100).Select(x => x.DeepClone()).ToArray()),
+				["my_prevRank"] = mine != null ? mine.DeepClone() : new JsonObject(),
 			};
 		}
 

@@ -84,7 +84,7 @@ public class ClubTests
         }
     }
 
-    // The club list: an empty search is refused, then by name, by #code and by region.
+    // The club list: an empty search is refused, then by name, by #code (and again after a club's info) and by region.
     [Fact]
     public void ListSearchesByNameCodeAndRegion()
     {
@@ -106,6 +106,18 @@ public class ClubTests
             game.Type("Club_list_Panel/Search", "#" + tigers.identify_code);
             game.Click("Club_list_Panel/SearchBtn");
             Assert.True(game.RunUntil(() => Shows("Club_list_Panel/Scroll/Club_info/Name", "Tigers")), game.Tail());
+
+            // Back from a club's info the list is built again: only the new search's rows stay.
+            game.Click("Club_list_Panel/Scroll/Club_info");
+            Assert.True(game.RunUntil(() => Shows("Club_info_Panel/Name", "Tigers")), game.Tail());
+            game.Click("Club_info_Panel/BackBtn");
+            game.Type("Club_list_Panel/Search", "eag");
+            game.Click("Club_list_Panel/SearchBtn");
+            Assert.True(game.RunUntil(() => Shows("Club_list_Panel/Scroll/Club_info/Name", "Eagles")), game.Tail());
+            Assert.Null(GameHarness.Find("Club_list_Panel/Scroll/Club_info#2"));
+            game.Click("Club_list_Panel/Scroll/Club_info");
+            Assert.True(game.RunUntil(() => Shows("Club_info_Panel/Name", "Eagles")), game.Tail());
+            game.Click("Club_info_Panel/BackBtn");
 
             game.Click("Club_list_Panel/RegionBtn");
             game.Click("popup_region/Scroll/US");
@@ -386,7 +398,7 @@ public class ClubTests
     }
 
     // A master invites the player (club/setInvite, then the world server's refresh packet): the invitation
-    // shows on the social screen; rejected, then accepted on a second invitation.
+    // shows on the social screen; rejected (the card's end clip hides it), then accepted on a second invitation.
     [Fact]
     public void InvitationRejectedThenAccepted()
     {
@@ -407,6 +419,7 @@ public class ClubTests
             Assert.Equal("Ed", GameHarness.Text("SocialPanel/ClubInvite/m_InviterName"));
             game.Click("SocialPanel/ClubInvite/m_RejectBtn");
             Assert.True(game.RunUntil(() => me.club_invite_idx == 0), game.Tail());
+            Assert.True(game.RunUntil(() => GameHarness.Find("SocialPanel/ClubInvite") == null), game.Tail());
 
             invite();
             Assert.True(game.RunUntil(() => Shows("SocialPanel/ClubInvite/m_ClubName", "Eagles")), game.Tail());

@@ -101,7 +101,7 @@ public class RankingProfileTests
     }
 
     // Ranking: the global list by points with one's own row, the season's reward table and time left, the friends'
-    // list, a ranker's profile, and last season (none kept: one's own row shows "-").
+    // list, a ranker's profile, and last season (before any season's end one's own row shows "-", after it the ranking).
     [Fact]
     public void RankingListsRewardTableFriendsProfileAndLastSeason()
     {
@@ -149,6 +149,19 @@ public class RankingProfileTests
             Assert.True(game.RunUntil(() => GameHarness.Text("popup_ranking/Title") == Lang("last_season_record")), game.Tail());
             Assert.Equal("-", GameHarness.Text("popup_ranking/MyRank/Rank/Num"));
             Assert.NotNull(GameHarness.Find("popup_ranking/GotoAllBtn"));
+
+            // once the season has ended, last season is its ranking: the top three and the full list with one's own rank
+            game.Server.EndSeason();
+            game.Click("popup_ranking/CloseBtn");
+            game.Click("StadiumPanel/RankBtn");
+            Assert.True(game.RunUntil(() => GameHarness.Text("popup_ranking/PrevSeason/Name1") == "Rival"), game.Tail());
+            Assert.Equal("200", GameHarness.Text("popup_ranking/PrevSeason/Score2"));
+            game.Click("popup_ranking/PrevSeason/DetailBtn");
+            Assert.True(game.RunUntil(() => GameHarness.Find("popup_ranking/PrevScroll/friends_info_rank#3") != null), game.Tail());
+            Assert.Equal("Rival", Label(GameHarness.Find("PrevScroll/friends_info_rank#1"), "Name"));
+            Assert.Equal("Ranked", Label(GameHarness.Find("PrevScroll/friends_info_rank#3"), "Name"));
+            Assert.NotNull(GameHarness.Find("popup_ranking/MyRank/Rank/Icon3"));
+            Assert.Null(GameHarness.Find("popup_ranking/MyRank/Rank/Num"));
             Assert.DoesNotContain(game.Log, line => line.StartsWith("Exception"));
         }
     }
