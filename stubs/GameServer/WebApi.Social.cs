@@ -67,7 +67,7 @@ namespace GameServer
 				["cookie_id"] = x.cookie_id,
 				["profile_cookie_id"] = x.cookie_id,
 				["medal_id"] = x.season_medal,
-				["updown"] = 2,   // RankUID.NONE: the stand-in keeps no earlier ranking
+				["updown"] = 2,   // RankUID.NONE: the stand-in works out no move between rankings
 				["pre_rank"] = rank,
 				["pre_point"] = x.l_point,
 				["win_count"] = x.win_count,
