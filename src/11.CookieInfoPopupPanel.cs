@@ -351,13 +351,15 @@ public class CookieInfoPopupPanel : PopupBase
   {
     // Gold is deducted locally right after sending the upgrade request. The popup closes whether
     // or not the purchase went through.
-    if (m_UpgradeGold <= AccountManager.gold)
+    var info = AccountManager.GetUserCookieInfo(m_CookieInfo.id);
+    var canUpgrade = Singleton<DataManager>.Instance.CanUpgrade(m_CookieInfo.rarity, m_CookieInfo.level, info == null ? 0 : info.count);
+    if (canUpgrade && m_UpgradeGold <= AccountManager.gold)
     {
       // 강화 패킷.
       Singleton<NetworkManager>.Instance.upgradeCookie(m_CookieInfo.id);
       AccountManager.SetGold(AccountManager.gold - m_UpgradeGold);
     }
-    else
+    else if (canUpgrade)
     {
       SingletonObject<SystemManager>.Instance.CallErrorMessage(ErrorType.STATUS_GOLD_ERROR);      
     }

@@ -58,6 +58,12 @@ public class CookieDeckTests
             Assert.Equal("230", GameHarness.Text("popup_info_cookie/m_HPLabel"));
             Assert.Equal("1 / 2", GameHarness.Text("popup_info_cookie/m_ExpLabel"));
             Assert.Equal("200", GameHarness.Text("popup_info_cookie/UpgradeBtn/Gold"));
+
+            // without the copies for the next level, upgrading asks nothing and takes no gold
+            int gold = AccountManager.gold;
+            game.Click("popup_info_cookie/UpgradeBtn");
+            game.Run(1f);
+            Assert.Equal(gold, AccountManager.gold);
         }
     }
 
