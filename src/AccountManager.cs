@@ -904,9 +904,9 @@ public static class AccountManager
 	{
 		string[] date = Utility.GetSplit(serverTime.ToShortDateString(), '/');
 		// The short date is split on '/' and rejoined as field 2, then field 0, then field 1. This
-		// gives year, month, day only when the culture prints month/day/year. Fields are not
-		// zero-padded.
-		return int.Parse(string.Format("{0}{1}{2}", date[2], date[0], date[1]));
+		// gives year, month, day only when the culture prints month/day/year. Month and day are
+		// zero-padded to two digits.
+		return int.Parse(string.Format("{0}{1}{2}", date[2], date[0].PadLeft(2, '0'), date[1].PadLeft(2, '0')));
 	}
 
 	public static bool FindHistoryFile(int fileName)
