@@ -338,7 +338,9 @@ public class AchievementMgr : SingletonObject<AchievementMgr>
     public void ShowLeaderBoardUI(string readerboardkey)
     {
         Debug.Log("ShowLeaderBoardUI");
-        ShowAchievementsUI();
+#if UNITY_ANDROID
+        PlayGamesPlatform.Instance.ShowLeaderboardUI(readerboardkey);
+#endif
     }
     //리더보드에 업데이트 합니다.기준 제로
     public void SendLeaderBoardScore(string readerboardkey , long score, Action<bool> end_action=null)

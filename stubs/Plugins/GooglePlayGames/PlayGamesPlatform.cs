@@ -36,5 +36,10 @@ namespace GooglePlayGames
 			if (callback != null)
 				EngineLoop.Post(() => callback(false));
 		}
+
+		// Not signed in, so no leaderboard opens.
+		public void ShowLeaderboardUI(string leaderboardId)
+		{
+		}
 	}
 }
