@@ -20,9 +20,9 @@ public class AiMode : BaseMode {
         m_isSendPacketGameEnd = false;
 
         SingletonObject<AiMgr>.Instance.InitFSM();
-        // The level goes into m_Exp and the exp into m_Level, as assigned here.
-        SingletonObject<AiMgr>.Instance.m_Exp = AccountManager.level;
-        SingletonObject<AiMgr>.Instance.m_Level = AccountManager.exp;
+        // The level goes into m_Level and the exp into m_Exp, as assigned here.
+        SingletonObject<AiMgr>.Instance.m_Exp = AccountManager.exp;
+        SingletonObject<AiMgr>.Instance.m_Level = AccountManager.level;
         SingletonObject<AiMgr>.Instance.SetState(eAiState.STAY);
 
         m_MyTurn = true;
