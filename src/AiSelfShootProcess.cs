@@ -30,6 +30,7 @@ public class AiSelfShootProcess : BaseFsm
 		m_MouseDownTime = 0;
 		m_Straight = 3;
 		m_DeltaAngle = 0;
+		m_PosTouch = Vector3.zero;
 		m_PullSpeed = AiUtility.GetPullSpeed();
 		m_AiCookieObj = SingletonObject<AiMgr>.Instance.AiCookieObject;
 		m_TargetPos = SingletonObject<AiMgr>.Instance.GetTargetPos();
@@ -127,8 +128,8 @@ public class AiSelfShootProcess : BaseFsm
 
 		m_DeltaAngle += Time.deltaTime * m_Straight;	
 		m_PosTouch += m_Dir * Time.deltaTime * m_PullSpeed;
-		// m_DeltaAngle grows but 0 is passed, so the rotation angle sent stays zero.
-		m_AiCookieObj.OnMouseRotate_ForAi(m_Dir, m_PosTouch, 0);
+		// The accumulated m_DeltaAngle is passed as the rotation angle.
+		m_AiCookieObj.OnMouseRotate_ForAi(m_Dir, m_PosTouch, m_DeltaAngle);
 
 		return true;
 	}
