@@ -221,12 +221,13 @@ public class AiUtility
 	public static RaycastHit2D[]	GetObstacleInRay( Vector3 origin_pos, float radius, Vector3 target_pos )
 	{
 		Vector3 dir = target_pos - origin_pos;
+		float distance = dir.magnitude;
 		dir.Normalize();
 
-		// CircleCastAll sweeps with no distance limit, so it also returns hits lying beyond the
-		// target. Its results are ordered by distance, which is what the early break at the target
+		// CircleCastAll sweeps only as far as the target position, so hits lying beyond the
+		// target are not returned. Its results are ordered by distance, which is what the early break at the target
 		// relies on.
-		RaycastHit2D[] arry_hit = Physics2D.CircleCastAll( origin_pos, radius, dir );
+		RaycastHit2D[] arry_hit = Physics2D.CircleCastAll( origin_pos, radius, dir, distance );
 		if( arry_hit.Length == 0 )
 		{
 			// The method returns null instead of an empty array. Every caller checks for null
@@ -326,7 +327,7 @@ public class AiUtility
 
 	/// <summary>
 	/// This overload has no target object to stop at, so any piece or ball hit anywhere along the
-	/// unbounded sweep counts as an obstacle.
+	/// sweep up to the target position counts as an obstacle.
 	/// </summary>
 	public static bool	isObstacle( CookieBallBase origin_obj, Vector3 target_pos )
 	{

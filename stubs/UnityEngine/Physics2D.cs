@@ -430,7 +430,7 @@ namespace UnityEngine
 			return CircleCastAll(origin, radius, direction, Mathf.Infinity, DefaultRaycastLayers);
 		}
 
-		public static RaycastHit2D[] CircleCastAll(Vector2 origin, float radius, Vector2 direction, float distance, int layerMask)
+		public static RaycastHit2D[] CircleCastAll(Vector2 origin, float radius, Vector2 direction, float distance, int layerMask = DefaultRaycastLayers)
 		{
 			return Cast(origin, radius, direction, distance, layerMask).ToArray();
 		}
