@@ -364,13 +364,15 @@ public class AlvaraManager : SingletonObject<AlvaraManager>
 	}
 
 	/// <summary>
-	/// Starts the game login before parsing the response, so WaitFacebook has a login to wait for.
+	/// Starts the game login, when no session exists yet, before parsing the response, so
+	/// WaitFacebook has a login to wait for.
 	/// </summary>
 	public void GetFacebookID(string response)
 	{
 		var id = Singleton<DataManager>.Instance.Load (DataKey.ID, (string)null);
 
-		RequestGameLogin (id);
+		if( Singleton<NetworkManager>.Instance.isLoginSuccess == false )
+			RequestGameLogin (id);
 		
 		Debug.LogFormat ("facebook id {0}", response);
 		JSONNode response_json = JSONNode.Parse (response);
