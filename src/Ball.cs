@@ -94,7 +94,7 @@ public class Ball : CookieBallBase {
 
         // Radius is padded by 0.1 and scaled; for example radius 0.3 at scale 2 gives 0.8.
         float radius = (collider2D.radius + 0.1f) * localScale.x;
-        if (Mathf.Abs(localPositionX) > 5f - radius || Mathf.Abs(localPositionX) > 9f - radius)
+        if (Mathf.Abs(localPositionX) > 5f - radius || Mathf.Abs(transform.localPosition.y) > 9f - radius)
         {
             collider2D.radius = 0.27f;
         }
