@@ -1255,7 +1255,7 @@ public abstract class BaseMode
 
     /// <summary>
     /// Picks a random point with x in [-4, 4] and y equal to the target's y times a factor of at
-    /// most 0.8. The overlap test looks at current cookie positions and not at that point, and a
+    /// most 0.8. The overlap test checks that point against current cookie positions, and a
     /// hit retries by recursion.
     /// </summary>
     static Vector3 CheckEmptyPos(Player target_p)
@@ -1273,7 +1273,7 @@ public abstract class BaseMode
 
             // Overlap here means centres are closer than the sum of the radii minus 1, so touching
             // cookies with some slack do not count.
-            isOverlap = Vector3.Distance(target_p.localPosition, p.localPosition) <= target_p.collider2D.radius + p.collider2D.radius - 1f;
+            isOverlap = Vector3.Distance(dest, p.localPosition) <= target_p.collider2D.radius + p.collider2D.radius - 1f;
         });
 
         return isOverlap ? CheckEmptyPos(target_p) : dest;
