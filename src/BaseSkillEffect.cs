@@ -252,8 +252,8 @@ public class Skill_Effect : BaseSkillEffect
             return;
         }
 
-        // The second field is used as the format suffix when replaying, even though the first
-        // field was written as the effect name.
+        // The first field holds the effect name. When replaying, the format suffix is taken from
+        // each target's damage band, as in the live effect.
         var skey = node[0].Value;
         var datas = Utility.GetSplit(node[1].Value, '#');
 
@@ -271,7 +271,9 @@ public class Skill_Effect : BaseSkillEffect
             var id = Convert.ToUInt16(key[1]);
 
             var findp = BaseMode.FindCookie(id, idx);
-            this.ShowEffect(findp.Position, findp.m_MyColor, skey, findp);
+            var damage = findp.BeforeDamage;
+            string add = damage <= StaticData.DamageEventMin ? StaticData.DamageEffectSmall : (damage <= StaticData.DamageEventMax ? StaticData.DamageEffectNormal : StaticData.DamageEffectLarge);
+            this.ShowEffect(findp.Position, findp.m_MyColor, add, findp);
 
             // Records each replayed target so a later live hit on it does not show the effect
             // again.
