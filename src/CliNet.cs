@@ -171,9 +171,9 @@ public class CliNet
 
         public bool IsOverflow(UInt64 length)
         {
-            // Free space counts the full buffer size. A write that fills it exactly makes tail
-            // equal head, which reads back as empty.
-            return length > m_dwBufferSize - GetValidDataLength();
+            // Free space counts the full buffer size. A write that would fill it exactly counts as
+            // overflow, since tail equal to head reads back as empty.
+            return length >= m_dwBufferSize - GetValidDataLength();
         }
     }
 
