@@ -818,7 +818,7 @@ public class ClubHistoryView : BaseMonoBehaviour
         }
 
         // Clamps posIndex to the last valid entry, so it points at the entry just added.
-        if (m_itemPos.Count <= posIndex + 1)
+        if (posIndex + 1 < m_itemPos.Count)
         {
             posIndex = m_itemPos.Count - 1;
         }
@@ -1203,7 +1203,7 @@ public class ClubHistoryView : BaseMonoBehaviour
             // item positions the pin relates to.
             LoadPreHistory();
             m_viewPanel.SetViewPos = topPos;
-            m_viewPanel.panel.clipOffset = new Vector3(0f, m_viewPanel.size / 2, 0f);
+            m_viewPanel.panel.clipOffset = new Vector3(0f, m_viewPanel.oriViewPos - topPos, 0f);
         }
     }
 
@@ -1250,6 +1250,7 @@ public class ClubHistoryView : BaseMonoBehaviour
                 AccountManager.club.curLocalHistoryIndex++;
             }
 
+            ResetItemPool();
             ResetCheckItem(0);
             // Moves the lock line up by the height just added, so the next load only fires at the
             // new top.
