@@ -371,7 +371,7 @@ public class ClubInfoPanel : BasePanel
 			// Every inactive slot sorts after every active one, so SetNumber numbers the active
 			// members 1, 2, 3 in sorted order.
 			if (!a.isActive)
-				return 1;
+				return b.isActive ? 1 : 0;
 			else if (!b.isActive)
 				return -1;
 
@@ -561,8 +561,11 @@ public class ClubInfoPanel : BasePanel
 		// Looks the member up by nickname, not by user index as ChangeCluberAuthority does.
 		var temp = m_CluberList.Find(delegate(CluberInfo a)
 		{
-			return a.name.CompareTo(nickName) == 0;
+			return a.isActive && a.name.CompareTo(nickName) == 0;
 		});
+
+		if (temp == null)
+			return;
 
 		temp.authority = authority;
 
