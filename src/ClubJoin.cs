@@ -12,6 +12,7 @@ public class ClubJoin : ClubHistory {
 		var info = item as ClubHistoryInfo;
 		if(info == null) {
 			Debug.Log("ClubJoin 형식이 맞지 않습니다.");
+			return;
 		}
 		// Content type 1 is a join notice; 2 and 9 both use the quit text. Other types leave the
 		// previous title.
