@@ -77,6 +77,8 @@ public class CookiePanel : BasePanel
     {
         // Only builds once; later ShowPanel calls reuse the pooled items.
         if (m_CurViewDeck != null) return;
+        // Nothing is built until cookie data exists, so a later ShowPanel can build it.
+        if (Singleton<DataManager>.Instance.CookieInfo == null) return;
         m_StandardScrollPos = default(Vector3);
         m_StandardSize = default(Vector2);
         m_ItemList = new List<UserCookieItem>();
@@ -190,6 +192,7 @@ public class CookiePanel : BasePanel
             }
         }
 
+        if (m_CurViewDeck == null) return;
         m_CurViewDeck.SetDeck(AccountManager.GetCurrentDeck);
         m_CookieScrollView.ResetPosition();
         CancelSelectCookie();
