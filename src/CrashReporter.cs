@@ -67,6 +67,7 @@ public class CrashReporter
                 // With AutoFlush on, each Write reaches the file at once without a separate Flush.
                 m_Writer.AutoFlush = true;
                 m_Writer.Write(buffer);
+                m_Writer.Close();
             }
             else
             {
