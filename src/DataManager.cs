@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using SimpleJSON;
@@ -291,12 +292,11 @@ class DataManager : Singleton<DataManager>
 
         if (info != null)
         {
-            // The split assumes the local short date comes out as month/day/year; the three parts
-            // are reordered into year-month-day. Another culture's format would put the parts in a
-            // different order.
-            var startTime = Utility.GetSplit(info.start_date.ToLocalTime().ToShortDateString(), '/');
+            // The local date is written as month/day/year in the invariant culture; the three parts
+            // are reordered into year-month-day.
+            var startTime = Utility.GetSplit(info.start_date.ToLocalTime().ToString("M/d/yyyy", CultureInfo.InvariantCulture), '/');
             m_AttendStartDate = string.Format("{0}-{1}-{2} {3}", startTime[2], startTime[0], startTime[1], info.start_date.ToLocalTime().ToLongTimeString());
-            var endTime = Utility.GetSplit(info.end_date.ToLocalTime().ToShortDateString(), '/');
+            var endTime = Utility.GetSplit(info.end_date.ToLocalTime().ToString("M/d/yyyy", CultureInfo.InvariantCulture), '/');
             m_AttendEndDate = string.Format("{0}-{1}-{2} {3}", endTime[2], endTime[0], endTime[1], info.end_date.ToLocalTime().ToLongTimeString());
         }
     }
@@ -734,7 +734,7 @@ class DataManager : Singleton<DataManager>
 			}
 
 			// m_MaxPlayerLevel = 최대 레벨이 아니라 레벨 갯수.
-			if (m_MaxPlayerLevel < info.level)
+			if (m_MaxPlayerLevel < info.level + 1)
 			{
 				m_MaxPlayerLevel = info.level + 1;
 			}
