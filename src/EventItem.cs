@@ -267,6 +267,16 @@ public class EventItem : BaseScrollItem
                 m_RewardRareSprite[i].spriteName = data.rewardRareSprite[i];
                 m_RewardRareSprite[i].gameObject.SetActive(true);
             }
+            else
+            {
+                m_RewardRareSprite[i].gameObject.SetActive(false);
+            }
+        }
+        for (int i = data.rewardCount; i < m_RewardChaSprite.Length; i++)
+        {
+            m_RewardChaSprite[i].gameObject.SetActive(false);
+            m_RewardText[i].gameObject.SetActive(false);
+            m_RewardRareSprite[i].gameObject.SetActive(false);
         }
     }
 
