@@ -64,8 +64,8 @@ public class FriendsPanel : BasePanel
 
         m_InfScrollView.OnGetItemInfo = OnGetItemInfo;
         m_InfScrollView.OnCreateItemObject = OnCreateItemObject;
-        // If Init fails the scroll view is dropped. The name, level and league sorts check for
-        // that, but SortByOnline does not.
+        // If Init fails the scroll view is dropped. The sorts check for
+        // that.
         if (!m_InfScrollView.Init(InitFriendItem, 0, 0, string.Empty))
         {
             m_InfScrollView = null;
@@ -230,7 +230,8 @@ public class FriendsPanel : BasePanel
     {
         // Sorts descending, so online (1) comes before offline; the other sorts are all ascending.
         m_curEnumerable = m_FriendInfoList.OrderByDescending(friend => friend.status_online);
-        m_InfScrollView.OpenScroll(0, m_FriendCount, 0);
+        if (m_InfScrollView)
+            m_InfScrollView.OpenScroll(0, m_FriendCount, 0);
     }
 
     void SortByNickName()
