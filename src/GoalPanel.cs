@@ -53,7 +53,7 @@ public class GoalPanel : BasePanel
                     Debug.LogErrorFormat("Datamanager에 {0} cookie가 존재하지 않습니다.", cookie.Key);
                     continue;
                 }
-                else if (m_SkeletonData.ContainsKey(info.char_Name))
+                else if (m_SkeletonData.ContainsKey(string.Format("{0}_{1}", info.char_Name, item.Key == AccountManager.user_idx ? "blue" : "red")))
                     continue;
 
                 SkeletonDataAsset cookieAni = SingletonObject<ResourceManager>.Instance.LoadSkeletonDataAsset(info.char_Name);
