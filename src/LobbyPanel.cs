@@ -293,11 +293,13 @@ public class LobbyPanel : BasePanel
         AccountManager.cur_exp = AccountManager.exp;
         m_levelLabel.text = AccountManager.level.ToString();
         player_levelupinfo playerLeveLData = Singleton<DataManager>.Instance.GetPlayerLeveLData(AccountManager.level);
-        // No data for the current level is read as max level. The bar, reward and new-count
-        // updates below are then skipped.
+        // No data for the current level is read as max level. The bar update below is then
+        // skipped.
         if (playerLeveLData == null)
         {
             m_expLabel.text = Singleton<DataManager>.Instance.GetLanguage("max");
+            RewardAnimation();
+            UpdateNewCount();
             return;
         }
 
