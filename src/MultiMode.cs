@@ -234,10 +234,9 @@ public class MultiMode : BaseMode
 		if (m_GameIsFinished)
 			return;
 
-		// An indicator still showing is closed on the peer with type 3, which reads as START after
-		// % 3.
+		// An indicator still showing is closed on the peer with the END type.
 		if (m_ArrowPlane.gameObject.activeInHierarchy)
-			Singleton<ClientMGR> .Instance.SyncIndicator (3, m_CookieID, 0f, 0f);
+			Singleton<ClientMGR> .Instance.SyncIndicator ((byte) SYNC_INDICATOR_TYPE.END, m_CookieID, 0f, 0f);
 
 		SetRoutineFlag(false);
 		ResetGoalEvent();
