@@ -410,8 +410,8 @@ public class OpenBoxPopupPanel : PopupBase
 
     /// <summary>
     /// For a cookie, the effect clip is picked by rarity with two digits. For example, rarity 3
-    /// plays "start_03", and non-cookie rewards play "start_00". This assumes GetCookieData finds
-    /// the id, because cInfo is not null-checked.
+    /// plays "start_03", and non-cookie rewards play "start_00". A cookie id that GetCookieData
+    /// does not find also plays "start_00".
     /// </summary>
     void ShowCookieEffect(float timeScale = 1f)
     {
@@ -419,7 +419,7 @@ public class OpenBoxPopupPanel : PopupBase
         if (m_CurRewardInfo.type == CostType.COOKIE)
         { 
             CookieInfo cInfo = Singleton<DataManager>.Instance.GetCookieData(m_CurRewardInfo.id, 1);
-            rarity = cInfo.rarity;
+            rarity = (cInfo != null) ? cInfo.rarity : 0;
         }
 
         SingletonObject<SoundManager>.Instance.PlayFX("fx_lobby_open_item");
@@ -450,7 +450,7 @@ public class OpenBoxPopupPanel : PopupBase
         if (m_CurRewardInfo.type == CostType.COOKIE)
         {
             CookieInfo cInfo = Singleton<DataManager>.Instance.GetCookieData(m_CurRewardInfo.id, 1);
-            rarity = cInfo.rarity;
+            rarity = (cInfo != null) ? cInfo.rarity : 0;
         }
 
 
