@@ -47,6 +47,7 @@ public class OvenOpenItem : PoolObject {
     public void SetMove(Vector3 end_pos, System.Action command = null)
     {
         m_Command = command;
+        m_Callback = null;
         m_TweenPos.to = end_pos;
         StartCoroutine(MoveEnumerator());
     }
@@ -78,6 +79,7 @@ public class OvenOpenItem : PoolObject {
     {
         m_TweenPos.to = end_pos;
         m_Command = command;
+        m_Callback = null;
         StartCoroutine(ActiveLobbyMoveEnumerator());
     }
 
