@@ -548,7 +548,7 @@ public class Player : CookieBallBase
             return result;
 
         // 부활 애니메이션 출력
-        if (isSelfRevival)
+        if (isSelfRevival && isDead)
             SetSelfRevivalAnimation();
 
         result = true;
@@ -1180,7 +1180,7 @@ public class Player : CookieBallBase
                 Show_Effect_Type = enHit;
                 break;
         }
-        base.CollisonSkillHit(p, enHit);
+        base.CollisonSkillHit(p, enHit, isNone);
     }
 
     // 임펙트 차감 퍼센트
