@@ -36,7 +36,7 @@ public class PopupCelebration : PopupBase
 		if (stadiumPanel)
 		{
 			// The flight target is taken only when StadiumPanel exists. Without it, m_Profile
-			// stays null and MoveMedal would fail.
+			// stays null and MoveMedal keeps the medal at its start position.
 			m_Profile = stadiumPanel.GetProfileObj();
 			m_ProfilePos = m_Profile.transform.position.y;
 		}
@@ -62,8 +62,8 @@ public class PopupCelebration : PopupBase
 		begin = m_Medal.transform.position;
 		// The end position is read again here, and OnGUI keeps it updated if the profile moves
 		// during the flight.
-		m_EndPos = m_Profile.transform.position;
-		m_MedalEndEffect.transform.position = m_Profile.transform.position;
+		m_EndPos = m_Profile ? m_Profile.transform.position : begin;
+		m_MedalEndEffect.transform.position = m_EndPos;
 
 		while (curFrame < 60)
 		{
