@@ -129,7 +129,10 @@ public class PopupEvent : PopupBase
 
         // OpenScroll runs after SetEventData, which resets m_CurEvent to 0, so a plain show always
         // opens the first tab.
-        m_ScrollView[m_CurEvent].OpenScroll(0, Singleton<DataManager>.Instance.m_EventPanel[m_CurEvent].m_MaxItemCount);
+        if (m_CurEvent < Singleton<DataManager>.Instance.m_EventPanel.Count)
+        {
+            m_ScrollView[m_CurEvent].OpenScroll(0, Singleton<DataManager>.Instance.m_EventPanel[m_CurEvent].m_MaxItemCount);
+        }
         m_Togle[m_CurEvent].value = true;
         CountGetRewardState();
         UpdateNewCount();
@@ -174,9 +177,9 @@ public class PopupEvent : PopupBase
 
             if (!m_ScrollView[i].Init(null, 0, y))
             {
-                // A scroll view whose Init fails is set to null, and later OpenScroll on that tab
-                // would throw.
-                m_ScrollView[i] = null;
+                // A scroll view whose Init fails is hidden; Init runs again the next time the
+                // popup is shown.
+                m_ScrollView[i].SetActive(false);
             }
 
             y = 0;
