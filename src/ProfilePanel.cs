@@ -197,7 +197,7 @@ public class ProfilePanel : PopupBase
         m_ItemList.Sort((CookieProfile a, CookieProfile b) =>
         {
             if (!a.m_isActive)
-                return 1;
+                return b.m_isActive ? 1 : 0;
             if (!b.m_isActive)
                 return -1;
             CookieInfo aInfo = a.m_CookieInfo;
