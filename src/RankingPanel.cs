@@ -260,11 +260,10 @@ public class RankingPanel : BasePanel
             m_RankerList[i - 1].SetRankInfo(i, Rank[i.ToString()]);
         }
 
-        // my_rank is read both as an object with a rank field and as a bare int; which one holds
-        // depends on the server shape.
+        // my_rank is read as an object with a rank field.
         m_CurMyRank.SetRankInfo(node["my_rank"]["rank"].AsInt, node["my_rank"]);
         m_myAllUpdown = node["my_updown"].AsInt;
-        m_myAllRank = node["my_rank"].AsInt;
+        m_myAllRank = node["my_rank"]["rank"].AsInt;
         
         m_PreRanking.SetInfo(node["prev_rank"], node["server_time"].AsDateTime);
         m_myRank.SetRankInfo(m_CurMyRank);

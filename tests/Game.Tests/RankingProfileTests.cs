@@ -201,6 +201,17 @@ public class RankingProfileTests
             game.Click("popup_profile/CloseBtn");
             game.Run(1f);
             Assert.Equal(1, other.cookie_id);
+
+            // a new picture chosen on one's own profile from the ranking shows on one's own row there
+            game.Click("AllScroll/friends_info_rank#2");
+            game.Click("popup_ranking/select_ranker/ProfileBtn");
+            Assert.True(game.RunUntil(() => GameHarness.Text("popup_profile/NickName") == "Pictor"), game.Tail());
+            game.Click("popup_profile/Pic");
+            Assert.True(game.RunUntil(() => GameHarness.Find("popup_profile_pic") != null), game.Tail());
+            game.Click("popup_profile_pic/Pictures/cookie_picture#3");
+            string pick = Sprite("popup_profile_pic/Pick");
+            game.Click("popup_profile_pic/OkBtn");
+            Assert.Equal(pick, Sprite("AllScroll/friends_info_rank/Pic#2"));
             Assert.DoesNotContain(game.Log, line => line.StartsWith("Exception"));
         }
     }
