@@ -420,7 +420,7 @@ public class ReplayController : Singleton<ReplayController> {
 			if(p == child_p){
 				return;
 			}
-			p.ChangeConditionIdle();
+			child_p.ChangeConditionIdle();
 			AddCookieData(child_p);
 		}
 		);
