@@ -122,11 +122,12 @@ public class ScreenAniController : BaseMonoBehaviour
         {
             if(aniName == ScreenAni.goal)
             {
-                // The return value is ignored, so the goal animation starts even when a goal is
-                // already being processed.
-                BaseMode.isGoalProcess();
-                int teamLayer = BaseMode.GetTeamLayerOfGoal();
-                GameManager.m_ModeObject.GoalProcessAnimation(teamLayer);
+                // The goal animation starts only when no goal is already being processed.
+                if (!BaseMode.isGoalProcess())
+                {
+                    int teamLayer = BaseMode.GetTeamLayerOfGoal();
+                    GameManager.m_ModeObject.GoalProcessAnimation(teamLayer);
+                }
             }
 
             return false;
@@ -346,6 +347,7 @@ public class ScreenAniController : BaseMonoBehaviour
     void CompleteAnimation_critical(Spine.AnimationState state, int trackIndex, int loopCount)
 	{
         ExecuteCallBack(ScreenAni.critical);
+        StopAnimation(ScreenAni.critical_accent, m_SubAnimationsDic);
 	}
 
     /// <summary>
