@@ -127,8 +127,8 @@ public class SelectCookieItem : BaseMonoBehaviour {
 
 
         // The progress animation plays only when there is enough exp for another level (not at max
-        // level) and the user's gold is below the upgrade price.
-        bool cookie_level_up = m_ExpSlider.value >= 1f && level_data != null && AccountManager.gold < level_data.price;
+        // level) and the user's gold covers the upgrade price.
+        bool cookie_level_up = m_ExpSlider.value >= 1f && level_data != null && AccountManager.gold >= level_data.price;
         m_LevelAnimation.Play(cookie_level_up ? level_up_progress_animation : level_up_idle_animation);
 
     }
