@@ -19,6 +19,7 @@ public class ShopGoodsItem : baseShopItem<shopinfo> {
 	private UISprite m_BGSprite;
 
 	private float? m_BasePaymentPosY = null;
+	private Coroutine m_AdsTimeRoutine = null;
 
 
 	public override bool SetInfo(shopinfo info) {
@@ -58,9 +59,14 @@ public class ShopGoodsItem : baseShopItem<shopinfo> {
 			m_PriceLabel.effectColor = CustomColor.font_goods_color;
         }
 
+		if (m_AdsTimeRoutine != null) {
+			StopCoroutine(m_AdsTimeRoutine);
+			m_AdsTimeRoutine = null;
+		}
+
 		if (isAds) {
             m_PriceLabel.text = Singleton<DataManager>.Instance.GetLanguage("view_ad");
-            StartCoroutine(UpdateAdsTime(m_TimerLabel, m_PaymentCountLabel));
+            m_AdsTimeRoutine = StartCoroutine(UpdateAdsTime(m_TimerLabel, m_PaymentCountLabel));
 		} else {
             // Non-ad packs show the total of every item amount.
             List<int> items = m_info.item_amount;

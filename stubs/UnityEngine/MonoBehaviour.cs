@@ -50,6 +50,12 @@ namespace UnityEngine
 					c.Finish();
 		}
 
+		public void StopCoroutine(Coroutine routine)
+		{
+			if (routine != null && ReferenceEquals(routine.m_Owner, this))
+				routine.Finish();
+		}
+
 		public void StopCoroutine(string methodName)
 		{
 			foreach (Coroutine c in EngineLoop.s_Coroutines)
