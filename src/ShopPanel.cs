@@ -343,8 +343,9 @@ public class ShopPanel : BasePanel
             // Only the lowest priority entry of each bucket is shown, at index 0 after sorting.
             showOrderList[i].Sort((a, b) => a.priority.CompareTo(b.priority));            
         }
-        // cnt walks display_order buckets while i counts filled slots; an empty bucket leaves its
-        // slot untouched, so a pooled item left active from an earlier pass stays visible.
+        // cnt walks display_order buckets while i counts filled slots; slots past the filled
+        // count are hidden after the loop.
+        int shown = 0;
         for (int cnt = 0, i = 0; cnt < obj_list.Count; ++cnt)
         {
             if (cnt >= showOrderList.Count)
@@ -378,7 +379,11 @@ public class ShopPanel : BasePanel
                 title.Parent = obj_list[i].Parent;
                 title.SetActive(true);
             }
-            ++i;
+            shown = ++i;
+        }
+        for (int k = shown; k < obj_list.Count; ++k)
+        {
+            obj_list[k].SetActive(false);
         }
         // Returns the last row Y minus 530 as the next group's start, or the unchanged start when
         // nothing was shown so an empty group takes no space.
