@@ -51,6 +51,7 @@ public class SkillChangeBallSkin : SkillEfficacy{
 
 			SetSkeletonDataAsset(skeletonAni, Ball_skin.ball_none, BallAniamtion.idle);
 		}
+		m_Ball.Clear();
 	}
 
 	void SetSkeletonDataAsset(SkeletonAnimation ball, Ball_skin skin_name, BallAniamtion animation_name, AnimationState.CompleteDelegate _action = null){
@@ -122,7 +123,8 @@ public class SkillChangeBallSkin : SkillEfficacy{
 				var ball = BaseMode.FindCookie(_object_id, _user_idx);
 				if(ball != null && !m_Ball.Contains(ball))
 					m_Ball.Add(ball);
-				skeletonAni = ball.Other_Animation;
+				if(ball != null)
+					skeletonAni = ball.Other_Animation;
 			}else{
 				if(!m_Ball.Contains(BaseMode.m_Ball))
 					m_Ball.Add(BaseMode.m_Ball);
