@@ -151,8 +151,6 @@ public class SkillController : BaseSkillController{
 		if(queue == null || queue.Count == 0)
 			return;
 
-		CheckSKill();
-
 		while(queue.Count > 0)
 		{
 			var skillInfo = queue.Pop();
@@ -187,7 +185,7 @@ public class SkillController : BaseSkillController{
 				if(!m_ActiveBallEfficacies.Contains(efficacy))
 					m_ActiveBallEfficacies.Add(efficacy);
 			}else{
-				m_ActiveSkill = true;
+				CheckSKill();
 				if(!m_ActiveEfficacies.Contains(efficacy))
 					m_ActiveEfficacies.Add(efficacy);
 			}
@@ -197,6 +195,7 @@ public class SkillController : BaseSkillController{
 	public void ApplyBallRotationAndSendReplayData(CookieBallBase ballobj, ushort id){
 		ApplyBallRotationEfficacy(id);
 		ballobj.AddReplaySkillData(CollisionObjectType.None, m_SendSkillInfo);
+		m_SendSkillInfo.Clear();
 	}
 
 	// 볼회전효과 적용
@@ -232,7 +231,9 @@ public class SkillController : BaseSkillController{
 		m_RetainedTurn--;
 		if(m_RetainedTurn <= 0){
 			callListner = false;
-			EndSkill(callback);
+			EndSkill();
+			if(callback != null)
+				callback();
 		}
 
 		if(callListner && callback != null)
@@ -287,6 +288,9 @@ public class SkillController : BaseSkillController{
 
 		m_ActiveBallEfficacies.Clear();
 		m_ActiveBallSpin = false;
+
+		if(callback != null)
+			callback();
 	}
 
 	public void EndSubSkill(Action callback = null){
