@@ -255,10 +255,10 @@ public class TouchEventController : BaseMonoBehaviour
         // gives +1. Moving inward gives a negative value.
         m_CurrentPower[id] = moveDist - oriDist;
 
-        // Power scales only the live part by the coefficient. Angle scales only the stored part.
-        // Example: stored angle 30, live 10, coefficient 0.5 gives 10 + 15 = 25.
-        m_AddPower = m_LerpPower + (SumDictionary(m_CurrentPower) * StaticData.ingame_config_touch_coe_pow);
-        m_AddAngle = SumDictionary(m_CurrentAngle) + (m_LerpAngle * StaticData.ingame_config_touch_coe_rot);
+        // Power and angle scale the whole total, stored plus live, by their coefficient.
+        // Example: stored angle 30, live 10, coefficient 0.5 gives (30 + 10) * 0.5 = 20.
+        m_AddPower = (m_LerpPower + SumDictionary(m_CurrentPower)) * StaticData.ingame_config_touch_coe_pow;
+        m_AddAngle = (SumDictionary(m_CurrentAngle) + m_LerpAngle) * StaticData.ingame_config_touch_coe_rot;
         // ---------------
 
         m_Player._OnMouseDrag();
