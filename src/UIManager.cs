@@ -538,6 +538,8 @@ public class UIManager : PoolManager<UIManager>
             float waitTopInfo = 0.5f + (count-1)*0.3f;
             yield return new WaitForSeconds(waitTopInfo);
             LobbyPanel.ActiveTopInfoCommand(false);
+            if (count > 0)
+                wait.decrease();
         }
     }
 
