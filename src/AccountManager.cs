@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 
 public static class AccountManager
 {
@@ -902,10 +903,9 @@ public static class AccountManager
 
 	public static int GetHistoryFileName(DateTime serverTime)
 	{
-		string[] date = Utility.GetSplit(serverTime.ToShortDateString(), '/');
-		// The short date is split on '/' and rejoined as field 2, then field 0, then field 1. This
-		// gives year, month, day only when the culture prints month/day/year. Month and day are
-		// zero-padded to two digits.
+		string[] date = Utility.GetSplit(serverTime.ToString("M/d/yyyy", CultureInfo.InvariantCulture), '/');
+		// The date is written as month/day/year in the invariant culture, split on '/' and rejoined
+		// as year, month, day. Month and day are zero-padded to two digits.
 		return int.Parse(string.Format("{0}{1}{2}", date[2], date[0].PadLeft(2, '0'), date[1].PadLeft(2, '0')));
 	}
 

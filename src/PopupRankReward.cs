@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using SimpleJSON;
 using UnityEngine;
 
@@ -86,9 +87,8 @@ public class PopupRankReward : PopupBase
             m_item[i].SetInfo(list[i]);
         }
 
-        // This assumes the short date splits on '/' into month/day/year. In other culture formats
-        // the indices give wrong parts or throw.
-        var endTime = rewardEndDate.Value.ToLocalTime().ToShortDateString();
+        // The date is written as month/day/year in the invariant culture and split on '/'.
+        var endTime = rewardEndDate.Value.ToLocalTime().ToString("M/d/yyyy", CultureInfo.InvariantCulture);
         var times = Utility.GetSplit(endTime, '/');
         m_Term.text = string.Format("{0}-{1}-{2} {3} {4}",
             times[2], times[0], times[1], rewardEndDate.Value.ToLocalTime().ToLongTimeString(), Singleton<DataManager>.Instance.GetLanguage("until"));
