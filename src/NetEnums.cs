@@ -3,7 +3,7 @@
 
 /// <summary>
 /// Cost and reward kinds (cost_type, reward_type, shop_item_type). The daily reward gives 1 gold,
-/// 2 jewel, 7 oven (ClientMGR.cs), and ShopEvent reads reward_type as CostType.
+/// 2 jewel, 7 oven (NetworkModules.cs), and ShopEvent reads reward_type as CostType.
 /// </summary>
 public enum CostType {
 	GOLD = 1,
