@@ -36,7 +36,7 @@ namespace GameServer
 			server.m_Web = new WebApi(server);
 			server.m_Web.Start(server.WebPort);
 
-			// World and club TCP servers (issue "Server stand-in: world and club servers") start here,
+			// World and club TCP servers start here,
 			// on WorldPort and ClubPort, sharing server.Accounts. The Login reply already names both ports.
 			server.World = new WorldServer(server);
 			server.World.Start(server.WorldPort);

@@ -26,7 +26,7 @@ public class BootTests
             Assert.Equal(GameHarness.Shown(account.jewel), GameHarness.Text(Jewel));
             Assert.Null(GameHarness.Find("TitlePanel"));
 
-            // issue 5: AccountManager holds what the login reply gave
+            // AccountManager holds what the login reply gave
             Assert.Equal(account.user_idx, AccountManager.user_idx);
             Assert.Equal("Tester", AccountManager.nick_name);
             Assert.Equal(account.gold, AccountManager.gold);
@@ -37,7 +37,7 @@ public class BootTests
             Assert.Equal(account.cookies.Keys.OrderBy(k => k), AccountManager.CookieDictionary.Keys.OrderBy(k => k));
             Assert.Equal(account.DeckCookies(), AccountManager.GetCurrentDeck.CookieIDList);
 
-            // issue 6: DataManager holds the rows of the static data
+            // DataManager holds the rows of the static data
             DataManager data = Singleton<DataManager>.Instance;
             JsonArray levels = game.Server.Tables.Root["player_levelupinfo"].AsArray();
             Assert.Equal(levels.Count, data.PlayerLeveLUPInfo.Count);

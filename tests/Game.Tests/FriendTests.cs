@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The friends half of the social tab (issue 14): the list, recommended players, search, requests sent and
+/// The friends half of the social tab: the list, recommended players, search, requests sent and
 /// received, deleting a friend and a friend's profile. The other players are accounts made in the server.
 /// </summary>
 public class FriendTests
