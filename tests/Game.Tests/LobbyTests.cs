@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using GameServer;
 using UnityEngine;
@@ -391,6 +392,41 @@ public class LobbyTests
             Assert.Null(GameHarness.Find("popup_daily"));
             Assert.Equal(gold + 100, me.gold);
             Assert.DoesNotContain(game.Log, line => line.StartsWith("Exception"));
+        }
+    }
+
+    // A phone that does not write dates as month/day/year (Korean: 2026. 12. 14.) still shows the attendance
+    // term and the ranking reward popup.
+    [Fact]
+    public void KoreanDatesShowTheAttendanceTermAndRankingRewards()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("ko-KR");
+        try
+        {
+            using (GameHarness game = new GameHarness())
+            {
+                game.Server.Accounts.AttendanceEvent = true;
+                game.WaitTitle();
+                game.Click("TitlePanel/Buttons/GuestBtn");
+                game.Click("popup_notice_yn/OkBtn");
+                game.Type("popup_nickname/Input", "Daily");
+                game.Click("popup_nickname/OkBtn");
+                Assert.True(game.RunUntil(() => GameHarness.Find("popup_daily") != null), game.Tail());
+                Assert.Matches("^\\d{4}-\\d{1,2}-\\d{1,2} .* ~ \\d{4}-\\d{1,2}-\\d{1,2} ", GameHarness.Text("popup_daily/Term"));
+                game.Click("popup_daily/CloseBtn");
+                Assert.True(game.RunUntil(() => GameHarness.Find("popup_Event") != null, 10f), game.Tail());
+                game.Click("popup_Event/CloseBtn");
+
+                game.Click("StadiumPanel/RankBtn");
+                game.Click("popup_ranking/RewardBtn");
+                Assert.True(game.RunUntil(() => GameHarness.Text("popup_ranking_reward/Rows/Row1/Range") == "1"), game.Tail());
+                Assert.DoesNotContain(game.Log, line => line.StartsWith("Exception"));
+            }
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
         }
     }
 
