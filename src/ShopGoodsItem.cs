@@ -83,8 +83,8 @@ public class ShopGoodsItem : baseShopItem<shopinfo> {
 	}
 
 	/// <summary>
-	/// Runs until the object is disabled or destroyed. Each second it shows the countdown held in
-	/// AccountManager, and 0 or below shows "00:00:00".
+	/// Runs until the object is disabled or destroyed, or the next SetInfo stops it. Each second it
+	/// shows the countdown held in AccountManager, and 0 or below shows "00:00:00".
 	/// </summary>
 	IEnumerator UpdateAdsTime(UILabel time_label, UILabel count_label) {
 		WaitForSeconds wait = new WaitForSeconds(1f);

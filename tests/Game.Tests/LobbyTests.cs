@@ -356,6 +356,18 @@ public class LobbyTests
         }
     }
 
+    // A new guest "Daily" starts while the attendance event runs: the daily popup is the first thing shown.
+    static void NewGuestWhileAttendanceRuns(GameHarness game)
+    {
+        game.Server.Accounts.AttendanceEvent = true;
+        game.WaitTitle();
+        game.Click("TitlePanel/Buttons/GuestBtn");
+        game.Click("popup_notice_yn/OkBtn");
+        game.Type("popup_nickname/Input", "Daily");
+        game.Click("popup_nickname/OkBtn");
+        Assert.True(game.RunUntil(() => GameHarness.Find("popup_daily") != null), game.Tail());
+    }
+
     // Daily attendance: with the event running, the popup shows at start with the week's rewards; closing it takes
     // today's reward (100 gold on the first day), then the start goes on to the event popup. Not again that day.
     [Fact]
@@ -363,13 +375,7 @@ public class LobbyTests
     {
         using (GameHarness game = new GameHarness())
         {
-            game.Server.Accounts.AttendanceEvent = true;
-            game.WaitTitle();
-            game.Click("TitlePanel/Buttons/GuestBtn");
-            game.Click("popup_notice_yn/OkBtn");
-            game.Type("popup_nickname/Input", "Daily");
-            game.Click("popup_nickname/OkBtn");
-            Assert.True(game.RunUntil(() => GameHarness.Find("popup_daily") != null), game.Tail());
+            NewGuestWhileAttendanceRuns(game);
             Account me = game.Server.Accounts.FindByNick("Daily");
             Assert.Null(GameHarness.Find("popup_Event"));
             Assert.Equal("x100", GameHarness.Text("popup_daily/Days/Day1/Value"));
@@ -406,13 +412,7 @@ public class LobbyTests
         {
             using (GameHarness game = new GameHarness())
             {
-                game.Server.Accounts.AttendanceEvent = true;
-                game.WaitTitle();
-                game.Click("TitlePanel/Buttons/GuestBtn");
-                game.Click("popup_notice_yn/OkBtn");
-                game.Type("popup_nickname/Input", "Daily");
-                game.Click("popup_nickname/OkBtn");
-                Assert.True(game.RunUntil(() => GameHarness.Find("popup_daily") != null), game.Tail());
+                NewGuestWhileAttendanceRuns(game);
                 Assert.Matches("^\\d{4}-\\d{1,2}-\\d{1,2} .* ~ \\d{4}-\\d{1,2}-\\d{1,2} ", GameHarness.Text("popup_daily/Term"));
                 game.Click("popup_daily/CloseBtn");
                 Assert.True(game.RunUntil(() => GameHarness.Find("popup_Event") != null, 10f), game.Tail());
