@@ -45,8 +45,7 @@ public class NextStateJob : BaseGameJob
 
 		m_group = SingletonObject<GameManager>.Instance.GetFlowGroup( startState );
 		// With no group the job marks itself finished and matches every state, so Execute does
-		// nothing and CheckExecute never asks for removal. IsExit and Log in NextStateJob still
-		// dereference m_group.
+		// nothing, CheckExecute never asks for removal and IsExit reports it done.
 		if( m_group == null )
 		{
 			m_isExecute = true;
@@ -62,7 +61,7 @@ public class NextStateJob : BaseGameJob
 
 	public override bool IsExit()
 	{
-		return m_group.isExit();
+		return m_group == null || m_group.isExit();
 	}
 
 	protected override void Enter()
@@ -107,7 +106,7 @@ public class NextStateJob : BaseGameJob
 	
 	public override void Log( string condition )
 	{
-		if( !SingletonObject<SystemManager>.Instance.FlowStateLog )
+		if( !SingletonObject<SystemManager>.Instance.FlowStateLog || m_group == null )
 			return;
 
 		Debug.LogFormat( "<b><color=red>Game State: {0},  owner: {1},  State Job: {2} -> {3}</color></b>"
@@ -143,7 +142,7 @@ public class NextTurnJob : BaseGameJob
 
 	public override bool IsExit()
 	{
-		return m_group.isExit();
+		return m_group == null || m_group.isExit();
 	}
 
 	protected override void Enter()

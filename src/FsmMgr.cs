@@ -92,8 +92,8 @@ public class FsmMgr<TFsm_State>
 			// m_curState is assigned before the lookup, so getCurState already shows the new state
 			// while Enter runs.
 			m_curFsm = m_FsmList[ m_curState = m_nextState ];
-			m_curFsm.Enter( m_nextMsg );
 			m_existNextState = false;
+			m_curFsm.Enter( m_nextMsg );
 		}
 
 		if (getCurFsm != null)
