@@ -386,8 +386,8 @@ public class PopupGiftbox : PopupBase
         if (getSlotIndex < m_LeagueOven.Count)
         {
             ChangeSlotState(getSlotIndex, InventoryState.Opening);
-            SetOpeingOven(m_LeagueOven[getSlotIndex]);
             m_LeagueOven[getSlotIndex].m_RemainTime = node["remain_time"].Aslong;
+            SetOpeingOven(m_LeagueOven[getSlotIndex]);
             m_LeagueOven[getSlotIndex].UpdateRestTime();
         }
 
