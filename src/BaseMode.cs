@@ -1450,9 +1450,8 @@ public abstract class BaseMode
         PlayerConditon[] other_team_condtion = { PlayerConditon.CheckDrawCondtion, PlayerConditon.CheckLoseCondtion, PlayerConditon.CheckWinCondtion };
         DoActionOfAll(p =>
         {
-            // The Other_team_Cookie check decides which row applies, so it depends on the
-            // collision type that each layer maps to.
-            p.AddCondition(CheckCollisionObjectType(p.LayerNum, CollisionObjectType.Other_team_Cookie) ? my_team_condition[result] : other_team_condtion[result]);
+            // This side's cookies are the blue (Self) team.
+            p.AddCondition(p.m_MyColor == Team_Color.Self ? my_team_condition[result] : other_team_condtion[result]);
         });
     }
     /// <summary>

@@ -65,6 +65,10 @@ public class MatchTests
             Assert.True(game.RunUntil(() => GameHarness.Text("RewardPanel/P1/Name") == "Blue" && GameHarness.Text("RewardPanel/P2/Name") == "Red", 5f), game.Tail());
             // the side that let its turn run out lost 0-1
             Assert.Equal(first ? SpriteName.lose : SpriteName.win, GameHarness.Find("RewardPanel/P1/Result").GetComponent<UISprite>().spriteName);
+            // the winning side's cookies celebrate, the losing side's hang their heads
+            Player[] cookies = SingletonObject<GameManager>.Instance.m_CookieObjectList.Where(c => c.gameObject.activeSelf).ToArray();
+            Assert.True(game.RunUntil(() => cookies.All(c => c.SpineAnimator.AnimationName == ((c.m_MyColor == Team_Color.blue) == first ? "fail1" : "success")), 5f),
+                string.Join(", ", cookies.Select(c => c.m_MyColor + ":" + c.SpineAnimator.AnimationName)));
             Assert.Null(GameHarness.Find("popup_notice"));
             game.Click("RewardPanel/OkBtn");
             Assert.True(game.RunUntil(() => GameHarness.Find("StadiumPanel/SingleBtn") != null, 20f), game.Tail());
