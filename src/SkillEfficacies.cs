@@ -93,10 +93,10 @@ public class SkillInvincibilityCount : SkillEfficacy
 		var RCInstance = ReplayController.Instance;
 		SimpleQue<Target_info> aSendTargetID = new SimpleQue<Target_info>();
 		aSendTargetID.Add(RCInstance.NEW_Targetinfo(p.UserIdx, p.ObjectID));
-		// Entries are added to one shared queue and never cleared here, so each blocked hit adds
-		// another replay record to what is sent.
 		m_SendDamageID.Add(RCInstance.NEW_ReplaySkillinfo(m_DamageID, aSendTargetID));
 		m_Player.AddReplaySkillData(CollisionObjectType.None, m_SendDamageID);
+		// Cleared after recording so each blocked hit sends its own record once.
+		m_SendDamageID.Clear();
 	}
 
 	private void EndSkill(Player p)
@@ -199,9 +199,8 @@ public class SkillCookieTBall : SkillEfficacy
 			var data = Utility.GetSplit(split[i], '_');
 			ulong userId = Convert.ToUInt64(data[0]);
 			ushort objectId = Convert.ToUInt16(data[1]);
-			// A lookup that finds nothing adds a null entry to the list.
 			var ball = BaseMode.FindCookie(objectId, userId);
-			if (!m_ObjList.Contains(ball))
+			if (ball != null && !m_ObjList.Contains(ball))
 			{
 				m_ObjList.Add(ball);
 			}
